@@ -1,0 +1,86 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Base for popups answered with Enter or Escape; the callbacks are cleared every time the popup
+/// hides.
+/// </summary>
+public class PopupWindowManager : MonoBehaviour
+{
+    [HideInInspector] public bool IsVisible;
+
+    [SerializeField] protected Canvas _canvas;
+
+    protected Action<ButtonRole> _executeAction;
+    protected Action<ButtonRole> _escapeAction;
+
+    protected void OnEnable()
+    {
+        // Each enable starts hidden, which also clears callbacks left from before.
+        Hide();
+
+        KeyboardManager.OnEnterPressed += KeyboardManager_OnEnterPressed;
+        KeyboardManager.OnEscapePressed += KeyboardManager_OnEscapePressed;
+    }
+
+    protected void KeyboardManager_OnEnterPressed(object sender, EventArgs e)
+    {
+        // Key events are global, so a hidden popup must ignore them.
+        if (IsVisible)
+        {
+            Button_onClick(_executeAction, ButtonRole.Execute);
+        }
+    }
+
+    protected void KeyboardManager_OnEscapePressed(object sender, EventArgs e)
+    {
+        Debug.Log("KeyboardManager_OnEscapePressed");
+        if (IsVisible)
+        {
+            Button_onClick(_escapeAction, ButtonRole.Escape);
+        }
+    }
+
+    protected void OnDisable()
+    {
+        KeyboardManager.OnEnterPressed -= KeyboardManager_OnEnterPressed;
+        KeyboardManager.OnEscapePressed -= KeyboardManager_OnEscapePressed;
+    }
+
+    //-----------------------------------------------------
+    // Window Methods
+    //-----------------------------------------------------
+
+    public virtual void Reset()
+    {
+        _executeAction = null;
+        _escapeAction = null;
+    }
+
+    public virtual void Show()
+    {
+        IsVisible = true;
+        _canvas.enabled = true;
+    }
+
+    public virtual void Hide()
+    {
+        IsVisible = false;
+        _canvas.enabled = false;
+
+        // Clearing the callbacks on every hide stops a later key press from running an earlier
+        // popup's action.
+        Reset();
+    }
+
+    protected virtual void Button_onClick(Action<ButtonRole> callbackFunction, ButtonRole buttonRole)
+    {
+        // Hides first, which nulls the fields, so callers pass the action in as a parameter; the
+        // callback may then open a new popup without it being hidden straight after.
+        Hide();
+        if (callbackFunction != null)
+        {
+            callbackFunction.Invoke(buttonRole);
+        }
+    }
+}

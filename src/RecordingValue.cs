@@ -1,0 +1,42 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+[System.Serializable]
+public class RecordingValue : RecordingModel
+{
+    public List<float> ValueList = new List<float>();
+
+    private static readonly List<SourceDimension> _sourceDimensionList;
+
+    [JsonConstructor]
+    RecordingValue()
+    {
+    }
+
+    public RecordingValue(string name) : this()
+    {
+        Name = name;
+    }
+
+    public override List<SourceDimension> GetSourceDimensionList()
+    {
+        return _sourceDimensionList;
+    }
+
+    /// <summary>
+    /// Keeps ValueList and TimeList the same length, indexed together.
+    /// </summary>
+    public void AddValue(float value, float time)
+    {
+        ValueList.Add(value);
+        TimeList.Add(time);
+    }
+
+    static RecordingValue()
+    {
+        List<SourceDimension> tempSourceRequirements;
+        tempSourceRequirements = new List<SourceDimension>();
+        tempSourceRequirements.Add(SourceDimension.Value);
+        _sourceDimensionList = tempSourceRequirements;
+    }
+}
