@@ -158,11 +158,11 @@ public partial class ContextualMenu : MonoBehaviour
     void Update()
     {
         // if not visible, await visibilty and enable
-        if (IsVisible == false)
+        if (_canvas.enabled == false)
         {
             // The canvas is enabled only once Show has run, so the menu does not appear before it
             // is positioned.
-            if (_canvas.enabled == false)
+            if (IsVisible == true)
             {
                 _canvas.enabled = true;
             }

@@ -69,7 +69,7 @@ public class Conversion
     /// Multipliers are applied to the vector part before anything else, so passing -1 mirrors
     /// rotation about that axis. w is left as is.
     /// </summary>
-    public static Vector3 UnityQuaternion2HitFilmEuler(Quaternion quaternion, RotationSequence rotationSequence, float rotX, float rotY, float rotZ, float multiplierX, float multiplierY, float multiplierZ)
+    public static Vector3 UnityQuaternion2HitFilmEuler(Quaternion quaternion, RotationSequence rotationSequence, float rotX = 0f, float rotY = 0f, float rotZ = 0f, float multiplierX = 1f, float multiplierY = 1f, float multiplierZ = 1f)
     {
         quaternion.x *= multiplierX;
         quaternion.y *= multiplierY;

@@ -148,12 +148,12 @@ public abstract class Modifier : MonoBehaviour, IPointerClickHandler
     #endregion
 
     /// <summary>
-    /// The model is changed first, and the returned property list is what the command uses. Item
-    /// takes precedence over track here, unlike Delete.
+    /// The model is left as it is; the returned copy of its property list is what the command
+    /// applies. Item takes precedence over track here, unlike Delete.
     /// </summary>
     protected void SetProperty<T>(string name, T value)
     {
-        // Set property and add properties to command
+        // Copy of the properties with this one set, applied by the command
         System.Collections.Generic.List<ModifierProperty> modifierProperties = ModifierModel.SetProperty<T>(name, value);
         if (itemModel != null)
         {

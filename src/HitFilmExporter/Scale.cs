@@ -45,6 +45,12 @@ namespace HitFilmExporter
             Default.Add(newScale3D);
             Static.Add(newScale3D);
         }
+
+        public void AddAnimatedValue(float x, float y, float z, int timeMs)
+        {
+            KeyPoint3D keyframe = new KeyPoint3D(x, y, z, timeMs);
+            Animation.Add(keyframe);
+        }
     }
 
     /// <summary>

@@ -1,0 +1,430 @@
+// The scene, built in code as the editor would save it: managers, their UI, prefabs and scene data.
+// Screen layout (pixels from the bottom-left, 1920x1080): status bar y 0-24, menu bar y 1056-1080, drawing canvas x 0-640 and
+// asset panel x 1520-1920 over y 424-1056, vertical splitter y 420-424; BuildSequenceParts places the sequence editor below
+// it and the 3D view between canvas and assets.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+
+public static partial class Scene
+{
+    public const int Width = 1920, Height = 1080;
+
+    static readonly List<GameObject> _roots = new List<GameObject>();
+
+    /// <summary>Prefab root: inactive, so nothing under it wakes.</summary>
+    public static GameObject Prefabs;
+
+    /// <summary>A root object, kept inactive until Build ends so every field is set before Awake, as on scene load.</summary>
+    public static GameObject Root(string name)
+    {
+        GameObject go = new GameObject();
+        go.name = name;
+        go.SetActive(false);
+        _roots.Add(go);
+        return go;
+    }
+
+    /// <summary>A root object holding one component T named after it.</summary>
+    public static T Manager<T>() where T : Component
+    {
+        return Root(typeof(T).Name).AddComponent<T>();
+    }
+
+    /// <summary>A prefab root under "Prefabs".</summary>
+    public static GameObject Prefab(string name)
+    {
+        return UI.Node(name, Prefabs);
+    }
+
+    /// <summary>Finds a component of type T anywhere in the scene, inactive objects included.</summary>
+    public static T Find<T>() where T : Component
+    {
+        foreach (GameObject root in Host.RootObjects)
+        {
+            T found = Find<T>(root.transform);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    static T Find<T>(Transform t) where T : Component
+    {
+        T c = t.GetComponent<T>();
+        if (c != null) return c;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            c = Find<T>(t.GetChild(i));
+            if (c != null) return c;
+        }
+        return null;
+    }
+
+    static Sprite Icon(string name)
+    {
+        Sprite s = UI.Sprite();
+        s.name = name;
+        return s;
+    }
+
+    public static void Build(bool documentTest)
+    {
+        _roots.Clear();
+        Manager<EventSystem>();
+        GameObject cameraObject = Root("Main Camera");
+        cameraObject.AddComponent<Camera>();
+        cameraObject.transform.position = new Vector3(0, 1, -10);
+
+        Prefabs = new GameObject();
+        Prefabs.name = "Prefabs";
+        Prefabs.SetActive(false);
+
+        GameObject canvas = Root("Canvas");
+        canvas.AddComponent<RectTransform>();
+        UI.Anchor(canvas, Vector2.zero, Vector2.zero, Vector2.zero, new Vector2(Width, Height));
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScaler>();
+        canvas.AddComponent<RetinaScaler>();
+        GameObject background = UI.Image("Background", canvas, true).gameObject;
+
+        CommandManager commandManager = Manager<CommandManager>();
+        PreferencesManager preferencesManager = Manager<PreferencesManager>();
+        Manager<MappableActionsManager>();
+        Manager<KeyboardManager>();
+        Manager<CursorManager>();
+        Manager<DragDropManager>();
+        Manager<CSVImportManager>();
+        Manager<CanvasRecordingManager>();
+        Root("FXServer").AddComponent<FXServer>();
+
+        BuildMenuBar(canvas);
+        BuildStatusBar(canvas);
+        BuildContextualMenu();
+        BuildCursors();
+        BuildDrawingCanvas(canvas);
+        BuildAssetPanel(canvas);
+        BuildDialog(canvas);
+        BuildSequenceSettings(canvas);
+
+        BuildSequenceParts(canvas.transform);
+
+        // Splitters resize the panel to their right (width) or below them (height), as FXUISplitter computes.
+        UI.Set(preferencesManager, "_canvasAssetSplitter", Splitter("Canvas Asset Splitter", canvas, "Asset Panel", 1516, 424, 4, 632, true));
+        UI.Set(preferencesManager, "_assetPropertiesSplitter", Splitter("Asset Properties Splitter", canvas, "ModifierManager", 1436, 24, 4, 392, true));
+        UI.Set(preferencesManager, "_verticalSplitter", Splitter("Vertical Splitter", canvas, "SequenceManager", 0, 420, Width, 4, false));
+        UI.Set(preferencesManager, "_sequenceSplitter", Splitter("Sequence Splitter", canvas, "SequenceManager/Tracks", 236, 44, 4, 262, true));
+
+        // Created last, so its Start (which opens the new document) runs after every other manager's Start.
+        ApplicationManager applicationManager = Manager<ApplicationManager>();
+        if (documentTest) Manager<DocumentTest>();
+        BuildKeyBindings(applicationManager, commandManager, Find<TemporalManager>());
+
+        // Loaded as one scene: every root is active before the first Awake runs.
+        GameObject scene = new GameObject();
+        scene.SetActive(false);
+        foreach (GameObject root in _roots) { root.transform.SetParent(scene.transform, false); root.SetActive(true); }
+        scene.SetActive(true);
+        foreach (GameObject root in _roots) root.transform.SetParent(null, false);
+        Object.DestroyImmediate(scene);
+    }
+
+    /// <summary>A splitter whose drag resizes the preferred width (isWidth) or height of the canvas child at panelPath.</summary>
+    static FXUISplitter Splitter(string name, GameObject canvas, string panelPath, float x, float y, float w, float h, bool isWidth)
+    {
+        Transform panelTransform = canvas.transform.Find(panelPath);
+        GameObject panel = panelTransform != null ? panelTransform.gameObject : UI.Node(panelPath.Replace("/", " ") + " Area", canvas, x + w, y, 200, h);
+        LayoutElement le = panel.GetComponent<LayoutElement>();
+        if (le == null) le = panel.AddComponent<LayoutElement>();
+        Rect r = UI.Rt(panel).rect;
+        if (isWidth) { le.flexibleHeight = 1; le.minWidth = 100; le.preferredWidth = r.width; }
+        else { le.flexibleWidth = 1; le.minHeight = 100; le.preferredHeight = r.height; }
+        FXUISplitter splitter = UI.Node(name, canvas, x, y, w, h).AddComponent<FXUISplitter>();
+        UI.Set(splitter, "_resizeLayout", le);
+        UI.Set(splitter, "_isHorizontal", !isWidth);
+        return splitter;
+    }
+
+    static void BuildMenuBar(GameObject canvas)
+    {
+        GameObject bar = UI.Node("Menu Bar", canvas, 0, 1056, Width, 24);
+        bar.AddComponent<FXUIFill>();
+        ContextualMenuButton menuButton = bar.AddComponent<ContextualMenuButton>();
+        Button test = UI.Button("Test Menu - Button", bar, "Test Menu");
+        UI.Place(test.gameObject, 0, 0, 120, 24);
+        UI.Listen(test.GetComponent<FXUIButton>(), "_leftClick", menuButton, "TestContextualMenu");
+    }
+
+    static void BuildStatusBar(GameObject canvas)
+    {
+        MessageManager messageManager = Manager<MessageManager>();
+        GameObject bar = UI.Node("Status Bar", canvas, 0, 0, Width, 24);
+        bar.AddComponent<FXUIFill>();
+        Image icon = UI.Image("Message Icon", bar);
+        UI.Place(icon.gameObject, 4, 4, 16, 16);
+        Text text = UI.Text("Message", bar);
+        UI.Place(text.gameObject, 24, 0, Width - 24, 24);
+        UI.Set(messageManager, "_messageField", text);
+        UI.Set(messageManager, "_messageIcon", icon);
+        foreach (string p in new[] { "Information", "Warning", "Critical", "Undo", "Advance", "Save", "Open" })
+            UI.Set(messageManager, "_" + p.ToLower() + "Icon", Icon(p));
+    }
+
+    static void BuildContextualMenu()
+    {
+        ContextualMenuManager manager = Manager<ContextualMenuManager>();
+
+        GameObject item = Prefab("ContextualMenuItem");
+        UI.Place(item, 0, 0, 240, 24);
+        item.AddComponent<Image>();
+        ContextualMenuItem menuItem = item.AddComponent<ContextualMenuItem>();
+        Image indicator = UI.Image("Indicator", item);
+        UI.Place(indicator.gameObject, 4, 4, 16, 16);
+        Text label = UI.Text("Label", item);
+        UI.Place(label.gameObject, 24, 0, 140, 24);
+        Text keys = UI.Text("Key Combo", item);
+        UI.Place(keys.gameObject, 164, 0, 72, 24);
+        UI.Set(menuItem, "_indicatorImage", indicator);
+        UI.Set(menuItem, "_labelText", label);
+        UI.Set(menuItem, "_keyComboText", keys);
+
+        GameObject divider = Prefab("ContextualMenuDivider");
+        UI.Place(divider, 0, 0, 240, 9);
+        UI.Set(divider.AddComponent<FXUISpacer>(), "_isHorizontal", true);
+
+        GameObject menu = Prefab("ContextualMenu");
+        UI.Anchor(menu, Vector2.zero, Vector2.zero, Vector2.zero, new Vector2(Width, Height));
+        Canvas menuCanvas = menu.AddComponent<Canvas>();
+        menu.AddComponent<CanvasScaler>();
+        RetinaScaler scaler = menu.AddComponent<RetinaScaler>();
+        ContextualMenu contextualMenu = menu.AddComponent<ContextualMenu>();
+        GameObject blocker = UI.Image("Blocker", menu).gameObject;
+        UI.Trigger(blocker, EventTriggerType.PointerClick, contextualMenu, "OnBlockerClick");
+        GameObject panel = UI.Node("Panel", menu);
+        UI.Anchor(panel, new Vector2(0, 1), new Vector2(0, 1), new Vector2(0, -200), new Vector2(240, 0), new Vector2(0, 1));
+        panel.AddComponent<Image>();
+        panel.AddComponent<VerticalLayoutGroup>();
+        contextualMenu.RetinaScaler = scaler;
+        UI.Set(contextualMenu, "_canvas", menuCanvas);
+        UI.Set(contextualMenu, "_panel", panel);
+        UI.Set(contextualMenu, "_menuItemPrefab", item);
+        UI.Set(contextualMenu, "_menuDividerPrefab", divider);
+        UI.Set(manager, "_contextualMenuPrefab", menu);
+    }
+
+    static void BuildCursors()
+    {
+        CursorManager cursorManager = Find<CursorManager>();
+        List<CursorItem> list = new List<CursorItem>();
+        foreach (CursorShape shape in System.Enum.GetValues(typeof(CursorShape)))
+        {
+            Texture2D texture = UI.Texture();
+            texture.name = shape.ToString();
+            list.Add(new CursorItem() { Shape = shape, Image = texture, HotSpot = new Vector2(16, 16) });
+        }
+        UI.Set(cursorManager, "_cursorList", list);
+    }
+
+    /// <summary>The pencil canvas: a panel with the scale dropdown and the drawing area whose EventTrigger feeds CanvasManager.</summary>
+    static GameObject BuildDrawingCanvas(GameObject canvas)
+    {
+        CanvasManager canvasManager = Manager<CanvasManager>();
+        CanvasLineManager lineManager = Manager<CanvasLineManager>();
+
+        GameObject panel = UI.Node("Canvas Panel", canvas, 0, 424, 640, 632);
+        panel.AddComponent<FXUIFill>();
+        GameObject toolbar = UI.Node("Canvas Toolbar", panel);
+        UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
+        Dropdown scale = UI.Dropdown("Scale - Dropdown", toolbar, true, "10 cm", "1 m", "10 m", "100 m");
+        UI.Place(scale.gameObject, 4, 4, 120, 24);
+
+        GameObject area = UI.Image("Drawing Canvas", panel).gameObject;
+        UI.Stretch(area, 0, 0, 0, 32);
+        foreach (var (type, method) in new[] { (EventTriggerType.PointerEnter, "OnPointerEnter"), (EventTriggerType.PointerExit, "OnPointerExit"), (EventTriggerType.PointerDown, "OnPointerDown"), (EventTriggerType.PointerUp, "OnPointerUp") })
+            UI.Trigger(area, type, canvasManager, method);
+        GameObject lineObject = UI.Node("Line", area);
+        UI.Rt(lineObject).pivot = new Vector2(0, 1);
+        UILineRenderer line = lineObject.AddComponent<UILineRenderer>();
+
+        canvasManager.UiLineRenderer = line;
+        lineManager.UiLineRenderer = line;
+        UI.Set(canvasManager, "_scaleDropdown", scale);
+        return panel;
+    }
+
+    static GameObject AssetRow(string name, bool sequence)
+    {
+        GameObject row = Prefab(name);
+        UI.Anchor(row, new Vector2(0, 1), Vector2.one, new Vector2(0, -48), Vector2.zero, new Vector2(0.5f, 1));
+        Image background = row.AddComponent<Image>();
+        Asset asset = sequence ? (Asset)row.AddComponent<SequenceAsset>() : row.AddComponent<RecordingAsset>();
+        Image thumbnail = UI.Image("Thumbnail", row);
+        UI.Place(thumbnail.gameObject, 4, 8, 32, 32);
+        InputField nameField = UI.InputField("Name", row);
+        UI.Place(nameField.gameObject, 40, 24, 240, 24);
+        Text details = UI.Text("Details", row);
+        UI.Place(details.gameObject, 40, 0, 240, 24);
+        UI.Set(asset, "_backgroundImage", background);
+        UI.Set(asset, "_thumbnailImage", thumbnail);
+        UI.Set(asset, "_nameInputField", nameField);
+        UI.Set(asset, "_detailsText", details);
+        if (sequence)
+        {
+            Text format = UI.Text("Format", row);
+            UI.Place(format.gameObject, 284, 24, 60, 24);
+            Button settings = UI.Button("Settings - Button", row, "Settings");
+            UI.Place(settings.gameObject, 348, 12, 48, 24);
+            UI.Set(asset, "_formatText", format);
+            UI.Set(asset, "_settingsButton", settings);
+        }
+        else
+        {
+            Button insert = UI.Button("Insert - Button", row, "Insert");
+            UI.Place(insert.gameObject, 348, 12, 48, 24);
+            UI.Set(asset, "_insertButton", insert);
+        }
+        return row;
+    }
+
+    static GameObject BuildAssetPanel(GameObject canvas)
+    {
+        AssetManager assetManager = Manager<AssetManager>();
+        ShapeCreationManager shapeManager = Manager<ShapeCreationManager>();
+
+        GameObject panel = UI.Node("Asset Panel", canvas, 1520, 424, 400, 632);
+        panel.AddComponent<FXUIFill>();
+        GameObject toolbar = UI.Node("Asset Toolbar", panel);
+        UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
+        Button import = UI.Button("Import - Button", toolbar, "Import");
+        UI.Place(import.gameObject, 4, 4, 70, 24);
+        Button newSequence = UI.Button("New Sequence - Button", toolbar, "New Sequence");
+        UI.Place(newSequence.gameObject, 78, 4, 110, 24);
+        Dropdown shape = UI.Dropdown("New Shape - Dropdown", toolbar);
+        UI.Place(shape.gameObject, 192, 4, 110, 24);
+        FXUIDropdown shapeDropdown = shape.GetComponent<FXUIDropdown>();
+        UI.Set(shapeDropdown, "_isLabelStatic", true);
+        UI.Set(shapeDropdown, "_staticLabel", "New Shape");
+        UI.Set(shapeDropdown, "_isShowingCheckmark", false);
+        Toggle inverted = UI.Toggle("Sort Inverted - Toggle", toolbar, "Z-A");
+        UI.Place(inverted.gameObject, 306, 4, 90, 24);
+
+        ScrollRect list = UI.ScrollRect("Assets", panel);
+        UI.Stretch(list.gameObject, 0, 0, 0, 32);
+
+        GameObject pool = Prefab("AssetPool");
+        pool.AddComponent<ObjectPool>();
+        List<AssetPrefab> prefabs = new List<AssetPrefab>()
+        {
+            new AssetPrefab() { AssetType = AssetType.Recording, Prefab = AssetRow("RecordingAsset", false) },
+            new AssetPrefab() { AssetType = AssetType.Sequence, Prefab = AssetRow("SequenceAsset", true) },
+        };
+        UI.Set(assetManager, "_invertedAlphabetical", inverted);
+        UI.Set(assetManager, "_content", UI.Content(list));
+        UI.Set(assetManager, "_assetPrefabList", prefabs);
+        UI.Set(assetManager, "_assetPoolPrefab", pool);
+        UI.Set(assetManager, "_newSequenceButton", newSequence);
+        UI.Set(assetManager, "_importButton", import);
+        UI.Set(shapeManager, "_newShapeDropdown", shapeDropdown);
+        return panel;
+    }
+
+    static void BuildDialog(GameObject canvas)
+    {
+        GameObject dialog = UI.Node("Dialog", canvas, 660, 390, 600, 300);
+        Canvas dialogCanvas = dialog.AddComponent<Canvas>();
+        dialog.AddComponent<Image>();
+        dialog.AddComponent<FXUIFill>();
+        DialogManager dialogManager = dialog.AddComponent<DialogManager>();
+        Text title = UI.Text("Title", dialog);
+        UI.Place(title.gameObject, 64, 260, 520, 32);
+        Image icon = UI.Image("Priority Icon", dialog);
+        UI.Place(icon.gameObject, 16, 200, 32, 32);
+        Text message = UI.Text("Message", dialog);
+        UI.Place(message.gameObject, 64, 64, 520, 180);
+        Button left = UI.Button("Left - Button", dialog, "Left");
+        UI.Place(left.gameObject, 16, 16, 120, 32);
+        Button middle = UI.Button("Middle - Button", dialog, "Middle");
+        UI.Place(middle.gameObject, 324, 16, 120, 32);
+        Button right = UI.Button("Right - Button", dialog, "Right");
+        UI.Place(right.gameObject, 464, 16, 120, 32);
+        List<DialogPriorityIcon> icons = new List<DialogPriorityIcon>();
+        foreach (DialogPriority p in new[] { DialogPriority.Question, DialogPriority.Information, DialogPriority.Warning, DialogPriority.Critical })
+            icons.Add(new DialogPriorityIcon() { DialogPriority = p, PrioritySprite = Icon(p.ToString()) });
+        UI.Set(dialogManager, "_canvas", dialogCanvas);
+        UI.Set(dialogManager, "_titleText", title);
+        UI.Set(dialogManager, "_messageText", message);
+        UI.Set(dialogManager, "_priorityImage", icon);
+        UI.Set(dialogManager, "_dialogPriorityIconList", icons);
+        UI.Set(dialogManager, "_leftButton", left);
+        UI.Set(dialogManager, "_middleButton", middle);
+        UI.Set(dialogManager, "_rightButton", right);
+    }
+
+    static void BuildSequenceSettings(GameObject canvas)
+    {
+        GameObject window = UI.Node("Sequence Settings", canvas, 660, 390, 600, 300);
+        Canvas windowCanvas = window.AddComponent<Canvas>();
+        window.AddComponent<Image>();
+        window.AddComponent<FXUIFill>();
+        SequenceSettingsManager manager = window.AddComponent<SequenceSettingsManager>();
+        UI.Place(UI.Text("Title", window, "Sequence Settings").gameObject, 16, 260, 568, 32);
+        UI.Place(UI.Text("Name - Label", window, "Name").gameObject, 16, 210, 120, 24);
+        InputField name = UI.InputField("Name - InputField", window);
+        UI.Place(name.gameObject, 140, 210, 440, 24);
+        UI.Place(UI.Text("Duration - Label", window, "Duration").gameObject, 16, 170, 120, 24);
+        InputField duration = UI.InputField("Duration - InputField", window);
+        duration.contentType = InputField.ContentType.DecimalNumber;
+        UI.Place(duration.gameObject, 140, 170, 440, 24);
+        UI.Place(UI.Text("Format - Label", window, "Format").gameObject, 16, 130, 120, 24);
+        Dropdown format = UI.Dropdown("Format - Dropdown", window);
+        UI.Place(format.gameObject, 140, 130, 240, 24);
+        Button middle = UI.Button("Middle - Button", window, "Middle");
+        UI.Place(middle.gameObject, 324, 16, 120, 32);
+        Button right = UI.Button("Right - Button", window, "Right");
+        UI.Place(right.gameObject, 464, 16, 120, 32);
+        UI.Set(manager, "_canvas", windowCanvas);
+        UI.Set(manager, "_nameInputField", name);
+        UI.Set(manager, "_durationInputField", duration);
+        UI.Set(manager, "_formatDropdown", format.GetComponent<FXUIDropdown>());
+        UI.Set(manager, "_middleButton", middle);
+        UI.Set(manager, "_rightButton", right);
+    }
+
+    /// <summary>The scene's key bindings and the mapped actions they raise.</summary>
+    static void BuildKeyBindings(ApplicationManager app, CommandManager commands, TemporalManager temporal)
+    {
+        var C = new List<ModifierKey>() { ModifierKey.Control };
+        var CS = new List<ModifierKey>() { ModifierKey.Control, ModifierKey.Shift };
+        var N = new List<ModifierKey>();
+        var bindings = new (MappableAction action, List<ModifierKey> mods, KeyCode key, Object target, string method)[]
+        {
+            (MappableAction.New, C, KeyCode.N, app, "New"),
+            (MappableAction.Open, C, KeyCode.O, app, "Open"),
+            (MappableAction.Save, C, KeyCode.S, app, "Save"),
+            (MappableAction.SaveAs, CS, KeyCode.S, app, "SaveAs"),
+            (MappableAction.Quit, C, KeyCode.Q, app, "Quit"),
+            (MappableAction.Undo, C, KeyCode.Z, commands, "Undo"),
+            (MappableAction.Redo, CS, KeyCode.Z, commands, "Redo"),
+            (MappableAction.LoopingToggle, C, KeyCode.L, temporal, "LoopToggleAction"),
+            (MappableAction.PlayToggle, N, KeyCode.Space, temporal, "PlayToggleAction"),
+            (MappableAction.PlayBackward, N, KeyCode.J, temporal, "PlayBackwardButton_onClick"),
+            (MappableAction.Pause, N, KeyCode.K, temporal, "PauseButton_onClick"),
+            (MappableAction.PlayForward, N, KeyCode.L, temporal, "PlayButton_onClick"),
+            (MappableAction.FirstFrame, N, KeyCode.Home, temporal, "FirstFrameButton_onClick"),
+            (MappableAction.PreviousFrame, N, KeyCode.LeftArrow, temporal, "PreviousFrameButton_onClick"),
+            (MappableAction.NextFrame, N, KeyCode.RightArrow, temporal, "NextFrameButton_onClick"),
+        };
+        List<KeyboardAction> keys = new List<KeyboardAction>();
+        MappableActionsManager mapped = Find<MappableActionsManager>();
+        foreach (var b in bindings)
+        {
+            keys.Add(new KeyboardAction() { Action = b.action, ModifierList = b.mods, Key = b.key });
+            MappedAction action = new MappedAction() { Action = b.action, Event = new UnityEvent() };
+            if (b.target != null) action.Event.AddPersistentListener(b.target, b.method);
+            mapped.ActionList.Add(action);
+        }
+        UI.Set(Find<KeyboardManager>(), "_keyboardActionList", keys);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public partial class AddWorldSpaceSamples
+{
+	List<Vector3>		_positionListOld;
+	List<Vector3>		_positionListNew;
+	List<Vector3>		_scaleOld;
+	List<Vector3>		_scaleNew;
+}

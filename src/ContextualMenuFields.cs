@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public partial class ContextualMenu
+{
+    Vector3 _displayPosition;
+    Vector3 _pointerStartPosition;
+}

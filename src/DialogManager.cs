@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Modal message with a title, a priority icon and up to three buttons. The buttons are hidden and
+/// their listeners cleared every time the dialog hides.
+/// </summary>
+public class DialogManager : PopupWindowManager
+{
+    [SerializeField] private Text _titleText;
+    [SerializeField] private Text _messageText;
+    [SerializeField] private Image _priorityImage;
+    [SerializeField] private List<DialogPriorityIcon> _dialogPriorityIconList;
+
+    [SerializeField] private Button _leftButton;
+    [SerializeField] private Button _middleButton;
+    [SerializeField] private Button _rightButton;
+
+    private static DialogManager _instance;
+
+    /// <summary>
+    /// Null when the scene holds no active DialogManager.
+    /// </summary>
+    public static DialogManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<DialogManager>();
+            }
+            return _instance;
+        }
+    }
+
+    public void SetTitle(string title)
+    {
+        _titleText.text = title;
+    }
+
+    public void SetMessage(string message)
+    {
+        _messageText.text = message;
+    }
+
+    /// <summary>
+    /// A priority without an icon in the list, NoIcon included, hides the icon.
+    /// </summary>
+    public void SetPriority(DialogPriority dialogPriority)
+    {
+        _priorityImage.enabled = false;
+        foreach (DialogPriorityIcon dialogPriorityIcon in _dialogPriorityIconList)
+        {
+            if (dialogPriorityIcon.DialogPriority == dialogPriority && dialogPriorityIcon.PrioritySprite != null)
+            {
+                _priorityImage.sprite = dialogPriorityIcon.PrioritySprite;
+                _priorityImage.enabled = true;
+                break;
+            }
+        }
+    }
+
+    public void AddLeftButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        AddButton(_leftButton, text, callback, buttonRole);
+    }
+
+    public void AddMiddleButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        AddButton(_middleButton, text, callback, buttonRole);
+    }
+
+    public void AddRightButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        AddButton(_rightButton, text, callback, buttonRole);
+    }
+
+    public override void Reset()
+    {
+        base.Reset();
+        HideButton(_leftButton);
+        HideButton(_middleButton);
+        HideButton(_rightButton);
+    }
+
+    /// <summary>
+    /// Shows the button with its label, the child named "Text", and the one click listener given.
+    /// </summary>
+    public static void ShowButton(Button button, string text, UnityAction onClick)
+    {
+        button.transform.Find("Text").GetComponent<Text>().text = text;
+        button.onClick.RemoveAllListeners();
+        button.onClick.AddListener(onClick);
+        button.gameObject.SetActive(true);
+    }
+
+    public static void HideButton(Button button)
+    {
+        button.onClick.RemoveAllListeners();
+        button.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The Execute role's callback also answers Enter and the Escape role's answers Escape.
+    /// </summary>
+    private void AddButton(Button button, string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        ShowButton(button, text, () => Button_onClick(callback, buttonRole));
+        if (buttonRole == ButtonRole.Execute)
+        {
+            _executeAction = callback;
+        }
+        else if (buttonRole == ButtonRole.Escape)
+        {
+            _escapeAction = callback;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class SequenceTrackTitle
+{
+    Vector3 _pointerDownPosition;
+}

@@ -1,0 +1,91 @@
+// Stands in for Unity's ScrollRect: OnScroll moves the content by scrollDelta times scrollSensitivity, kept inside the viewport unless Unrestricted, and raises onValueChanged.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour, IScrollHandler
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        [SerializeField] RectTransform m_Content, m_Viewport;
+        [SerializeField] bool m_Horizontal = true, m_Vertical = true, m_Inertia = true;
+        [SerializeField] MovementType m_MovementType = MovementType.Elastic;
+        [SerializeField] float m_ScrollSensitivity = 1;
+        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
+        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
+        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
+        public bool inertia { get => m_Inertia; set => m_Inertia = value; }
+        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
+        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
+        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public Vector2 normalizedPosition
+        {
+            get
+            {
+                Corners(out var c0, out var c2, out var v0, out var v2);
+                return new Vector2(Normalized(c0.x, c2.x, v0.x, v2.x, m_Content.pivot.x), Normalized(c0.y, c2.y, v0.y, v2.y, m_Content.pivot.y));
+            }
+        }
+
+        public virtual void OnScroll(PointerEventData data)
+        {
+            if (!IsActive() || m_Content == null) return;
+            Vector2 d = data.scrollDelta;
+            d.y = -d.y;
+            if (m_Vertical && !m_Horizontal) { if (Math.Abs(d.x) > Math.Abs(d.y)) d.y = d.x; d.x = 0; }
+            if (m_Horizontal && !m_Vertical) { if (Math.Abs(d.y) > Math.Abs(d.x)) d.x = d.y; d.y = 0; }
+            Vector2 before = m_Content.offsetMin;
+            Shift(d.x * m_ScrollSensitivity, d.y * m_ScrollSensitivity);
+            if (m_MovementType != MovementType.Unrestricted)
+            {
+                Corners(out var c0, out var c2, out var v0, out var v2);
+                Shift(Offset(c0.x, c2.x, v0.x, v2.x, m_Content.pivot.x), Offset(c0.y, c2.y, v0.y, v2.y, m_Content.pivot.y));
+            }
+            if (m_Content.offsetMin != before) m_OnValueChanged.Invoke(normalizedPosition);
+        }
+
+        void Shift(float x, float y)
+        {
+            var d = new Vector2(m_Horizontal ? x : 0, m_Vertical ? y : 0);
+            m_Content.offsetMin += d;
+            m_Content.offsetMax += d;
+        }
+
+        void Corners(out Vector3 c0, out Vector3 c2, out Vector3 v0, out Vector3 v2)
+        {
+            var c = new Vector3[4];
+            m_Content.GetWorldCorners(c);
+            c0 = c[0]; c2 = c[2];
+            (m_Viewport != null ? m_Viewport : (RectTransform)transform).GetWorldCorners(c);
+            v0 = c[0]; v2 = c[2];
+        }
+
+        // Content smaller than the view counts as view-sized, grown around its pivot.
+        static void Grow(ref float cMin, ref float cMax, float vMin, float vMax, float pivot)
+        {
+            float grow = (vMax - vMin) - (cMax - cMin);
+            if (grow > 0) { cMin -= grow * pivot; cMax += grow * (1 - pivot); }
+        }
+
+        static float Offset(float cMin, float cMax, float vMin, float vMax, float pivot)
+        {
+            Grow(ref cMin, ref cMax, vMin, vMax, pivot);
+            if (vMin - cMin < -0.001f) return vMin - cMin;
+            if (vMax - cMax > 0.001f) return vMax - cMax;
+            return 0;
+        }
+
+        static float Normalized(float cMin, float cMax, float vMin, float vMax, float pivot)
+        {
+            Grow(ref cMin, ref cMax, vMin, vMax, pivot);
+            float range = (cMax - cMin) - (vMax - vMin);
+            return range <= 0.001f ? (vMin > cMin ? 1 : 0) : (vMin - cMin) / range;
+        }
+    }
+}
