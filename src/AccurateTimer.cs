@@ -39,6 +39,6 @@ public class AccurateTimer{
     }
 
     public long ElapsedTicks() {
-        return _timer.ElapsedTicks + _offset.Ticks;
+        return _timer.Elapsed.Ticks + _offset.Ticks;
     }
 }

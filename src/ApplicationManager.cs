@@ -31,7 +31,7 @@ public class ApplicationManager : SingletonMonoBehaviour<ApplicationManager>
 
     private static readonly ExtensionFilter[] _documentExtensions = new ExtensionFilter[] { new ExtensionFilter("Document", "act") };
     private static readonly ExtensionFilter[] _csvExtensions = new ExtensionFilter[] { new ExtensionFilter("CSV", "csv") };
-    private static readonly ExtensionFilter[] _compositeShotExtensions = new ExtensionFilter[] { new ExtensionFilter("HitFilm Composite Shot", "hfcs") };
+    private static readonly ExtensionFilter[] _compositeShotExtensions = new ExtensionFilter[] { new ExtensionFilter("Composite Shot", "hfcs") };
 
     #region Unity Functions
 
@@ -276,7 +276,7 @@ public class ApplicationManager : SingletonMonoBehaviour<ApplicationManager>
 
     public void SaveAsHitFilmCompositeShot(SequenceModel sequenceModel)
     {
-        string path = StandaloneFileBrowser.SaveFilePanel("Save as HitFilm Composite Shot", string.Empty, sequenceModel.Name, _compositeShotExtensions);
+        string path = StandaloneFileBrowser.SaveFilePanel("Save as Composite Shot", string.Empty, sequenceModel.Name, _compositeShotExtensions);
         if (string.IsNullOrEmpty(path))
         {
             return;

@@ -127,7 +127,7 @@ public class CanvasManager : SingletonMonoBehaviour<CanvasManager>
 
             if (_uiLineRenderer != null)
             {
-                float value = _timer.ElapsedTicks;
+                float value = _timer.Elapsed.Ticks;
                 // Ticks are divided by 10,000,000 to give seconds, so 15,000,000 ticks gives 1.5.
                 value /= 10000000.0f;
 

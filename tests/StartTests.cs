@@ -1,14 +1,11 @@
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class StartTests
 {
     [Fact]
     public void StartOpensAnEmptyDocumentWithDefaultPreferences()
     {
-        string data = Path.Combine(Path.GetTempPath(), "player-tests", Guid.NewGuid().ToString("N"));
-        Player.Boot(data);
+        TestScene.Boot();
         string dump = Player.Run("frames 2\ndump");
 
         DocumentModel document = ApplicationManager.Instance.CurrentDocument;
