@@ -305,9 +305,15 @@ public static class Player
         foreach (T h in go.GetComponents<T>())
         {
             if (h is Behaviour b && !b.isActiveAndEnabled) continue;
-            try { call(h); }
-            catch (Exception e) { Debug.LogException(e); }
+            Raise(() => call(h));
         }
+    }
+
+    /// <summary>Raises a UI event: an exception from its handler is logged and the frame goes on, as in Unity.</summary>
+    static void Raise(Action call)
+    {
+        try { call(); }
+        catch (Exception e) { Debug.LogException(e); }
     }
 
     static List<GameObject> Chain(GameObject go)
@@ -369,9 +375,11 @@ public static class Player
         Step();
     }
 
-    /// <summary>drag PATH X Y [PATH2] X2 Y2: press at (X, Y), drag in steps with a frame each, release over PATH2 at (X2, Y2).</summary>
+    /// <summary>drag PATH X Y [PATH2] X2 Y2 [right|middle]: press at (X, Y), drag in steps with a frame each, release over PATH2 at (X2, Y2).</summary>
     static void Drag(string[] a)
     {
+        PointerEventData.InputButton button = a[a.Length - 1] == "right" ? PointerEventData.InputButton.Right : a[a.Length - 1] == "middle" ? PointerEventData.InputButton.Middle : PointerEventData.InputButton.Left;
+        if (button != PointerEventData.InputButton.Left) a = a.Take(a.Length - 1).ToArray();
         var (go, rest) = Split(a, 0);
         string[] r = Tokens(rest);
         Vector2 from = new Vector2(float.Parse(r[0], Inv), float.Parse(r[1], Inv));
@@ -379,7 +387,7 @@ public static class Player
         if (r.Length > 4) go2 = Resolve(string.Join(" ", r.Skip(2).Take(r.Length - 4)));
         Vector2 to = new Vector2(float.Parse(r[r.Length - 2], Inv), float.Parse(r[r.Length - 1], Inv));
 
-        PointerEventData d = Press(go, from, PointerEventData.InputButton.Left, 1);
+        PointerEventData d = Press(go, from, button, 1);
         GameObject dragged = Handler<IDragHandler>(go);
         Step();
         bool clickable = true;
@@ -415,8 +423,8 @@ public static class Player
         InputField field = go.GetComponent<InputField>() ?? throw new ArgumentException(go.name + " has no InputField");
         Hover(go, Centre(go));
         EventSystem.current.SetSelectedGameObject(go);
-        field.text = text;
-        field.onEndEdit.Invoke(field.text);
+        Raise(() => field.text = text);
+        Raise(() => field.onEndEdit.Invoke(field.text));
         EventSystem.current.SetSelectedGameObject(null);
         Step();
     }
@@ -429,8 +437,8 @@ public static class Player
         if (index < 0) throw new ArgumentException("no option \"" + option + "\" in " + go.name + ": " + string.Join(", ", dropdown.options.Select(o => o.text)));
         Click(go, PointerEventData.InputButton.Left, 1);
         EventSystem.current.SetSelectedGameObject(null);
-        dropdown.value = index;
-        dropdown.Hide();
+        Raise(() => dropdown.value = index);
+        Raise(dropdown.Hide);
         Step();
     }
 
@@ -438,7 +446,7 @@ public static class Player
     {
         Slider slider = go.GetComponent<Slider>() ?? throw new ArgumentException(go.name + " has no Slider");
         PointerEventData d = Press(go, Centre(go), PointerEventData.InputButton.Left, 1);
-        slider.value = value;
+        Raise(() => slider.value = value);
         Step();
         Release(go, d, false);
         Step();

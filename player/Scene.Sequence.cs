@@ -105,8 +105,8 @@ public static partial class Scene
         UI.Set(sequenceDropItem, "_backgroundImage", dropItem.AddComponent<Image>());
         UI.Set(sequenceDropItem, "_thumbnailImage", UI.Image("Thumbnail", dropItem));
         UI.Set(sequenceDropItem, "_nameText", UI.Text("Name - Text", dropItem));
-        UI.Set(sequenceDropItem, "_insertIcon", UI.Sprite());
-        UI.Set(sequenceDropItem, "_overlayIcon", UI.Sprite());
+        UI.Set(sequenceDropItem, "_insertIcon", Icon("Insert"));
+        UI.Set(sequenceDropItem, "_overlayIcon", Icon("Overlay"));
         Indicators(sequenceDropItem, dropItem);
 
         // Header: name, new-track menu, tools, snapping, settings.

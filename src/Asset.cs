@@ -81,7 +81,7 @@ public abstract class Asset : MonoBehaviour, IPointerClickHandler
     /// <summary>
     /// Clicks alternate between arming and consuming the double-click timer: a second click within
     /// doubleClickSpeed counts as a double click, and a later one is treated as a fresh single
-    /// click and disarms the timer.
+    /// click and arms the timer again.
     /// </summary>
     public virtual void OnPointerClick(PointerEventData eventData)
     {
@@ -102,6 +102,8 @@ public abstract class Asset : MonoBehaviour, IPointerClickHandler
             }
             else
             {
+                oneClick = true;
+                timerForDoubleClick = Time.time;
                 SingleClick(eventData);
             }
         }

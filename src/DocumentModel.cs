@@ -106,10 +106,8 @@ public class DocumentModel {
     if (OnDocumentOpened != null) {
       _isOpen = true;
       OnDocumentOpened(this, new EventArgs());
-      // Replays the active sequence so listeners that just opened the document get it.
-      if (ActiveSequence != null) {
-        ActiveSequenceChanged();
-      }
+      // Replays the active sequence, none included, so listeners that just opened the document get it.
+      ActiveSequenceChanged();
     }
   }
   static public event DocumentModelEvent OnDocumentAttributeChanged;

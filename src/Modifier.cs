@@ -71,11 +71,10 @@ public abstract class Modifier : MonoBehaviour, IPointerClickHandler
     {
         if (itemModel != null)
         {
-            // Both checks run, so a modifier set up with both an item and a track issues two
-            // remove commands.
+            // An item takes precedence over its track, which an item row is also set up with.
             SingletonMonoBehaviour<CommandManager>.Instance.ExecuteCommand(new RemoveModifier(sequenceModel, itemModel, modifierModel));
         }
-        if (trackModel != null)
+        else if (trackModel != null)
         {
             SingletonMonoBehaviour<CommandManager>.Instance.ExecuteCommand(new RemoveModifier(sequenceModel, trackModel, modifierModel));
         }
@@ -149,7 +148,7 @@ public abstract class Modifier : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// The model is left as it is; the returned copy of its property list is what the command
-    /// applies. Item takes precedence over track here, unlike Delete.
+    /// applies. Item takes precedence over track, as in Delete.
     /// </summary>
     protected void SetProperty<T>(string name, T value)
     {

@@ -18,6 +18,22 @@ public class RecordingValue : RecordingModel
         Name = name;
     }
 
+    /// <summary>
+    /// The span of recorded times, e.g. times 1.5 to 4.0 give 2.5, as for the other recording kinds.
+    /// </summary>
+    public override float Duration
+    {
+        get
+        {
+            if (TimeList.Count <= 0)
+            {
+                return 0.0f;
+            }
+
+            return TimeList[TimeList.Count - 1] - TimeList[0];
+        }
+    }
+
     public override List<SourceDimension> GetSourceDimensionList()
     {
         return _sourceDimensionList;

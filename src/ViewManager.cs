@@ -279,14 +279,14 @@ public partial class ViewManager : SingletonMonoBehaviour<ViewManager>
 	/// </summary>
 	public void InitializeLineRefresh()
 	{
+		// Stops Update from drawing while the bounds are recomputed; a refresh already under
+		// way is abandoned, also when there is no sequence left to draw.
+		_lineNeedsRefresh = false;
+		_solidLineRenderer.ClearLine();
 		if (_currentSequence != null)
 		{
 			_lastRenderTotalTime = 0f;
 			float start = Time.realtimeSinceStartup;
-			// Stops Update from drawing while the bounds are recomputed; a refresh already under
-			// way is abandoned.
-			_lineNeedsRefresh = false;
-			_solidLineRenderer.ClearLine();
 			_currentRenderIncrement = 0f;
 
 			//We use a coarse estimate of bounds by testing every fourth position. This means our bounds might not be accurate,
