@@ -52,15 +52,4 @@ public class ClampModifierModel : ModifierModel {
 		// When disabled, the input list itself is returned.
 		return valueTimeList;
 	}
-	
-	/// <summary>
-	/// Only the Master track's modifiers get transforms, and it takes none of this kind; when
-	/// enabled, returns a new list with the same transforms and times.
-	/// </summary>
-	public override List<TransformTime> Modify(List<TransformTime> transformTimeList) {
-		if (GetBoolProperty("IsEnabled")) {
-			return transformTimeList.Select(x => new TransformTime(x.Transform, x.Time)).ToList();
-		}
-		return transformTimeList;
-	}
 }

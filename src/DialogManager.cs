@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -84,38 +83,5 @@ public class DialogManager : PopupWindowManager
         HideButton(_leftButton);
         HideButton(_middleButton);
         HideButton(_rightButton);
-    }
-
-    /// <summary>
-    /// Shows the button with its label, the child named "Text", and the one click listener given.
-    /// </summary>
-    public static void ShowButton(Button button, string text, UnityAction onClick)
-    {
-        button.transform.Find("Text").GetComponent<Text>().text = text;
-        button.onClick.RemoveAllListeners();
-        button.onClick.AddListener(onClick);
-        button.gameObject.SetActive(true);
-    }
-
-    public static void HideButton(Button button)
-    {
-        button.onClick.RemoveAllListeners();
-        button.gameObject.SetActive(false);
-    }
-
-    /// <summary>
-    /// The Execute role's callback also answers Enter and the Escape role's answers Escape.
-    /// </summary>
-    private void AddButton(Button button, string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        ShowButton(button, text, () => Button_onClick(callback, buttonRole));
-        if (buttonRole == ButtonRole.Execute)
-        {
-            _executeAction = callback;
-        }
-        else if (buttonRole == ButtonRole.Escape)
-        {
-            _escapeAction = callback;
-        }
     }
 }

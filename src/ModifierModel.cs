@@ -26,7 +26,17 @@ public abstract class ModifierModel {
 	
 	public abstract ModifierModel Clone();
 	public abstract List<ValueTime> Modify(List<ValueTime> valueTimeList);
-	public abstract List<TransformTime> Modify(List<TransformTime> transformTimeList);
+	/// <summary>
+	/// Only the Master track's modifiers get transforms, and it takes Banking alone, which
+	/// overrides this; the other kinds, when enabled, return a new list with the same transforms and
+	/// times.
+	/// </summary>
+	public virtual List<TransformTime> Modify(List<TransformTime> transformTimeList) {
+		if (GetBoolProperty("IsEnabled")) {
+			return transformTimeList.Select(x => new TransformTime(x.Transform, x.Time)).ToList();
+		}
+		return transformTimeList;
+	}
 	
 	/// <summary>
 	/// Values read back from a document come as bool, double or long, so they are converted.

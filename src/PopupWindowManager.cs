@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System;
 
 /// <summary>
@@ -71,6 +72,32 @@ public class PopupWindowManager : MonoBehaviour
         // Clearing the callbacks on every hide stops a later key press from running an earlier
         // popup's action.
         Reset();
+    }
+
+    /// <summary>
+    /// Shows the button with its label, the child named "Text", answering through Button_onClick; the
+    /// Execute role's callback also answers Enter and the Escape role's answers Escape.
+    /// </summary>
+    protected void AddButton(Button button, string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        button.transform.Find("Text").GetComponent<Text>().text = text;
+        button.onClick.RemoveAllListeners();
+        button.onClick.AddListener(() => Button_onClick(callback, buttonRole));
+        button.gameObject.SetActive(true);
+        if (buttonRole == ButtonRole.Execute)
+        {
+            _executeAction = callback;
+        }
+        else if (buttonRole == ButtonRole.Escape)
+        {
+            _escapeAction = callback;
+        }
+    }
+
+    protected static void HideButton(Button button)
+    {
+        button.onClick.RemoveAllListeners();
+        button.gameObject.SetActive(false);
     }
 
     protected virtual void Button_onClick(Action<ButtonRole> callbackFunction, ButtonRole buttonRole)

@@ -64,8 +64,8 @@ public class SequenceSettingsManager : PopupWindowManager
     public override void Reset()
     {
         base.Reset();
-        DialogManager.HideButton(_middleButton);
-        DialogManager.HideButton(_rightButton);
+        HideButton(_middleButton);
+        HideButton(_rightButton);
     }
 
     /// <summary>
@@ -104,18 +104,5 @@ public class SequenceSettingsManager : PopupWindowManager
         }
 
         SingletonMonoBehaviour<CommandManager>.Instance.ExecuteCommand(new ModifySequenceSettings(_sequenceModel, sequenceSettings));
-    }
-
-    private void AddButton(Button button, string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        DialogManager.ShowButton(button, text, () => Button_onClick(callback, buttonRole));
-        if (buttonRole == ButtonRole.Execute)
-        {
-            _executeAction = callback;
-        }
-        else if (buttonRole == ButtonRole.Escape)
-        {
-            _escapeAction = callback;
-        }
     }
 }
