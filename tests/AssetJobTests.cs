@@ -2,17 +2,16 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 /// <summary>Jobs 4 (import CSV), 7 (shapes), 8 (asset panel) and 9 (export recording), and the rules they rest on.</summary>
 public class AssetJobTests
 {
     const string Shapes = "\"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
     const string Import = "click Canvas/Asset Panel/Asset Toolbar/Import - Button\n";
-    const string Rows = "Canvas/Asset Panel/Assets/Viewport/Content/";
     const string Transform = "Time,Position X,Position Y,Position Z,Rotation X,Rotation Y,Rotation Z,Scale X,Scale Y,Scale Z";
-    const string Track1 = "\"Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/Track#1/Content\" 400 286";
+    const string Track1 = "\"" + TracksContent + "Track#1/Content\" 400 286";
 
-    static DocumentModel Document => ApplicationManager.Instance.CurrentDocument;
     static List<string> Names => Document.AssetModelList.ConvertAll(a => a.Name);
 
     static string Csv(string folder, string name, string text)
@@ -120,19 +119,19 @@ public class AssetJobTests
             Assert.Equal(inverted ? at.OrderByDescending(i => i) : at.OrderBy(i => i), at);
         }
 
-        Player.Run($"click {Rows}RecordingAsset(Clone)#1\nhold ctrl\nclick {Rows}RecordingAsset(Clone)#2\nrelease ctrl");
+        Player.Run($"click {AssetsContent}RecordingAsset(Clone)#1\nhold ctrl\nclick {AssetsContent}RecordingAsset(Clone)#2\nrelease ctrl");
         Assert.Equal(new[] { "Circle", "Sin Curve" }, AssetManager.Instance.SelectedAssetList.ConvertAll(a => a.Name));
-        Player.Run($"click {Rows}SequenceAsset(Clone)");
+        Player.Run($"click {AssetsContent}SequenceAsset(Clone)");
         Assert.Equal("Sequence 1", Assert.Single(AssetManager.Instance.SelectedAssetList).Name);
 
-        Player.Run($"type {Rows}RecordingAsset(Clone)#1/Name Arc\nwait 1\nclick {Rows}SequenceAsset(Clone) double");
+        Player.Run($"type {AssetsContent}RecordingAsset(Clone)#1/Name Arc\nwait 1\nclick {AssetsContent}SequenceAsset(Clone) double");
         Assert.Equal(new[] { "Arc", "Sequence 1", "Sin Curve" }, Names);
         Assert.Equal("Sequence 1", Document.ActiveSequence.Name);
         Assert.Contains("Name - Text \"Sequence 1\"", Player.Run("dump Canvas/SequenceManager"));
 
-        Player.Run($"wait 1\nclick {Rows}RecordingAsset(Clone)#2\nkey delete");
+        Player.Run($"wait 1\nclick {AssetsContent}RecordingAsset(Clone)#2\nkey delete");
         Assert.Equal(new[] { "Arc", "Sequence 1" }, Names);
-        Player.Run($"wait 1\nclick {Rows}RecordingAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#2");
+        Player.Run($"wait 1\nclick {AssetsContent}RecordingAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#2");
         Assert.Equal(new[] { "Sequence 1" }, Names);
         Player.Run("key ctrl+z\nkey ctrl+z\nkey ctrl+z");
         Assert.Equal(new[] { "Circle", "Sequence 1", "Sin Curve" }, Names);
@@ -141,19 +140,18 @@ public class AssetJobTests
     [Fact]
     public void AssetPanelMistake_DeletingAUsedRecordingOrTheActiveSequenceIsRefused()
     {
-        TestScene.Boot();
-        Player.Run($"choose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\nclick {Rows}SequenceAsset(Clone) double\n"
-            + $"drag {Rows}RecordingAsset(Clone) 1700 1000 {Track1}");
+        OpenNewSequence();
+        Player.Run($"choose {Shapes} Circle\ndrag {AssetsContent}RecordingAsset(Clone) 1700 1000 {Track1}");
         Assert.Single(Document.ActiveSequence.TrackModelList[0].ItemModelList);
 
         foreach (string row in new[] { "RecordingAsset(Clone)", "SequenceAsset(Clone)" })
         {
-            string dialog = Player.Run($"wait 1\nclick {Rows}{row}\nkey delete\ndump Canvas/Dialog");
+            string dialog = Player.Run($"wait 1\nclick {AssetsContent}{row}\nkey delete\ndump Canvas/Dialog");
             Assert.Contains("Title \"Unable to delete assets\"", dialog);
             Assert.Equal(new[] { "Circle", "Sequence 1" }, Names);
             Assert.Contains("Dialog [hidden]", Player.Run("key return\ndump Canvas/Dialog"));
         }
-        Player.Run($"wait 1\nclick {Rows}SequenceAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#2");
+        Player.Run($"wait 1\nclick {AssetsContent}SequenceAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#2");
         Assert.Equal(2, Document.AssetModelList.Count);
     }
 
@@ -162,7 +160,7 @@ public class AssetJobTests
     {
         string folder = TestScene.Boot();
         string csv = Path.Combine(folder, "circle.csv");
-        Player.Run($"choose {Shapes} Circle\nclick {Rows}RecordingAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#1\n{csv}");
+        Player.Run($"choose {Shapes} Circle\nclick {AssetsContent}RecordingAsset(Clone) right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#1\n{csv}");
         Assert.StartsWith("Time,Position X,Position Y", File.ReadAllText(csv));
 
         Player.Run($"{Import}{csv}");
@@ -181,7 +179,7 @@ public class AssetJobTests
             + $"{Import}{Csv(folder, "c.csv", Transform + ",Field Of View|0,1,2,3,-30,45,170,1,1,1,60|1,4,5,6,80,-120,30,2,2,2,45.5")}");
         List<RecordingModel> originals = Document.AssetModelList.Cast<RecordingModel>().ToList();
         for (int i = 1; i <= 3; i++)
-            Player.Run($"wait 1\nclick {Rows}RecordingAsset(Clone)#{i} right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#1\n{Path.Combine(folder, "out" + i + ".csv")}");
+            Player.Run($"wait 1\nclick {AssetsContent}RecordingAsset(Clone)#{i} right\nclick ContextualMenu/Panel/ContextualMenuItem(Clone)#1\n{Path.Combine(folder, "out" + i + ".csv")}");
         Player.Run($"{Import}{Path.Combine(folder, "out1.csv")}\n{Import}{Path.Combine(folder, "out2.csv")}\n{Import}{Path.Combine(folder, "out3.csv")}");
 
         for (int i = 0; i < 3; i++)

@@ -96,7 +96,7 @@ public class DeviceRecordingTests
         Assert.Equal(new[] { new Vector2(0.1f, 0.1f) }, ((RecordingPosition)Assert.Single(Assets())).PositionList);
     }
 
-    static List<AssetModel> Assets() { return ApplicationManager.Instance.CurrentDocument.AssetModelList; }
+    static List<AssetModel> Assets() { return TestScene.Document.AssetModelList; }
 
     /// <summary>Boots the scene with FXServer on a free port (and discovery on udpPort), set before its Start listens.</summary>
     static int Boot(int udpPort = 0)

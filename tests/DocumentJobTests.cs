@@ -1,21 +1,20 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 /// <summary>Jobs 2 (documents) and 3 (undo and redo), and the rules they rest on.</summary>
 public class DocumentJobTests
 {
     const string Shapes = "\"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
-    const string Rows = "Canvas/Asset Panel/Assets/Viewport/Content/";
-
-    static DocumentModel Document => ApplicationManager.Instance.CurrentDocument;
 
     [Fact]
     public void DocumentsJob_SaveNewOpenSaveAsQuit()
     {
-        string folder = TestScene.Boot();
+        OpenNewSequence();
+        string folder = Application.persistentDataPath;
         string path = Path.Combine(folder, "first.act"), path2 = Path.Combine(folder, "second.act");
-        Player.Run($"choose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\nclick {Rows}SequenceAsset(Clone) double");
+        Player.Run($"choose {Shapes} Circle");
         Assert.True(Document.IsDirty);
 
         Player.Run($"key ctrl+s\n{path}");
@@ -71,12 +70,12 @@ public class DocumentJobTests
     [Fact]
     public void SavedAndReopenedDocumentSerializesTheSame()
     {
-        string folder = TestScene.Boot();
+        OpenNewSequence();
+        string folder = Application.persistentDataPath;
         string csv = Path.Combine(folder, "camera.csv"), path = Path.Combine(folder, "document.act");
         File.WriteAllText(csv, "Time,Position X,Position Y,Position Z,Rotation X,Rotation Y,Rotation Z,Scale X,Scale Y,Scale Z,Field Of View\n0,1,2,3,10,20,30,1,1,1,60\n1,4,5,6,40,50,60,2,2,2,45");
-        Player.Run($"choose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/Import - Button\n{csv}\nclick Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\n"
-            + $"click {Rows}SequenceAsset(Clone) double\n"
-            + $"drag \"{Rows}RecordingAsset(Clone)#2\" 1700 1000 \"Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/Track#1/Content\" 400 286\n"
+        Player.Run($"choose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/Import - Button\n{csv}\n"
+            + $"drag \"{AssetsContent}RecordingAsset(Clone)#2\" 1700 1000 \"{TracksContent}Track#1/Content\" 400 286\n"
             + $"key ctrl+s\n{path}");
         DocumentModel saved = Document;
         Assert.Single(saved.ActiveSequence.TrackModelList[0].ItemModelList);

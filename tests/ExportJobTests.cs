@@ -2,15 +2,13 @@ using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 /// <summary>Job 15: a sequence row's "Save as HitFilm Composite Shot..." writes the sequence and the active camera as XML.</summary>
 public class ExportJobTests
 {
-    const string Assets = "Canvas/Asset Panel/Assets/Viewport/Content/";
-    const string Tracks = "Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/";
-
     static string Export(string path) => Player.Run(
-        "click \"" + Assets + "SequenceAsset(Clone)\" right\nframes 2\n" +
+        "click \"" + AssetsContent + "SequenceAsset(Clone)\" right\nframes 2\n" +
         "click \"ContextualMenu/Panel/ContextualMenuItem(Clone)#1\"\n" + path + "\nframes 2");
 
     static float F(XElement e, string attribute) => float.Parse(e.Attribute(attribute).Value, CultureInfo.InvariantCulture);
@@ -18,15 +16,13 @@ public class ExportJobTests
     [Fact]
     public void CompositeShotHoldsTheSequenceKeysAndTheActiveCameraWithTheExportSettings()
     {
-        string folder = TestScene.Boot();
-        Player.Run("frames 2\nchoose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\nframes 2\n" +
-            "click \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\n" +
-            "click \"" + Assets + "SequenceAsset(Clone)\" double\nframes 2\n" +
-            "drag \"" + Assets + "RecordingAsset(Clone)\" 1720 1000 \"" + Tracks + "Track#1\" 300 286\nframes 2\n" +
-            "drag \"" + Assets + "RecordingAsset(Clone)\" 1720 1000 \"" + Tracks + "Track#2\" 300 246\nframes 2\n" +
+        SequenceModel sequence = OpenNewSequence();
+        string folder = Application.persistentDataPath;
+        Player.Run("choose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\nframes 2\n" +
+            "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1720 1000 \"" + TracksContent + "Track#1\" 300 286\nframes 2\n" +
+            "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1720 1000 \"" + TracksContent + "Track#2\" 300 246\nframes 2\n" +
             "choose \"Canvas/ViewManager/Camera - Dropdown\" Top\nframes 2");
-        DocumentModel document = ApplicationManager.Instance.CurrentDocument;
-        SequenceModel sequence = document.ActiveSequence;
+        DocumentModel document = Document;
         ItemModel item = Assert.Single(sequence.TrackModelList[0].ItemModelList);
         Assert.Single(sequence.TrackModelList[1].ItemModelList);
         Assert.True(item.EditStartTime > 0);

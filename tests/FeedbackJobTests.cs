@@ -60,16 +60,15 @@ public class FeedbackJobTests
     [Fact]
     public void DialogWithOneButtonAnswersEnter()
     {
-        TestScene.Boot();
-        const string row = "Canvas/Asset Panel/Assets/Viewport/Content/SequenceAsset(Clone)";
-        string dump = Player.Run("click Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\nclick " + row + " double\nwait 1\nclick " + row + "\nkey delete\ndump Canvas/Dialog");
+        TestScene.OpenNewSequence();
+        string dump = Player.Run("wait 1\nclick " + TestScene.AssetsContent + "SequenceAsset(Clone)\nkey delete\ndump Canvas/Dialog");
         Assert.Contains("Title \"Unable to delete assets\"", dump);
         Assert.Contains("Right - Button\n    Text \"OK\"", dump.Replace("\r", ""));
         Assert.DoesNotContain("Left - Button", dump);
         Assert.DoesNotContain("Middle - Button", dump);
 
         Assert.Contains("Dialog [hidden]", Player.Run("key return\ndump Canvas/Dialog"));
-        Assert.Single(ApplicationManager.Instance.CurrentDocument.AssetModelList);
+        Assert.Single(TestScene.Document.AssetModelList);
     }
 
     [Fact]

@@ -8,14 +8,6 @@ public class PlaybackJobTests
     const float Duration = 10, Frame = 1 / 30f;
     static readonly Stopwatch Clock = Stopwatch.StartNew();
 
-    /// <summary>A new 10 s NTSC sequence made active.</summary>
-    static SequenceModel Boot()
-    {
-        TestScene.Boot();
-        Player.Run("frames 2\nclick \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nclick \"Canvas/Asset Panel/Assets/Viewport/Content/SequenceAsset(Clone)\" double");
-        return ApplicationManager.Instance.CurrentDocument.ActiveSequence;
-    }
-
     /// <summary>Runs one frame and returns the time it reached with the real-time window the frame ran in.</summary>
     static (float time, double from, double to) Sample(SequenceModel seq)
     {
@@ -39,7 +31,7 @@ public class PlaybackJobTests
     [Fact]
     public void PlayPauseFirstNextPreviousAndScrubbingMoveTheTimeAndItsTexts()
     {
-        SequenceModel seq = Boot();
+        SequenceModel seq = TestScene.OpenNewSequence();
         Assert.Equal("Current Time - Text \"00:00:000\"\nTotal Time - Text \"00:10:000\"\n", Texts());
 
         Player.Run("click \"" + T + "Next Frame - Button\"");
@@ -80,7 +72,7 @@ public class PlaybackJobTests
     [Fact]
     public void RepeatedPressesSpeedUpToFourTimesEitherWay()
     {
-        SequenceModel seq = Boot();
+        SequenceModel seq = TestScene.OpenNewSequence();
         Player.Run("key l\nkey l");
         AssertSpeed(seq, 2);
         Player.Run("key l\nkey l\nkey l\nkey l");
@@ -98,7 +90,7 @@ public class PlaybackJobTests
     [Fact]
     public void PlaybackStopsAtTheEndsOrLoopsWithTheLoopToggle()
     {
-        SequenceModel seq = Boot();
+        SequenceModel seq = TestScene.OpenNewSequence();
         string toggles() => Player.Run("dump " + T + "Play - Toggle\ndump " + T + "Loop - Toggle");
 
         Player.Run("slide \"" + T + "Time - Slider\" 9990\nkey l");

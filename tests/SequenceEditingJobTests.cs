@@ -2,13 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static System.FormattableString;
+using static TestScene;
 
 /// <summary>Job 10: sequence editing on the active sequence through the timeline (1200 px from x 240, 10 s: 120 px/s).</summary>
 public class SequenceEditingJobTests
 {
-    const string Rows = "Canvas/Asset Panel/Assets/Viewport/Content/";
-    const string Tracks = "Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/Track#";
-    const string Titles = "Canvas/SequenceManager/Titles/Titles - ScrollView/Viewport/Content/Title#";
+    const string Tracks = TracksContent + "Track#", Titles = TitlesContent + "Title#";
     const string Tools = "Canvas/SequenceManager/Header/Tools/";
     const string Menu = "ContextualMenu/Panel/ContextualMenuItem(Clone)#";
     static readonly string Csv = Path.Combine(AppContext.BaseDirectory, "Data", "test.csv");
@@ -16,11 +15,9 @@ public class SequenceEditingJobTests
     /// <summary>Boots, makes a new sequence active and imports the CSV files (test.csv: 2 s of 2D positions).</summary>
     static SequenceModel Open(params string[] csvFiles)
     {
-        TestScene.Boot();
-        string script = "frames 2\nclick \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\nclick \"" + Rows + "SequenceAsset(Clone)\" double\nframes 3";
-        foreach (string csv in csvFiles) script += "\nclick \"Canvas/Asset Panel/Asset Toolbar/Import - Button\"\n" + csv + "\nframes 2";
-        Player.Run(script);
-        return ApplicationManager.Instance.CurrentDocument.ActiveSequence;
+        SequenceModel sequence = OpenNewSequence();
+        Player.Run(string.Concat(csvFiles.Select(csv => "click \"Canvas/Asset Panel/Asset Toolbar/Import - Button\"\n" + csv + "\nframes 2\n")));
+        return sequence;
     }
 
     static float X(float seconds) { return 240 + seconds * 120; }
@@ -31,8 +28,8 @@ public class SequenceEditingJobTests
     static string Drop(string name, int track, float seconds)
     {
         int row = 1;
-        while (Player.Resolve(Rows + "RecordingAsset(Clone)#" + row).GetComponent<RecordingAsset>().AssetModel.Name != name) row++;
-        return Invariant($"drag \"{Rows}RecordingAsset(Clone)#{row}\" 1700 980 \"{Tracks}{track}\" {X(seconds)} 286\n");
+        while (Player.Resolve(AssetsContent + "RecordingAsset(Clone)#" + row).GetComponent<RecordingAsset>().AssetModel.Name != name) row++;
+        return Invariant($"drag \"{AssetsContent}RecordingAsset(Clone)#{row}\" 1700 980 \"{Tracks}{track}\" {X(seconds)} 286\n");
     }
 
     static string Edit(TrackModel track)

@@ -3,16 +3,14 @@ using Xunit;
 /// <summary>Job 11: sequence settings (name, duration, format) through the settings window.</summary>
 public class SequenceSettingsJobTests
 {
-    const string Row = "Canvas/Asset Panel/Assets/Viewport/Content/SequenceAsset(Clone)";
+    const string Row = TestScene.AssetsContent + "SequenceAsset(Clone)";
     const string Window = "Canvas/Sequence Settings/";
     const string Properties = "click \"" + Row + "\" right\nframes 2\nclick \"ContextualMenu/Panel/ContextualMenuItem(Clone)#3\"\nframes 2\n";
 
     [Fact]
     public void ApplyChangesNameDurationAndFormatUndoRestoresCancelAndEscapeChangeNothing()
     {
-        TestScene.Boot();
-        Player.Run("frames 2\nclick \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\nclick \"" + Row + "\" double\nframes 2");
-        SequenceModel sequence = ApplicationManager.Instance.CurrentDocument.ActiveSequence;
+        SequenceModel sequence = TestScene.OpenNewSequence();
         Assert.NotNull(sequence);
 
         string dump = Player.Run("click Canvas/SequenceManager/Header/Settings - Button\nframes 2\ndump " + Window.TrimEnd('/'));

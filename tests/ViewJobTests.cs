@@ -5,7 +5,6 @@ using Xunit;
 /// <summary>Job 14: the 3D view (path, gizmo, preset cameras, orbit, pan, zoom, reset).</summary>
 public class ViewJobTests
 {
-    const string Content = "Canvas/Asset Panel/Assets/Viewport/Content/";
     const string View = "Canvas/ViewManager/View";
     const string Cameras = "\"Canvas/ViewManager/Camera - Dropdown\"";
 
@@ -16,12 +15,11 @@ public class ViewJobTests
     [Fact]
     public void PathGizmoCameraPresetsOrbitPanZoomAndReset()
     {
-        TestScene.Boot();
+        TestScene.OpenNewSequence();
         // A circle of radius 2 over 10 s dropped at time 0 on the Position X track: x = 2 cos(36 t degrees).
-        Player.Run("frames 2\nchoose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n" +
-            "click \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\nclick \"" + Content + "SequenceAsset(Clone)\" double\nframes 2\n" +
-            "drag \"" + Content + "RecordingAsset(Clone)\" 1700 1000 \"Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/Track#1\" 245 286\nframes 30");
-        DocumentModel document = ApplicationManager.Instance.CurrentDocument;
+        Player.Run("choose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n" +
+            "drag \"" + TestScene.AssetsContent + "RecordingAsset(Clone)\" 1700 1000 \"" + TestScene.TracksContent + "Track#1\" 245 286\nframes 30");
+        DocumentModel document = TestScene.Document;
         Assert.Equal(0f, document.ActiveSequence.TrackModelList[0].ItemModelList.Single().EditStartTime);
 
         MeshFilter path = Player.Resolve("SolidLineRenderer").GetComponent<MeshFilter>();
