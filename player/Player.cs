@@ -141,16 +141,17 @@ public static class Player
                     bool right = false, dbl = false;
                     while (n > 1 && (a[n - 1] == "right" || a[n - 1] == "double")) { if (a[n - 1] == "right") right = true; else dbl = true; n--; }
                     GameObject go = Resolve(string.Join(" ", a.Take(n)));
-                    Click(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left, 1);
-                    if (dbl) Click(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left, 2);
+                    PointerEventData.InputButton button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
+                    Click(go, button);
+                    if (dbl) Click(go, button);
                     break;
                 }
-            case "type": { var (go, rest) = Split(a, 0); Type(go, rest); break; }
-            case "choose": { var (go, rest) = Split(a, 0); Choose(go, rest); break; }
-            case "slide": { var (go, rest) = Split(a, 0); Slide(go, float.Parse(rest, Inv)); break; }
+            case "type": { var (go, rest) = Split(a); Type(go, rest); break; }
+            case "choose": { var (go, rest) = Split(a); Choose(go, rest); break; }
+            case "slide": { var (go, rest) = Split(a); Slide(go, float.Parse(rest, Inv)); break; }
             case "scroll":
                 {
-                    var (go, rest) = Split(a, 0);
+                    var (go, rest) = Split(a);
                     Hover(go, Centre(go));
                     PointerEventData d = Data(Centre(go), PointerEventData.InputButton.Left);
                     d.scrollDelta = new Vector2(0, float.Parse(rest, Inv));
@@ -180,15 +181,15 @@ public static class Player
         return list.ToArray();
     }
 
-    /// <summary>The longest run of leading tokens (from start) naming an object, and the rest joined.</summary>
-    static (GameObject, string) Split(string[] a, int start)
+    /// <summary>The longest run of leading tokens naming an object, and the rest joined.</summary>
+    static (GameObject, string) Split(string[] a)
     {
-        for (int n = a.Length; n > start; n--)
+        for (int n = a.Length; n > 0; n--)
         {
-            GameObject go = TryResolve(string.Join(" ", a.Skip(start).Take(n - start)));
+            GameObject go = TryResolve(string.Join(" ", a.Take(n)));
             if (go != null) return (go, string.Join(" ", a.Skip(n)));
         }
-        throw new ArgumentException("no object at " + string.Join(" ", a.Skip(start)));
+        throw new ArgumentException("no object at " + string.Join(" ", a));
     }
 
     // ---- paths ----
@@ -284,9 +285,7 @@ public static class Player
     {
         PointerEventData d = new PointerEventData(EventSystem.current);
         d.position = position;
-        d.pressPosition = position;
         d.button = button;
-        d.pointerEnter = _hover;
         d.pointerPress = _pressed;
         return d;
     }
@@ -333,19 +332,17 @@ public static class Player
         PointerEventData d = Data(position, PointerEventData.InputButton.Left);
         foreach (GameObject o in oldChain) if (o != null && !newChain.Contains(o)) Send<IPointerExitHandler>(o, h => h.OnPointerExit(d));
         _hover = go;
-        d.pointerEnter = go;
         foreach (GameObject o in newChain) if (!oldChain.Contains(o)) Send<IPointerEnterHandler>(o, h => h.OnPointerEnter(d));
     }
 
     static int Button(PointerEventData.InputButton b) { return b == PointerEventData.InputButton.Left ? 0 : b == PointerEventData.InputButton.Right ? 1 : 2; }
 
     /// <summary>Pointer down: selection follows the pressed selectable, then the nearest down handler (or click handler) is pressed.</summary>
-    static PointerEventData Press(GameObject go, Vector2 position, PointerEventData.InputButton button, int clickCount)
+    static PointerEventData Press(GameObject go, Vector2 position, PointerEventData.InputButton button)
     {
         Hover(go, position);
         Input.SetMouseButton(Button(button), true);
         PointerEventData d = Data(position, button);
-        d.clickCount = clickCount;
         GameObject selectable = Handler<ISelectHandler>(go) ?? Handler<Selectable>(go);
         EventSystem es = EventSystem.current;
         if (es.currentSelectedGameObject != null && selectable != es.currentSelectedGameObject) es.SetSelectedGameObject(null);
@@ -367,9 +364,9 @@ public static class Player
         _pressed = null;
     }
 
-    static void Click(GameObject go, PointerEventData.InputButton button, int clickCount)
+    static void Click(GameObject go, PointerEventData.InputButton button)
     {
-        PointerEventData d = Press(go, Centre(go), button, clickCount);
+        PointerEventData d = Press(go, Centre(go), button);
         Step();
         Release(go, d, true);
         Step();
@@ -380,14 +377,14 @@ public static class Player
     {
         PointerEventData.InputButton button = a[a.Length - 1] == "right" ? PointerEventData.InputButton.Right : a[a.Length - 1] == "middle" ? PointerEventData.InputButton.Middle : PointerEventData.InputButton.Left;
         if (button != PointerEventData.InputButton.Left) a = a.Take(a.Length - 1).ToArray();
-        var (go, rest) = Split(a, 0);
+        var (go, rest) = Split(a);
         string[] r = Tokens(rest);
         Vector2 from = new Vector2(float.Parse(r[0], Inv), float.Parse(r[1], Inv));
         GameObject go2 = go;
         if (r.Length > 4) go2 = Resolve(string.Join(" ", r.Skip(2).Take(r.Length - 4)));
         Vector2 to = new Vector2(float.Parse(r[r.Length - 2], Inv), float.Parse(r[r.Length - 1], Inv));
 
-        PointerEventData d = Press(go, from, button, 1);
+        PointerEventData d = Press(go, from, button);
         GameObject dragged = Handler<IDragHandler>(go);
         Step();
         bool clickable = true;
@@ -398,15 +395,11 @@ public static class Player
             Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(d));
         }
         const int steps = 8;
-        Vector2 last = from;
         for (int i = 1; i <= steps && !Ended; i++)
         {
             Vector2 p = from + (to - from) * (i / (float)steps);
             Hover(go2, p);
             d.position = p;
-            d.delta = p - last;
-            d.pointerEnter = _hover;
-            last = p;
             if (dragged != null) Send<IDragHandler>(dragged, h => h.OnDrag(d));
             Step();
         }
@@ -435,7 +428,7 @@ public static class Player
         Dropdown dropdown = go.GetComponent<Dropdown>() ?? throw new ArgumentException(go.name + " has no Dropdown");
         int index = dropdown.options.FindIndex(o => o.text == option);
         if (index < 0) throw new ArgumentException("no option \"" + option + "\" in " + go.name + ": " + string.Join(", ", dropdown.options.Select(o => o.text)));
-        Click(go, PointerEventData.InputButton.Left, 1);
+        Click(go, PointerEventData.InputButton.Left);
         EventSystem.current.SetSelectedGameObject(null);
         Raise(() => dropdown.value = index);
         Raise(dropdown.Hide);
@@ -445,7 +438,7 @@ public static class Player
     static void Slide(GameObject go, float value)
     {
         Slider slider = go.GetComponent<Slider>() ?? throw new ArgumentException(go.name + " has no Slider");
-        PointerEventData d = Press(go, Centre(go), PointerEventData.InputButton.Left, 1);
+        PointerEventData d = Press(go, Centre(go), PointerEventData.InputButton.Left);
         Raise(() => slider.value = value);
         Step();
         Release(go, d, false);

@@ -8,11 +8,10 @@ public static partial class Scene
 {
     const float TrackHeight = 40;
 
-    static void BuildSequenceParts(Transform canvasRoot)
+    static void BuildSequenceParts(GameObject canvas)
     {
         // Below the upper area (y 424-1056): playback bar y 376-416, timeline y 24-376, modifiers at the right;
         // the 3D view between the drawing canvas and the asset panel.
-        GameObject canvas = canvasRoot.gameObject;
         GameObject poolPrefab = Prefab("ObjectPool");
         poolPrefab.AddComponent<ObjectPool>();
         BuildSequenceManager(UI.Node("SequenceManager", canvas, 0, 24, 1440, 352), poolPrefab);
@@ -40,8 +39,7 @@ public static partial class Scene
     static InputField DecimalField(string name, GameObject parent)
     {
         InputField f = UI.InputField(name, parent);
-        UI.Set(f, "contentType", InputField.ContentType.DecimalNumber);
-        UI.Set(f, "characterValidation", InputField.CharacterValidation.Decimal);
+        f.contentType = InputField.ContentType.DecimalNumber;
         return f;
     }
 
@@ -121,15 +119,15 @@ public static partial class Scene
         for (int i = 0; i < toolNames.Length; i++)
         {
             Toggle t = At(UI.Toggle(toolNames[i] + " - Toggle", tools, toolNames[i], i == 0), i * 100, 0, 100, 40);
-            UI.Set(t, "group", toolGroup);
+            t.group = toolGroup;
         }
         Toggle snapping = At(UI.Toggle("Snapping - Toggle", header, "Snapping", true), 920, 0, 140, 40);
         Button settings = At(UI.Button("Settings - Button", header, "Settings"), 1080, 0, 120, 40);
 
         // Titles column, timeline viewport, ruler with the playhead, magnification bar.
-        ScrollRect titles = UI.ScrollRect("Titles - ScrollView", UI.Node("Titles", seq, 0, 20, 240, 262), true, true);
+        ScrollRect titles = UI.ScrollRect("Titles - ScrollView", UI.Node("Titles", seq, 0, 20, 240, 262), true);
         GameObject tracksArea = UI.Node("Tracks", seq, 240, 20, 1200, 262);
-        ScrollRect tracks = UI.ScrollRect("Tracks - ScrollView", tracksArea, true, true);
+        ScrollRect tracks = UI.ScrollRect("Tracks - ScrollView", tracksArea, true);
         Image playhead = UI.Image("Playhead", tracksArea);
         UI.Anchor(playhead.gameObject, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(2, 0));
         GameObject ruler = UI.Node("Time Ruler", seq, 240, 282, 1200, 30);
@@ -137,7 +135,7 @@ public static partial class Scene
         Image playheadOverlay = UI.Image("Playhead Overlay", ruler);
         UI.Anchor(playheadOverlay.gameObject, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(2, 0));
 
-        Scrollbar magnification = UI.Scrollbar("Magnification - Scrollbar", seq, false, false);
+        Scrollbar magnification = UI.Scrollbar("Magnification - Scrollbar", seq, false);
         UI.Place(magnification.gameObject, 240, 0, 1200, 20);
         GameObject slidingHandle = magnification.transform.Find("Sliding Area/Handle").gameObject;
         GameObject leftHandle = UI.Image("Left Handle", slidingHandle).gameObject;
@@ -189,7 +187,7 @@ public static partial class Scene
             UI.Set(m, "_isEnabledToggle", At(UI.Toggle("Enabled - Toggle", row, "", true), 0, 30, 30, 30));
             At(UI.Text("Name - Text", row, type.ToString()), 30, 30, 200, 30);
             UI.Set(m, "_resetButton", At(UI.Button("Reset - Button", row, "Reset"), 300, 30, 80, 30));
-            UI.Listen(At(UI.Button("Delete - Button", row, "Delete"), 390, 30, 80, 30).onClick, m, "Delete");
+            At(UI.Button("Delete - Button", row, "Delete"), 390, 30, 80, 30).onClick.AddPersistentListener(m, "Delete");
             if (type == ModifierType.Invert)
                 UI.Set(m, "_pivotInputField", At(DecimalField("Pivot - InputField", row), 0, 0, 200, 30));
             else if (type == ModifierType.Clamp)
@@ -244,7 +242,7 @@ public static partial class Scene
         {
             Button b = At(UI.Button(buttons[i, 0], tmp, buttons[i, 1]), i * 50, 0, 50, 40);
             if (buttons[i, 2].StartsWith("_")) UI.Set(tm, buttons[i, 2], b);
-            else UI.Listen(b.onClick, tm, buttons[i, 2]);
+            else b.onClick.AddPersistentListener(tm, buttons[i, 2]);
         }
         UI.Set(tm, "_playToggle", At(UI.Toggle("Play - Toggle", tmp, "Play"), 300, 0, 80, 40));
         UI.Set(tm, "_loopToggle", At(UI.Toggle("Loop - Toggle", tmp, "Loop"), 380, 0, 80, 40));

@@ -109,7 +109,7 @@ public static partial class Scene
         BuildDialog(canvas);
         BuildSequenceSettings(canvas);
 
-        BuildSequenceParts(canvas.transform);
+        BuildSequenceParts(canvas);
 
         // Splitters resize the panel to their right (width) or below them (height), as FXUISplitter computes.
         UI.Set(preferencesManager, "_canvasAssetSplitter", Splitter("Canvas Asset Splitter", canvas, "Asset Panel", 1516, 424, 4, 632, true));
@@ -134,10 +134,8 @@ public static partial class Scene
     /// <summary>A splitter whose drag resizes the preferred width (isWidth) or height of the canvas child at panelPath.</summary>
     static FXUISplitter Splitter(string name, GameObject canvas, string panelPath, float x, float y, float w, float h, bool isWidth)
     {
-        Transform panelTransform = canvas.transform.Find(panelPath);
-        GameObject panel = panelTransform != null ? panelTransform.gameObject : UI.Node(panelPath.Replace("/", " ") + " Area", canvas, x + w, y, 200, h);
-        LayoutElement le = panel.GetComponent<LayoutElement>();
-        if (le == null) le = panel.AddComponent<LayoutElement>();
+        GameObject panel = canvas.transform.Find(panelPath).gameObject;
+        LayoutElement le = panel.AddComponent<LayoutElement>();
         Rect r = UI.Rt(panel).rect;
         if (isWidth) { le.flexibleHeight = 1; le.minWidth = 100; le.preferredWidth = r.width; }
         else { le.flexibleWidth = 1; le.minHeight = 100; le.preferredHeight = r.height; }
@@ -152,9 +150,10 @@ public static partial class Scene
         GameObject bar = UI.Node("Menu Bar", canvas, 0, 1056, Width, 24);
         bar.AddComponent<FXUIFill>();
         ContextualMenuButton menuButton = bar.AddComponent<ContextualMenuButton>();
-        Button test = UI.Button("Test Menu - Button", bar, "Test Menu");
-        UI.Place(test.gameObject, 0, 0, 120, 24);
-        UI.Listen(test.GetComponent<FXUIButton>(), "_leftClick", menuButton, "TestContextualMenu");
+        Button test = At(UI.Button("Test Menu - Button", bar, "Test Menu"), 0, 0, 120, 24);
+        UnityEvent leftClick = new UnityEvent();
+        leftClick.AddPersistentListener(menuButton, "TestContextualMenu");
+        UI.Set(test.GetComponent<FXUIButton>(), "_leftClick", leftClick);
     }
 
     static void BuildStatusBar(GameObject canvas)
@@ -162,10 +161,8 @@ public static partial class Scene
         MessageManager messageManager = Manager<MessageManager>();
         GameObject bar = UI.Node("Status Bar", canvas, 0, 0, Width, 24);
         bar.AddComponent<FXUIFill>();
-        Image icon = UI.Image("Message Icon", bar);
-        UI.Place(icon.gameObject, 4, 4, 16, 16);
-        Text text = UI.Text("Message", bar);
-        UI.Place(text.gameObject, 24, 0, Width - 24, 24);
+        Image icon = At(UI.Image("Message Icon", bar), 4, 4, 16, 16);
+        Text text = At(UI.Text("Message", bar), 24, 0, Width - 24, 24);
         UI.Set(messageManager, "_messageField", text);
         UI.Set(messageManager, "_messageIcon", icon);
         foreach (string p in new[] { "Information", "Warning", "Critical", "Undo", "Advance", "Save", "Open" })
@@ -180,12 +177,9 @@ public static partial class Scene
         UI.Place(item, 0, 0, 240, 24);
         item.AddComponent<Image>();
         ContextualMenuItem menuItem = item.AddComponent<ContextualMenuItem>();
-        Image indicator = UI.Image("Indicator", item);
-        UI.Place(indicator.gameObject, 4, 4, 16, 16);
-        Text label = UI.Text("Label", item);
-        UI.Place(label.gameObject, 24, 0, 140, 24);
-        Text keys = UI.Text("Key Combo", item);
-        UI.Place(keys.gameObject, 164, 0, 72, 24);
+        Image indicator = At(UI.Image("Indicator", item), 4, 4, 16, 16);
+        Text label = At(UI.Text("Label", item), 24, 0, 140, 24);
+        Text keys = At(UI.Text("Key Combo", item), 164, 0, 72, 24);
         UI.Set(menuItem, "_indicatorImage", indicator);
         UI.Set(menuItem, "_labelText", label);
         UI.Set(menuItem, "_keyComboText", keys);
@@ -228,7 +222,7 @@ public static partial class Scene
     }
 
     /// <summary>The pencil canvas: a panel with the scale dropdown and the drawing area whose EventTrigger feeds CanvasManager.</summary>
-    static GameObject BuildDrawingCanvas(GameObject canvas)
+    static void BuildDrawingCanvas(GameObject canvas)
     {
         CanvasManager canvasManager = Manager<CanvasManager>();
         CanvasLineManager lineManager = Manager<CanvasLineManager>();
@@ -237,11 +231,10 @@ public static partial class Scene
         panel.AddComponent<FXUIFill>();
         GameObject toolbar = UI.Node("Canvas Toolbar", panel);
         UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
-        Dropdown scale = UI.Dropdown("Scale - Dropdown", toolbar, true, "10 cm", "1 m", "10 m", "100 m");
-        UI.Place(scale.gameObject, 4, 4, 120, 24);
+        Dropdown scale = At(UI.Dropdown("Scale - Dropdown", toolbar, "10 cm", "1 m", "10 m", "100 m"), 4, 4, 120, 24);
 
         GameObject area = UI.Image("Drawing Canvas", panel).gameObject;
-        UI.Stretch(area, 0, 0, 0, 32);
+        UI.Stretch(area, 32);
         foreach (var (type, method) in new[] { (EventTriggerType.PointerEnter, "OnPointerEnter"), (EventTriggerType.PointerExit, "OnPointerExit"), (EventTriggerType.PointerDown, "OnPointerDown"), (EventTriggerType.PointerUp, "OnPointerUp") })
             UI.Trigger(area, type, canvasManager, method);
         GameObject lineObject = UI.Node("Line", area);
@@ -251,7 +244,6 @@ public static partial class Scene
         canvasManager.UiLineRenderer = line;
         lineManager.UiLineRenderer = line;
         UI.Set(canvasManager, "_scaleDropdown", scale);
-        return panel;
     }
 
     static GameObject AssetRow(string name, bool sequence)
@@ -260,35 +252,29 @@ public static partial class Scene
         UI.Anchor(row, new Vector2(0, 1), Vector2.one, new Vector2(0, -48), Vector2.zero, new Vector2(0.5f, 1));
         Image background = row.AddComponent<Image>();
         Asset asset = sequence ? (Asset)row.AddComponent<SequenceAsset>() : row.AddComponent<RecordingAsset>();
-        Image thumbnail = UI.Image("Thumbnail", row);
-        UI.Place(thumbnail.gameObject, 4, 8, 32, 32);
-        InputField nameField = UI.InputField("Name", row);
-        UI.Place(nameField.gameObject, 40, 24, 240, 24);
-        Text details = UI.Text("Details", row);
-        UI.Place(details.gameObject, 40, 0, 240, 24);
+        Image thumbnail = At(UI.Image("Thumbnail", row), 4, 8, 32, 32);
+        InputField nameField = At(UI.InputField("Name", row), 40, 24, 240, 24);
+        Text details = At(UI.Text("Details", row), 40, 0, 240, 24);
         UI.Set(asset, "_backgroundImage", background);
         UI.Set(asset, "_thumbnailImage", thumbnail);
         UI.Set(asset, "_nameInputField", nameField);
         UI.Set(asset, "_detailsText", details);
         if (sequence)
         {
-            Text format = UI.Text("Format", row);
-            UI.Place(format.gameObject, 284, 24, 60, 24);
-            Button settings = UI.Button("Settings - Button", row, "Settings");
-            UI.Place(settings.gameObject, 348, 12, 48, 24);
+            Text format = At(UI.Text("Format", row), 284, 24, 60, 24);
+            Button settings = At(UI.Button("Settings - Button", row, "Settings"), 348, 12, 48, 24);
             UI.Set(asset, "_formatText", format);
             UI.Set(asset, "_settingsButton", settings);
         }
         else
         {
-            Button insert = UI.Button("Insert - Button", row, "Insert");
-            UI.Place(insert.gameObject, 348, 12, 48, 24);
+            Button insert = At(UI.Button("Insert - Button", row, "Insert"), 348, 12, 48, 24);
             UI.Set(asset, "_insertButton", insert);
         }
         return row;
     }
 
-    static GameObject BuildAssetPanel(GameObject canvas)
+    static void BuildAssetPanel(GameObject canvas)
     {
         AssetManager assetManager = Manager<AssetManager>();
         ShapeCreationManager shapeManager = Manager<ShapeCreationManager>();
@@ -297,21 +283,17 @@ public static partial class Scene
         panel.AddComponent<FXUIFill>();
         GameObject toolbar = UI.Node("Asset Toolbar", panel);
         UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
-        Button import = UI.Button("Import - Button", toolbar, "Import");
-        UI.Place(import.gameObject, 4, 4, 70, 24);
-        Button newSequence = UI.Button("New Sequence - Button", toolbar, "New Sequence");
-        UI.Place(newSequence.gameObject, 78, 4, 110, 24);
-        Dropdown shape = UI.Dropdown("New Shape - Dropdown", toolbar);
-        UI.Place(shape.gameObject, 192, 4, 110, 24);
+        Button import = At(UI.Button("Import - Button", toolbar, "Import"), 4, 4, 70, 24);
+        Button newSequence = At(UI.Button("New Sequence - Button", toolbar, "New Sequence"), 78, 4, 110, 24);
+        Dropdown shape = At(UI.Dropdown("New Shape - Dropdown", toolbar), 192, 4, 110, 24);
         FXUIDropdown shapeDropdown = shape.GetComponent<FXUIDropdown>();
         UI.Set(shapeDropdown, "_isLabelStatic", true);
         UI.Set(shapeDropdown, "_staticLabel", "New Shape");
         UI.Set(shapeDropdown, "_isShowingCheckmark", false);
-        Toggle inverted = UI.Toggle("Sort Inverted - Toggle", toolbar, "Z-A");
-        UI.Place(inverted.gameObject, 306, 4, 90, 24);
+        Toggle inverted = At(UI.Toggle("Sort Inverted - Toggle", toolbar, "Z-A"), 306, 4, 90, 24);
 
         ScrollRect list = UI.ScrollRect("Assets", panel);
-        UI.Stretch(list.gameObject, 0, 0, 0, 32);
+        UI.Stretch(list.gameObject, 32);
 
         GameObject pool = Prefab("AssetPool");
         pool.AddComponent<ObjectPool>();
@@ -327,7 +309,6 @@ public static partial class Scene
         UI.Set(assetManager, "_newSequenceButton", newSequence);
         UI.Set(assetManager, "_importButton", import);
         UI.Set(shapeManager, "_newShapeDropdown", shapeDropdown);
-        return panel;
     }
 
     static void BuildDialog(GameObject canvas)
@@ -337,18 +318,12 @@ public static partial class Scene
         dialog.AddComponent<Image>();
         dialog.AddComponent<FXUIFill>();
         DialogManager dialogManager = dialog.AddComponent<DialogManager>();
-        Text title = UI.Text("Title", dialog);
-        UI.Place(title.gameObject, 64, 260, 520, 32);
-        Image icon = UI.Image("Priority Icon", dialog);
-        UI.Place(icon.gameObject, 16, 200, 32, 32);
-        Text message = UI.Text("Message", dialog);
-        UI.Place(message.gameObject, 64, 64, 520, 180);
-        Button left = UI.Button("Left - Button", dialog, "Left");
-        UI.Place(left.gameObject, 16, 16, 120, 32);
-        Button middle = UI.Button("Middle - Button", dialog, "Middle");
-        UI.Place(middle.gameObject, 324, 16, 120, 32);
-        Button right = UI.Button("Right - Button", dialog, "Right");
-        UI.Place(right.gameObject, 464, 16, 120, 32);
+        Text title = At(UI.Text("Title", dialog), 64, 260, 520, 32);
+        Image icon = At(UI.Image("Priority Icon", dialog), 16, 200, 32, 32);
+        Text message = At(UI.Text("Message", dialog), 64, 64, 520, 180);
+        Button left = At(UI.Button("Left - Button", dialog, "Left"), 16, 16, 120, 32);
+        Button middle = At(UI.Button("Middle - Button", dialog, "Middle"), 324, 16, 120, 32);
+        Button right = At(UI.Button("Right - Button", dialog, "Right"), 464, 16, 120, 32);
         List<DialogPriorityIcon> icons = new List<DialogPriorityIcon>();
         foreach (DialogPriority p in new[] { DialogPriority.Question, DialogPriority.Information, DialogPriority.Warning, DialogPriority.Critical })
             icons.Add(new DialogPriorityIcon() { DialogPriority = p, PrioritySprite = Icon(p.ToString()) });
@@ -369,21 +344,15 @@ public static partial class Scene
         window.AddComponent<Image>();
         window.AddComponent<FXUIFill>();
         SequenceSettingsManager manager = window.AddComponent<SequenceSettingsManager>();
-        UI.Place(UI.Text("Title", window, "Sequence Settings").gameObject, 16, 260, 568, 32);
-        UI.Place(UI.Text("Name - Label", window, "Name").gameObject, 16, 210, 120, 24);
-        InputField name = UI.InputField("Name - InputField", window);
-        UI.Place(name.gameObject, 140, 210, 440, 24);
-        UI.Place(UI.Text("Duration - Label", window, "Duration").gameObject, 16, 170, 120, 24);
-        InputField duration = UI.InputField("Duration - InputField", window);
-        duration.contentType = InputField.ContentType.DecimalNumber;
-        UI.Place(duration.gameObject, 140, 170, 440, 24);
-        UI.Place(UI.Text("Format - Label", window, "Format").gameObject, 16, 130, 120, 24);
-        Dropdown format = UI.Dropdown("Format - Dropdown", window);
-        UI.Place(format.gameObject, 140, 130, 240, 24);
-        Button middle = UI.Button("Middle - Button", window, "Middle");
-        UI.Place(middle.gameObject, 324, 16, 120, 32);
-        Button right = UI.Button("Right - Button", window, "Right");
-        UI.Place(right.gameObject, 464, 16, 120, 32);
+        At(UI.Text("Title", window, "Sequence Settings"), 16, 260, 568, 32);
+        At(UI.Text("Name - Label", window, "Name"), 16, 210, 120, 24);
+        InputField name = At(UI.InputField("Name - InputField", window), 140, 210, 440, 24);
+        At(UI.Text("Duration - Label", window, "Duration"), 16, 170, 120, 24);
+        InputField duration = At(DecimalField("Duration - InputField", window), 140, 170, 440, 24);
+        At(UI.Text("Format - Label", window, "Format"), 16, 130, 120, 24);
+        Dropdown format = At(UI.Dropdown("Format - Dropdown", window), 140, 130, 240, 24);
+        Button middle = At(UI.Button("Middle - Button", window, "Middle"), 324, 16, 120, 32);
+        Button right = At(UI.Button("Right - Button", window, "Right"), 464, 16, 120, 32);
         UI.Set(manager, "_canvas", windowCanvas);
         UI.Set(manager, "_nameInputField", name);
         UI.Set(manager, "_durationInputField", duration);

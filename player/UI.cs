@@ -2,7 +2,6 @@
 using System;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -30,25 +29,9 @@ public static class UI
 
     public static RectTransform Rt(GameObject go) { return go.GetComponent<RectTransform>(); }
 
-    public static void Stretch(GameObject go, float left = 0, float bottom = 0, float right = 0, float top = 0)
-    {
-        RectTransform rt = Rt(go);
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.pivot = new Vector2(0.5f, 0.5f);
-        rt.offsetMin = new Vector2(left, bottom);
-        rt.offsetMax = new Vector2(-right, -top);
-    }
+    public static void Stretch(GameObject go, float top = 0) { Anchor(go, Vector2.zero, Vector2.one, Vector2.zero, new Vector2(0, -top)); }
 
-    public static void Place(GameObject go, float x, float y, float w, float h)
-    {
-        RectTransform rt = Rt(go);
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.zero;
-        rt.pivot = new Vector2(0.5f, 0.5f);
-        rt.offsetMin = new Vector2(x, y);
-        rt.offsetMax = new Vector2(x + w, y + h);
-    }
+    public static void Place(GameObject go, float x, float y, float w, float h) { Anchor(go, Vector2.zero, Vector2.zero, new Vector2(x, y), new Vector2(x + w, y + h)); }
 
     public static void Anchor(GameObject go, Vector2 anchorMin, Vector2 anchorMax, Vector2 offsetMin, Vector2 offsetMax, Vector2? pivot = null)
     {
@@ -81,17 +64,17 @@ public static class UI
     }
 
     /// <summary>Button with a "Text" child; fx adds FXUIButton, whose clicks go to _leftClick/_rightClick.</summary>
-    public static Button Button(string name, GameObject parent, string text = "", bool fx = true)
+    public static Button Button(string name, GameObject parent, string text)
     {
         GameObject go = Node(name, parent);
         go.AddComponent<Image>();
         Button b = go.AddComponent<Button>();
         Text("Text", go, text, false);
-        if (fx) go.AddComponent<FXUIButton>();
+        go.AddComponent<FXUIButton>();
         return b;
     }
 
-    public static Toggle Toggle(string name, GameObject parent, string label = "", bool isOn = false, bool fx = true)
+    public static Toggle Toggle(string name, GameObject parent, string label, bool isOn = false)
     {
         GameObject go = Node(name, parent);
         Toggle t = go.AddComponent<Toggle>();
@@ -99,25 +82,23 @@ public static class UI
         Image("Checkmark", bg);
         Text("Label", go, label, false);
         t.isOn = isOn;
-        if (fx) go.AddComponent<FXUIToggle>();
+        go.AddComponent<FXUIToggle>();
         return t;
     }
 
-    public static InputField InputField(string name, GameObject parent, string text = "", bool fx = true)
+    public static InputField InputField(string name, GameObject parent)
     {
         GameObject go = Node(name, parent);
         go.AddComponent<Image>();
         InputField f = go.AddComponent<InputField>();
         Text("Placeholder", go, "Enter text...", false);
-        Text tx = Text("Text", go, "", false);
-        Set(f, "textComponent", tx, false);
-        f.text = text;
-        if (fx) go.AddComponent<FXUIInputField>();
+        f.textComponent = Text("Text", go, "", false);
+        go.AddComponent<FXUIInputField>();
         return f;
     }
 
     /// <summary>Dropdown with Label, Arrow and Template/Viewport/Content/Item (Item Background, Item Checkmark, Item Label), Template/Scrollbar.</summary>
-    public static Dropdown Dropdown(string name, GameObject parent, bool fx = true, params string[] options)
+    public static Dropdown Dropdown(string name, GameObject parent, params string[] options)
     {
         GameObject go = Node(name, parent);
         go.AddComponent<Image>();
@@ -135,7 +116,7 @@ public static class UI
         Image("Item Background", item);
         Image("Item Checkmark", item);
         Text("Item Label", item, "", false);
-        Scrollbar("Scrollbar", template, true, false);
+        Scrollbar("Scrollbar", template, true);
         template.SetActive(false);
         d.captionText = label;
         foreach (string o in options)
@@ -145,12 +126,12 @@ public static class UI
             d.options.Add(od);
         }
         if (options.Length > 0) label.text = options[0];
-        if (fx) go.AddComponent<FXUIDropdown>();
+        go.AddComponent<FXUIDropdown>();
         return d;
     }
 
     /// <summary>Slider with Background, Fill Area/Fill and Handle Slide Area/Handle.</summary>
-    public static Slider Slider(string name, GameObject parent, float min = 0, float max = 1, float value = 0, bool fx = true)
+    public static Slider Slider(string name, GameObject parent)
     {
         GameObject go = Node(name, parent);
         Slider s = go.AddComponent<Slider>();
@@ -159,15 +140,12 @@ public static class UI
         Image("Fill", fillArea);
         GameObject handleArea = Node("Handle Slide Area", go);
         Image("Handle", handleArea);
-        s.minValue = min;
-        s.maxValue = max;
-        s.value = value;
-        if (fx) go.AddComponent<FXUISlider>();
+        go.AddComponent<FXUISlider>();
         return s;
     }
 
     /// <summary>Scrollbar with Sliding Area/Handle; a vertical bar gets a positive sizeDelta.x as FXUIScrollbar reads it.</summary>
-    public static Scrollbar Scrollbar(string name, GameObject parent, bool vertical = true, bool fx = true)
+    public static Scrollbar Scrollbar(string name, GameObject parent, bool vertical)
     {
         GameObject go = Node(name, parent);
         if (vertical) Anchor(go, new Vector2(1, 0), Vector2.one, new Vector2(-20, 0), Vector2.zero, Vector2.one);
@@ -176,12 +154,11 @@ public static class UI
         Scrollbar sb = go.AddComponent<Scrollbar>();
         GameObject area = Node("Sliding Area", go);
         Image("Handle", area);
-        if (fx) go.AddComponent<FXUIScrollbar>();
         return sb;
     }
 
     /// <summary>Scroll View: Viewport/Content plus Scrollbar Horizontal and Vertical; fx adds FXUIScrollView, timeline FXUIScrollViewTimeline.</summary>
-    public static ScrollRect ScrollRect(string name, GameObject parent, bool fx = true, bool timeline = false)
+    public static ScrollRect ScrollRect(string name, GameObject parent, bool timeline = false)
     {
         GameObject go = Node(name, parent);
         go.AddComponent<Image>();
@@ -191,21 +168,19 @@ public static class UI
         viewport.AddComponent<Mask>();
         GameObject content = Node("Content", viewport);
         Anchor(content, new Vector2(0, 1), Vector2.one, Vector2.zero, Vector2.zero, new Vector2(0, 1));
-        Scrollbar("Scrollbar Horizontal", go, false, false);
-        Scrollbar("Scrollbar Vertical", go, true, false);
-        Set(sr, "content", Rt(content), false);
-        Set(sr, "viewport", Rt(viewport), false);
+        Scrollbar("Scrollbar Horizontal", go, false);
+        Scrollbar("Scrollbar Vertical", go, true);
+        sr.content = Rt(content);
+        sr.viewport = Rt(viewport);
         if (timeline) go.AddComponent<FXUIScrollViewTimeline>();
-        else if (fx) go.AddComponent<FXUIScrollView>();
+        else go.AddComponent<FXUIScrollView>();
         return sr;
     }
 
     public static GameObject Content(ScrollRect sr) { return sr.transform.Find("Viewport/Content").gameObject; }
 
     /// <summary>Sets a field (public or private, searched up the base classes) or property by name, as the inspector does.</summary>
-    public static void Set(object target, string fieldName, object value) { Set(target, fieldName, value, true); }
-
-    public static void Set(object target, string fieldName, object value, bool required)
+    public static void Set(object target, string fieldName, object value)
     {
         const BindingFlags F = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -215,40 +190,17 @@ public static class UI
             PropertyInfo p = t.GetProperty(fieldName, F);
             if (p != null && p.CanWrite) { p.SetValue(target, value); return; }
         }
-        if (required) throw new MissingFieldException(target.GetType().Name, fieldName);
-    }
-
-    public static object Get(object target, string fieldName)
-    {
-        const BindingFlags F = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(fieldName, F);
-            if (f != null) return f.GetValue(target);
-            PropertyInfo p = t.GetProperty(fieldName, F);
-            if (p != null && p.CanRead) return p.GetValue(target);
-        }
         throw new MissingFieldException(target.GetType().Name, fieldName);
     }
 
-    /// <summary>Adds a persistent listener (target, method) to the UnityEvent held in target's field or to ev.</summary>
-    public static void Listen(UnityEventBase ev, Object target, string method) { ev.AddPersistentListener(target, method); }
-
-    public static void Listen(object owner, string eventField, Object target, string method)
-    {
-        ((UnityEventBase)Get(owner, eventField)).AddPersistentListener(target, method);
-    }
-
     /// <summary>Adds an EventTrigger entry for type on go calling target.method (BaseEventData passed when it takes one).</summary>
-    public static EventTrigger Trigger(GameObject go, EventTriggerType type, Object target, string method)
+    public static void Trigger(GameObject go, EventTriggerType type, Object target, string method)
     {
         EventTrigger et = go.GetComponent<EventTrigger>();
         if (et == null) et = go.AddComponent<EventTrigger>();
         EventTrigger.Entry entry = new EventTrigger.Entry();
         entry.eventID = type;
-        entry.callback = new EventTrigger.TriggerEvent();
         entry.callback.AddPersistentListener(target, method);
         et.triggers.Add(entry);
-        return et;
     }
 }

@@ -15,9 +15,7 @@ namespace GridFramework.Renderers
 
 namespace GridFramework.Renderers.Rectangular
 {
-    public class RectangularRenderer : GridFramework.Renderers.GridRenderer { }
-
-    public class Parallelepiped : RectangularRenderer
+    public class Parallelepiped : GridFramework.Renderers.GridRenderer
     {
         [SerializeField] Vector3 _from, _to;
 

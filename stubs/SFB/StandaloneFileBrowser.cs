@@ -6,29 +6,16 @@ namespace SFB
 {
     public struct ExtensionFilter
     {
-        public string Name;
-        public string[] Extensions;
-
-        public ExtensionFilter(string filterName, params string[] filterExtensions)
-        {
-            Name = filterName;
-            Extensions = filterExtensions;
-        }
+        public ExtensionFilter(string filterName, params string[] filterExtensions) { }
     }
 
     public static class StandaloneFileBrowser
     {
-        public static string[] OpenFilePanel(string title, string directory, string extension, bool multiselect) =>
-            OpenFilePanel(title, directory, (ExtensionFilter[])null, multiselect);
-
         public static string[] OpenFilePanel(string title, string directory, ExtensionFilter[] extensions, bool multiselect)
         {
             string path = Ask("open file dialog: " + title);
             return path.Length == 0 ? new string[0] : new[] { path };
         }
-
-        public static string SaveFilePanel(string title, string directory, string defaultName, string extension) =>
-            SaveFilePanel(title, directory, defaultName, (ExtensionFilter[])null);
 
         public static string SaveFilePanel(string title, string directory, string defaultName, ExtensionFilter[] extensions) =>
             Ask("save file dialog: " + title + " (default name: " + defaultName + ")");

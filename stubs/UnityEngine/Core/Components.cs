@@ -40,13 +40,10 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public bool pixelPerfect { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
-    public class Renderer : Component { public Material sharedMaterial { get; set; } }
-    public sealed class MeshRenderer : Renderer { }
-    public class Collider : Component { }
-    public sealed class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
+    public sealed class MeshRenderer : Component { public Material sharedMaterial { get; set; } }
+    public sealed class MeshCollider : Component { public Mesh sharedMesh { get; set; } }
     public sealed class MeshFilter : Component { public Mesh mesh { get; set; } }
 
     public enum MeshTopology { Triangles = 0 }
@@ -54,59 +51,37 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         List<Vector3> _vertices = new List<Vector3>();
-        List<Color> _colors = new List<Color>();
-        List<Vector2> _uvs = new List<Vector2>();
-        int[] _indices = new int[0];
         public Vector3[] vertices => _vertices.ToArray();
-        public void Clear() { _vertices.Clear(); _colors.Clear(); _uvs.Clear(); _indices = new int[0]; }
+        public void Clear() => _vertices.Clear();
         public void MarkDynamic() { }
         public void RecalculateBounds() { }
         public void RecalculateNormals() { }
         public void SetVertices(List<Vector3> inVertices) => _vertices = new List<Vector3>(inVertices);
-        public void SetColors(List<Color> inColors) => _colors = new List<Color>(inColors);
-        public void SetUVs(int channel, List<Vector2> uvs) => _uvs = new List<Vector2>(uvs);
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) => _indices = (int[])indices.Clone();
+        public void SetColors(List<Color> inColors) { }
+        public void SetUVs(int channel, List<Vector2> uvs) { }
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { }
     }
 
     public sealed class Shader : Object
     {
         Shader() { }
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public sealed class Material : Object
     {
-        Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader { get; set; }
+        public Material(Shader shader) { }
         public Color color { get; set; } = Color.white;
     }
 
-    public class Texture : Object
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
-
-    public sealed class Texture2D : Texture
-    {
-        Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public sealed class Texture2D : Object { }
 
     public sealed class Sprite : Object
     {
         Sprite() { }
-        public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public Rect rect { get; }
     }
 
-    public sealed class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public sealed class Font : Object { }
 
     public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
     public enum TextAnchor { UpperLeft = 0, MiddleLeft = 3 }

@@ -100,7 +100,6 @@ namespace UnityEngine
             o.name = path;
             return o;
         }
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
     }
 
     public sealed class SerializeField : Attribute { }

@@ -108,8 +108,7 @@ namespace UnityEngine
             Input.Clear();
             Cursor.visible = true; Cursor.texture = null;
             QuitRequested = false; quitDone = false;
-            try { typeof(Host).Assembly.GetType("UnityEngine.EventSystems.EventSystem")?.GetProperty("current", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(null, null); }
-            catch (Exception) { }
+            EventSystems.EventSystem.current = null;
         }
 
         static bool Live(MonoBehaviour m) => !m.destroyed && m._enabled && m._go.activeInHierarchy;
@@ -200,26 +199,24 @@ namespace UnityEngine
             else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
             else if (o is Component c)
             {
-                if (c is MonoBehaviour m)
-                {
-                    Disable(m);
-                    if (m.awoken) Call(m, "OnDestroy");
-                }
+                if (c is MonoBehaviour m) Destroying(m);
                 c._go.components.Remove(c);
                 c.destroyed = true;
             }
             else o.destroyed = true;
         }
 
+        static void Destroying(MonoBehaviour m)
+        {
+            Disable(m);
+            if (m.awoken) Call(m, "OnDestroy");
+        }
+
         static void Kill(GameObject go)
         {
             if (go.destroyed) return;
             foreach (var c in go.components.ToArray())
-                if (c is MonoBehaviour m)
-                {
-                    Disable(m);
-                    if (m.awoken) Call(m, "OnDestroy");
-                }
+                if (c is MonoBehaviour m) Destroying(m);
             foreach (var t in go._transform._children.ToArray()) Kill(t._go);
             foreach (var c in go.components) c.destroyed = true;
             go.destroyed = true;

@@ -43,15 +43,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject go = original as GameObject ?? (original as Component)?._go;
-            if (go is null)
-            {
-                var o = (Object)((Object)original).MemberwiseClone();
-                o._name = original._name + "(Clone)";
-                return (T)o;
-            }
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject copy = Serial.Clone(go, map);
+            GameObject copy = Serial.Clone(original as GameObject, map);
             if (copy.activeInHierarchy) Host.Activate(copy, true);
             return (T)map[original];
         }
@@ -64,12 +57,11 @@ namespace UnityEngine
         internal Transform _transform;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             _name = name;
             Host.objects.Add(this);
             AddComponent(typeof(Transform));
-            foreach (var t in components) AddComponent(t);
         }
         internal GameObject(string name, bool bare) { _name = name; Host.objects.Add(this); }
 
@@ -109,16 +101,9 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T[] GetComponents<T>() => Collect<T>(new[] { this }, true, false).ToArray();
         public T GetComponentInParent<T>() => Collect<T>(Up(), false, true).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Collect<T>(Up(), includeInactive, false).ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => Collect<T>(Down(), includeInactive, true).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Collect<T>(Down(), includeInactive, false).ToArray();
+        public T[] GetComponentsInParent<T>() => Collect<T>(Up(), false, false).ToArray();
 
         IEnumerable<GameObject> Up() { for (var t = _transform; t is object; t = t._parent) yield return t._go; }
-        IEnumerable<GameObject> Down()
-        {
-            yield return this;
-            foreach (var c in _transform._children.ToArray()) foreach (var g in c._go.Down()) yield return g;
-        }
         static List<T> Collect<T>(IEnumerable<GameObject> gos, bool includeInactive, bool first)
         {
             var r = new List<T>();
@@ -137,13 +122,10 @@ namespace UnityEngine
         internal GameObject _go;
         public GameObject gameObject => _go;
         public Transform transform => _go._transform;
-        public Component GetComponent(Type type) => _go.GetComponent(type);
         public T GetComponent<T>() => _go.GetComponent<T>();
         public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInParent<T>() => _go.GetComponentsInParent<T>();
     }
 
     public class Behaviour : Component
@@ -164,7 +146,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Time.time + time));
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (ReferenceEquals(c.owner, this) && c.root == routine) c.done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
     }
 
     public sealed class Coroutine

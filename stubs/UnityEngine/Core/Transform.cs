@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public virtual Vector3 localPosition { get => _lp; set => _lp = value; }
-        public Quaternion localRotation { get => _lr; set => _lr = value; }
         public Vector3 localScale { get => _ls; set => _ls = value; }
         public Vector3 position
         {
@@ -31,7 +30,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
         internal Vector3 lossyScale => _parent is null ? _ls : Vector3.Scale(_parent.lossyScale, _ls);
 
@@ -90,7 +88,6 @@ namespace UnityEngine
             return t;
         }
         public IEnumerator GetEnumerator() { for (int i = 0; i < _children.Count; i++) yield return _children[i]; }
-        public int GetSiblingIndex() => _parent is null ? 0 : _parent._children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (_parent is null) return;
@@ -145,7 +142,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get => _anchorMax; set { var o = rect.size; _anchorMax = value; Host.DimensionsChanged(this, o); } }
         public Vector2 sizeDelta { get => _sizeDelta; set { var o = rect.size; _sizeDelta = value; Host.DimensionsChanged(this, o); } }
         public Vector2 pivot { get => _pivot; set => _pivot = value; }
-        public Vector2 anchoredPosition { get => _anchored; set => _anchored = value; }
 
         public Vector2 offsetMin
         {

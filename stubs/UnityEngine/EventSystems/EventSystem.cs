@@ -10,7 +10,6 @@ namespace UnityEngine.EventSystems
         GameObject m_Selected, m_PointerOver;
 
         public GameObject currentSelectedGameObject => m_Selected;
-        public GameObject PointerOver => m_PointerOver;
 
         public void SetPointerOver(GameObject go) => m_PointerOver = go;
 

@@ -14,31 +14,19 @@ namespace UnityEngine.Networking
 
     public class ConnectionConfig
     {
-        readonly List<QosType> _channels = new List<QosType>();
+        byte _channels;
 
-        public byte AddChannel(QosType value)
-        {
-            _channels.Add(value);
-            return (byte)(_channels.Count - 1);
-        }
+        public byte AddChannel(QosType value) => _channels++;
     }
 
     public class HostTopology
     {
-        internal readonly ConnectionConfig DefaultConfig;
-        internal readonly int MaxDefaultConnections;
-
-        public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections)
-        {
-            DefaultConfig = defaultConfig;
-            MaxDefaultConnections = maxDefaultConnections;
-        }
+        public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections) { }
     }
 
     public class NetworkConnection
     {
         public int connectionId;
-        public string address;
         internal TcpClient Client;
         internal readonly object SendLock = new object();
     }
@@ -46,7 +34,6 @@ namespace UnityEngine.Networking
     // Frames, both ways: [ushort payload length][short msgType][payload], little-endian.
     public static class NetworkServer
     {
-        static HostTopology _topology;
         static TcpListener _listener;
         static int _lastId;
         static readonly Dictionary<short, NetworkMessageDelegate> _handlers = new Dictionary<short, NetworkMessageDelegate>();
@@ -64,11 +51,7 @@ namespace UnityEngine.Networking
             return null;
         }
 
-        public static bool Configure(HostTopology topology)
-        {
-            _topology = topology;
-            return topology != null;
-        }
+        public static bool Configure(HostTopology topology) => topology != null;
 
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler)
         {
@@ -107,7 +90,6 @@ namespace UnityEngine.Networking
                 client.NoDelay = true;
                 NetworkConnection conn = new NetworkConnection();
                 conn.connectionId = Interlocked.Increment(ref _lastId);
-                conn.address = ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
                 conn.Client = client;
                 lock (_connections) _connections[conn.connectionId] = conn;
                 _received.Enqueue(new NetworkMessage { msgType = MsgType.Connect, conn = conn, reader = new NetworkReader(new byte[0]) });

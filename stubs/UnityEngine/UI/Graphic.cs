@@ -1,4 +1,4 @@
-// Stands in for Unity's Graphic, MaskableGraphic, Image and Text: they hold what they are given; nothing is drawn.
+// Stands in for Unity's Graphic, Image and Text: they hold what they are given; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,26 +7,19 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Type m_Type;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         [SerializeField] Font m_Font;

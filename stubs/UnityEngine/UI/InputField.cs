@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [SerializeField] Text m_TextComponent;
-        [SerializeField] Graphic m_Placeholder;
         [SerializeField] ContentType m_ContentType;
         [SerializeField] CharacterValidation m_CharacterValidation;
         [SerializeField] string m_Text = "";
@@ -20,7 +19,6 @@ namespace UnityEngine.UI
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
-        public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
         public CharacterValidation characterValidation { get => m_CharacterValidation; set => m_CharacterValidation = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
@@ -66,7 +64,6 @@ namespace UnityEngine.UI
         void UpdateLabel()
         {
             if (m_TextComponent != null) m_TextComponent.text = m_Text;
-            if (m_Placeholder != null) m_Placeholder.enabled = m_Text.Length == 0;
         }
     }
 }

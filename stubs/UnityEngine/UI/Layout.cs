@@ -3,20 +3,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class LayoutGroup : UIBehaviour
+    public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
     {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        [SerializeField] RectOffset m_Padding = new RectOffset();
+        [SerializeField] TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        [SerializeField] float m_Spacing;
+        [SerializeField] bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true, m_ChildControlWidth = true, m_ChildControlHeight = true;
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
         public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true, m_ChildControlWidth = true, m_ChildControlHeight = true;
-
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
         public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
         public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }

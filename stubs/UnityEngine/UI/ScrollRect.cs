@@ -10,15 +10,13 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         [SerializeField] RectTransform m_Content, m_Viewport;
-        [SerializeField] bool m_Horizontal = true, m_Vertical = true, m_Inertia = true;
+        [SerializeField] bool m_Inertia = true;
         [SerializeField] MovementType m_MovementType = MovementType.Elastic;
         [SerializeField] float m_ScrollSensitivity = 1;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
         public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
         public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
@@ -38,8 +36,6 @@ namespace UnityEngine.UI
             if (!IsActive() || m_Content == null) return;
             Vector2 d = data.scrollDelta;
             d.y = -d.y;
-            if (m_Vertical && !m_Horizontal) { if (Math.Abs(d.x) > Math.Abs(d.y)) d.y = d.x; d.x = 0; }
-            if (m_Horizontal && !m_Vertical) { if (Math.Abs(d.y) > Math.Abs(d.x)) d.x = d.y; d.y = 0; }
             Vector2 before = m_Content.offsetMin;
             Shift(d.x * m_ScrollSensitivity, d.y * m_ScrollSensitivity);
             if (m_MovementType != MovementType.Unrestricted)
@@ -52,7 +48,7 @@ namespace UnityEngine.UI
 
         void Shift(float x, float y)
         {
-            var d = new Vector2(m_Horizontal ? x : 0, m_Vertical ? y : 0);
+            var d = new Vector2(x, y);
             m_Content.offsetMin += d;
             m_Content.offsetMax += d;
         }

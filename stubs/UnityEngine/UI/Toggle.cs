@@ -28,7 +28,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 bool grouped = m_Group != null && IsActive();
-                if (!value && grouped && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
+                if (!value && grouped && !m_Group.AnyOtherOn(this)) return;
                 m_IsOn = value;
                 if (value && grouped) m_Group.TurnOthersOff(this);
                 onValueChanged.Invoke(value);
@@ -46,9 +46,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] bool m_AllowSwitchOff;
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
-
         List<Toggle> Toggles()
         {
             Toggle.s_Enabled.RemoveAll(t => t == null);
@@ -66,7 +63,7 @@ namespace UnityEngine.UI
         protected override void Start()
         {
             var toggles = Toggles();
-            if (!m_AllowSwitchOff && toggles.Count > 0 && !toggles.Any(t => t.isOn)) toggles[0].isOn = true;
+            if (toggles.Count > 0 && !toggles.Any(t => t.isOn)) toggles[0].isOn = true;
         }
     }
 }
