@@ -80,6 +80,7 @@ public class SequenceModel : AssetModel {
 	[JsonConstructor]
 	SequenceModel() {
 		AssetType = AssetType.Sequence;
+		_cacheResolution = 1 / FramerateFromFormat(_format);
 	}
 	
 	public SequenceModel(string name) : this() {

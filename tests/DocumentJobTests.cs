@@ -14,7 +14,10 @@ public class DocumentJobTests
         OpenNewSequence();
         string folder = Application.persistentDataPath;
         string path = Path.Combine(folder, "first.act"), path2 = Path.Combine(folder, "second.act");
-        Player.Run($"choose {Shapes} Circle");
+        // A PAL sequence (the format enum's first value) with a recording on a track.
+        Player.Run($"click \"Canvas/SequenceManager/Header/Settings - Button\"\nframes 2\nchoose \"Canvas/Sequence Settings/Format - Dropdown\" PAL (25fps)\n"
+            + $"click \"Canvas/Sequence Settings/Right - Button\"\nchoose {Shapes} Circle\n"
+            + $"drag \"{AssetsContent}RecordingAsset(Clone)\" 1700 1000 \"{TracksContent}Track#1/Content\" 400 286");
         Assert.True(Document.IsDirty);
 
         Player.Run($"key ctrl+s\n{path}");
@@ -34,6 +37,8 @@ public class DocumentJobTests
         Assert.Contains("Name [field \"Circle\"]", dump);
         Assert.Contains("Name - Text \"Sequence 1\"", dump);
         Assert.False(Document.IsDirty);
+        Assert.Equal(Format.PAL, Document.ActiveSequence.Format);
+        Assert.Matches(@"\[path \d{3,} vertices\]", Player.Run("frames 30\ndump SolidLineRenderer"));
 
         Player.Run($"choose {Shapes} \"Sin Curve\"");
         Assert.True(Document.IsDirty);
