@@ -13,7 +13,7 @@ using SFB;
 /// </summary>
 public class ApplicationManager : SingletonMonoBehaviour<ApplicationManager>
 {
-    public float Version { get; set; } = 1.0f;
+    public float Version = 1.0f;
 
     private DocumentModel _currentDocument;
     /// <summary>
@@ -185,18 +185,8 @@ public class ApplicationManager : SingletonMonoBehaviour<ApplicationManager>
                 continue;
             }
 
-            if (!File.Exists(path))
-            {
-                SingletonMonoBehaviour<MessageManager>.Instance.New(MessagePriority.Critical, "Could not find \"" + path + "\"");
-                continue;
-            }
-
             // The importer posts its own critical message when it refuses the file.
-            RecordingModel recordingModel = SingletonMonoBehaviour<CSVImportManager>.Instance.ImportCsvToRecordingModel(path);
-            if (recordingModel != null)
-            {
-                SingletonMonoBehaviour<MessageManager>.Instance.New(MessagePriority.Open, "Imported \"" + path + "\"");
-            }
+            SingletonMonoBehaviour<CSVImportManager>.Instance.ImportCsvToRecordingModel(path);
         }
     }
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Modal message with a title, a priority icon and up to three buttons. The buttons are hidden and
 /// their listeners cleared every time the dialog hides.
 /// </summary>
-public class DialogManager : PopupWindowManager
+public class DialogManager : PopupWindowManager<DialogManager>
 {
     [SerializeField] private Text _titleText;
     [SerializeField] private Text _messageText;
@@ -15,25 +15,6 @@ public class DialogManager : PopupWindowManager
     [SerializeField] private List<DialogPriorityIcon> _dialogPriorityIconList;
 
     [SerializeField] private Button _leftButton;
-    [SerializeField] private Button _middleButton;
-    [SerializeField] private Button _rightButton;
-
-    private static DialogManager _instance;
-
-    /// <summary>
-    /// Null when the scene holds no active DialogManager.
-    /// </summary>
-    public static DialogManager Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<DialogManager>();
-            }
-            return _instance;
-        }
-    }
 
     public void SetTitle(string title)
     {
@@ -67,21 +48,9 @@ public class DialogManager : PopupWindowManager
         AddButton(_leftButton, text, callback, buttonRole);
     }
 
-    public void AddMiddleButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        AddButton(_middleButton, text, callback, buttonRole);
-    }
-
-    public void AddRightButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        AddButton(_rightButton, text, callback, buttonRole);
-    }
-
     public override void Reset()
     {
         base.Reset();
         HideButton(_leftButton);
-        HideButton(_middleButton);
-        HideButton(_rightButton);
     }
 }

@@ -111,3 +111,46 @@ public class PopupWindowManager : MonoBehaviour
         }
     }
 }
+
+/// <summary>
+/// A popup with middle and right buttons, found in the scene by its type.
+/// </summary>
+public class PopupWindowManager<T> : PopupWindowManager where T : PopupWindowManager<T>
+{
+    [SerializeField] private Button _middleButton;
+    [SerializeField] private Button _rightButton;
+
+    private static T _instance;
+
+    /// <summary>
+    /// Null when the scene holds no active T.
+    /// </summary>
+    public static T Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<T>();
+            }
+            return _instance;
+        }
+    }
+
+    public void AddMiddleButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        AddButton(_middleButton, text, callback, buttonRole);
+    }
+
+    public void AddRightButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
+    {
+        AddButton(_rightButton, text, callback, buttonRole);
+    }
+
+    public override void Reset()
+    {
+        base.Reset();
+        HideButton(_middleButton);
+        HideButton(_rightButton);
+    }
+}

@@ -7,34 +7,14 @@ using UnityEngine.UI;
 /// Edits a sequence's name, duration and format. The Execute answer (Apply, Enter) runs
 /// ModifySequenceSettings with the fields' values; the Escape answer changes nothing.
 /// </summary>
-public class SequenceSettingsManager : PopupWindowManager
+public class SequenceSettingsManager : PopupWindowManager<SequenceSettingsManager>
 {
     [SerializeField] private InputField _nameInputField;
     [SerializeField] private InputField _durationInputField;
     [SerializeField] private FXUIDropdown _formatDropdown;
 
-    [SerializeField] private Button _middleButton;
-    [SerializeField] private Button _rightButton;
-
     private SequenceModel _sequenceModel;
     private Format _format;
-
-    private static SequenceSettingsManager _instance;
-
-    /// <summary>
-    /// Null when the scene holds no active SequenceSettingsManager.
-    /// </summary>
-    public static SequenceSettingsManager Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<SequenceSettingsManager>();
-            }
-            return _instance;
-        }
-    }
 
     public void SetSequenceModel(SequenceModel sequenceModel)
     {
@@ -49,23 +29,6 @@ public class SequenceSettingsManager : PopupWindowManager
         {
             _format = SequenceAsset.GetFormatFromCallbackString(callbackString);
         });
-    }
-
-    public void AddMiddleButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        AddButton(_middleButton, text, callback, buttonRole);
-    }
-
-    public void AddRightButton(string text, Action<ButtonRole> callback, ButtonRole buttonRole)
-    {
-        AddButton(_rightButton, text, callback, buttonRole);
-    }
-
-    public override void Reset()
-    {
-        base.Reset();
-        HideButton(_middleButton);
-        HideButton(_rightButton);
     }
 
     /// <summary>

@@ -72,7 +72,7 @@ public class TrackModel {
 	}
 	
 	/// <summary>
-	/// The Master track takes Banking alone; other tracks take the modifiers an item takes.
+	/// A track takes the modifiers an item takes.
 	/// </summary>
 	public bool IsModifierModelSupported(Type type) {
 		List<Type> supportedModifierModelTypes = new List<Type> {
@@ -81,9 +81,6 @@ public class TrackModel {
 			typeof(MultiplierModifierModel),
 			typeof(SmoothModifierModel)
 		};
-		if (DestinationDimension == DestinationDimension.Master) {
-			supportedModifierModelTypes = new List<Type> { typeof(BankingModifierModel) };
-		}
 		return supportedModifierModelTypes.Contains(type);
 	}
 	

@@ -91,7 +91,7 @@ public class AssetJobTests
         Assert.All(shapes, s => { Assert.InRange(s.PositionList.Count, 599, 601); Assert.Equal(s.PositionList.Count, s.TimeList.Count); Near(1 / 60f, s.TimeList[1]); });
 
         List<Vector2> spiral = shapes[0].PositionList, circle = shapes[1].PositionList, sin = shapes[2].PositionList;
-        Assert.All(circle, v => Near(2, v.magnitude));
+        Assert.All(circle, v => Near(2, ((Vector3)v).magnitude));
         Assert.Equal(new Vector2(2, 0), circle[0]);
         Near(-4, sin[0].x);
         Near(-3, sin[75].x);
@@ -99,7 +99,7 @@ public class AssetJobTests
         Assert.All(sin, v => Assert.InRange(v.y, -0.5001f, 0.5001f));
         float theta = Mathf.PI * 3 / 360 * 599;
         Near(0.1f, spiral[0].x);
-        Near(0.1f + 0.2f * theta, spiral[599].magnitude);
+        Near(0.1f + 0.2f * theta, ((Vector3)spiral[599]).magnitude);
 
         Player.Run("key ctrl+z");
         Assert.Equal(new[] { "Circle", "Sin Curve" }, Names);
@@ -148,6 +148,9 @@ public class AssetJobTests
         {
             string dialog = Player.Run($"wait 1\nclick {AssetsContent}{row}\nkey delete\ndump Canvas/Dialog");
             Assert.Contains("Title \"Unable to delete assets\"", dialog);
+            Assert.Contains("Right - Button\n    Text \"OK\"", dialog.Replace("\r", ""));
+            Assert.DoesNotContain("Left - Button", dialog);
+            Assert.DoesNotContain("Middle - Button", dialog);
             Assert.Equal(new[] { "Circle", "Sequence 1" }, Names);
             Assert.Contains("Dialog [hidden]", Player.Run("key return\ndump Canvas/Dialog"));
         }

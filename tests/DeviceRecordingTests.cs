@@ -10,10 +10,13 @@ public class DeviceRecordingTests
 {
     const string Busy = "More than one device is trying to record at the same time.";
 
+    /// <summary>The address the server binds and discovery sends to: NETWORK_ADDRESS, loopback when unset.</summary>
+    static readonly IPAddress Address = IPAddress.Parse(Environment.GetEnvironmentVariable("NETWORK_ADDRESS") is { Length: > 0 } text ? text : "127.0.0.1");
+
     [Fact]
     public void DeviceIsGreetedEveryDeviceHearsOfItAndDiscoveryAnnouncesTheServer()
     {
-        using UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+        using UdpClient udp = new UdpClient(new IPEndPoint(Address, 0));
         int port = Boot(((IPEndPoint)udp.Client.LocalEndPoint).Port);
         using Device a = new Device(port);
         Assert.Equal("Thanks for joining!", a.ReadMessage());
@@ -101,7 +104,7 @@ public class DeviceRecordingTests
     /// <summary>Boots the scene with FXServer on a free port (and discovery on udpPort), set before its Start listens.</summary>
     static int Boot(int udpPort = 0)
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        TcpListener probe = new TcpListener(Address, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
@@ -111,7 +114,7 @@ public class DeviceRecordingTests
             Host.Tick -= set;
             FXServer server = UnityEngine.Object.FindObjectOfType<FXServer>();
             UI.Set(server, "_port", port);
-            if (udpPort > 0) server.GetComponent<FXNetworkDiscovery>().broadcastPort = udpPort;
+            if (udpPort > 0) UI.Set(server.GetComponent<FXNetworkDiscovery>(), "m_BroadcastPort", udpPort);
         };
         Host.Tick += set;
         TestScene.Boot();
@@ -131,7 +134,7 @@ public class DeviceRecordingTests
         }
     }
 
-    /// <summary>A loopback device speaking the README's wire format.</summary>
+    /// <summary>A device speaking the README's wire format.</summary>
     sealed class Device : IDisposable
     {
         readonly TcpClient _client = new TcpClient { NoDelay = true };
@@ -139,7 +142,7 @@ public class DeviceRecordingTests
 
         public Device(int port)
         {
-            _client.Connect(IPAddress.Loopback, port);
+            _client.Connect(Address, port);
             _client.ReceiveTimeout = 5000;
             _reader = new BinaryReader(_client.GetStream());
         }

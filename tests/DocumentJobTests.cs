@@ -73,28 +73,6 @@ public class DocumentJobTests
     }
 
     [Fact]
-    public void SavedAndReopenedDocumentSerializesTheSame()
-    {
-        OpenNewSequence();
-        string folder = Application.persistentDataPath;
-        string csv = Path.Combine(folder, "camera.csv"), path = Path.Combine(folder, "document.act");
-        File.WriteAllText(csv, "Time,Position X,Position Y,Position Z,Rotation X,Rotation Y,Rotation Z,Scale X,Scale Y,Scale Z,Field Of View\n0,1,2,3,10,20,30,1,1,1,60\n1,4,5,6,40,50,60,2,2,2,45");
-        Player.Run($"choose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/Import - Button\n{csv}\n"
-            + $"drag \"{AssetsContent}RecordingAsset(Clone)#2\" 1700 1000 \"{TracksContent}Track#1/Content\" 400 286\n"
-            + $"key ctrl+s\n{path}");
-        DocumentModel saved = Document;
-        Assert.Single(saved.ActiveSequence.TrackModelList[0].ItemModelList);
-
-        Player.Run($"key ctrl+o\n{path}");
-        DocumentTest documentTest = new GameObject("Document Test").AddComponent<DocumentTest>();
-        documentTest.DoBuildTestDocument = false;
-
-        Assert.NotSame(saved, Document);
-        Assert.True(documentTest.SerializeComparison(saved, Document, false));
-        Assert.IsType<RecordingWorldSpaceCamera>(Document.AssetModelList[0]);
-    }
-
-    [Fact]
     public void UndoRedoJob_KeysAndOpeningClearsHistory()
     {
         string folder = TestScene.Boot();

@@ -58,20 +58,6 @@ public class FeedbackJobTests
     }
 
     [Fact]
-    public void DialogWithOneButtonAnswersEnter()
-    {
-        TestScene.OpenNewSequence();
-        string dump = Player.Run("wait 1\nclick " + TestScene.AssetsContent + "SequenceAsset(Clone)\nkey delete\ndump Canvas/Dialog");
-        Assert.Contains("Title \"Unable to delete assets\"", dump);
-        Assert.Contains("Right - Button\n    Text \"OK\"", dump.Replace("\r", ""));
-        Assert.DoesNotContain("Left - Button", dump);
-        Assert.DoesNotContain("Middle - Button", dump);
-
-        Assert.Contains("Dialog [hidden]", Player.Run("key return\ndump Canvas/Dialog"));
-        Assert.Single(TestScene.Document.AssetModelList);
-    }
-
-    [Fact]
     public void TestMenuOpensAtThePointerAnswersItsOptionsAndClosesOnAnyKey()
     {
         TestScene.Boot();

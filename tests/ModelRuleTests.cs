@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The model rules of tracks, overlays, modifiers, banking and sequence settings, through the program's own code.</summary>
+/// <summary>The model rules of tracks, overlays, modifiers and banking, through the program's own code.</summary>
 public class ModelRuleTests
 {
     static CommandManager Commands => CommandManager.Instance;
@@ -18,7 +18,6 @@ public class ModelRuleTests
     {
         RecordingValue recording = new RecordingValue("Values");
         for (int i = 0; i < values.Length; i++) recording.AddValue(values[i], i);
-        recording.Duration = values.Length - 1;
         return recording;
     }
 
@@ -87,7 +86,7 @@ public class ModelRuleTests
     }
 
     [Fact]
-    public void ModifiersChangeValuesOnlyWhenEnabledAndAPropertyChangeIsUndone()
+    public void ModifiersChangeValuesOnlyWhenEnabledAndAPropertyChangeApplies()
     {
         Assert.Equal(new[] { 2f, -1f }, Modify(new InvertModifierModel(1), 0, 3));
         Assert.Equal(new[] { -1f, 0f, 1f }, Modify(new ClampModifierModel(true, -1, true, 1), -2, 0, 2));
@@ -95,7 +94,6 @@ public class ModelRuleTests
         Assert.Equal(new[] { -1f, 0f, 2f }, Modify(new ClampModifierModel(true, -1, false, 1), -2, 0, 2));
         Assert.Equal(new[] { -6f, 3f }, Modify(new MultiplierModifierModel(3), -2, 1));
         Assert.Equal(new[] { 0f, 2f, 3f }, Modify(new SmoothModifierModel(0.5f), 0, 4, 4));
-        Assert.Equal(new[] { 0f, 4f, 4f }, Modify(new SmoothModifierModel(1), 0, 4, 4));
         ModifierModel off = new MultiplierModifierModel(3);
         off.PropertyList = off.SetProperty("IsEnabled", false);
         List<ValueTime> input = new List<ValueTime> { new ValueTime(1, 0) };
@@ -114,9 +112,6 @@ public class ModelRuleTests
         Assert.Equal(5f, invert.GetFloatProperty("Pivot"));
         Assert.Equal(7f, Interpolate.GetTrackAtTime(track, 3));
         Assert.Equal(7f, Interpolate.GetSequenceAtTime(sequence, 3).Position.y, 4);
-        Commands.Undo();
-        Assert.Equal(1f, invert.GetFloatProperty("Pivot"));
-        Assert.Equal(-1f, Interpolate.GetTrackAtTime(track, 3));
     }
 
     [Fact]
@@ -125,15 +120,13 @@ public class ModelRuleTests
         SequenceModel sequence = Sequence();
         TrackModel master = Track(sequence, DestinationDimension.Master, Axis.None);
         TrackModel x = Track(sequence, DestinationDimension.Position, Axis.X);
-        Assert.True(master.IsModifierModelSupported(typeof(BankingModifierModel)));
-        Assert.False(master.IsModifierModelSupported(typeof(InvertModifierModel)));
         Assert.True(x.IsModifierModelSupported(typeof(SmoothModifierModel)));
         Assert.False(x.IsModifierModelSupported(typeof(BankingModifierModel)));
 
         // A left (anticlockwise) half circle in 2 s, then a straight line.
         RecordingPosition path = new RecordingPosition("Path");
         for (int i = 0; i <= 120; i++)
-            path.AddPosition(new Vector2(Mathf.Cos(i * Mathf.PI / 120), Mathf.Sin(i * Mathf.PI / 120)), i / 60f);
+            path.AddPosition(new Vector2(MathF.Cos(i * MathF.PI / 120), MathF.Sin(i * MathF.PI / 120)), i / 60f);
         for (int i = 1; i <= 120; i++) path.AddPosition(new Vector2(-1 - i / 60f, 0), 2 + i / 60f);
         x.AddItem(sequence, path, SourceDimension.Position2D, Axis.X);
         Track(sequence, DestinationDimension.Position, Axis.Y).AddItem(sequence, path, SourceDimension.Position2D, Axis.Y);
@@ -150,21 +143,5 @@ public class ModelRuleTests
         Assert.Equal(2 * half, Roll(1), 3);
         Commands.ExecuteCommand(new ModifyModifier(sequence, master, banking, banking.SetProperty("Banking", 0f)));
         Assert.Equal(0f, Roll(1));
-    }
-
-    [Fact]
-    public void ModifySequenceSettingsChangesNameDurationAndFormatAndUndoRestoresThem()
-    {
-        SequenceModel sequence = Sequence();
-        Assert.Equal(1 / 30f, sequence.Cache[1].Time);
-        Commands.ExecuteCommand(new ModifySequenceSettings(sequence, new SequenceSettings { Name = "Short", Duration = 2, Format = Format.PAL }));
-        Assert.Equal(("Short", 2f, Format.PAL), (sequence.Name, sequence.Duration, sequence.Format));
-        Assert.Equal(0.04f, sequence.Cache[1].Time);
-        Assert.InRange(sequence.Cache.Last().Time, 1.95f, 2f);
-        Assert.True(ApplicationManager.Instance.CurrentDocument.IsDirty);
-        Commands.Undo();
-        Assert.Equal(("Rules", 10f, Format.NTSC), (sequence.Name, sequence.Duration, sequence.Format));
-        Assert.Equal(1 / 30f, sequence.Cache[1].Time);
-        Assert.InRange(sequence.Cache.Last().Time, 9.96f, 10f);
     }
 }

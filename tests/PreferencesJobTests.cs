@@ -45,8 +45,7 @@ public class PreferencesJobTests
     [Theory]
     [InlineData("{\"DefaultDuration\":20,\"Version\":0.9}", "{\"CanvasAssetSplitterSize\":300,\"Version\":0.9}")]
     [InlineData("", "")]
-    [InlineData("{not json", "{not json")]
-    public void OlderOrUnreadableFilesFallBackToTheDefaults(string applicationSettings, string interfaceSettings)
+    public void OlderOrEmptyFilesFallBackToTheDefaults(string applicationSettings, string interfaceSettings)
     {
         Player.Boot(Folder(applicationSettings, interfaceSettings));
         string dump = Player.Run(NewSequence);

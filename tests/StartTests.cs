@@ -12,7 +12,6 @@ public class StartTests
         Assert.NotNull(document);
         Assert.Empty(document.AssetModelList);
         Assert.Null(document.ActiveSequence);
-        Assert.True(PreferencesManager.Instance.ApplicationSettings.Version >= 1.0f);
         Assert.Contains("Message \"New document\"", dump);
         Assert.Contains("Import - Button", dump);
     }

@@ -1,10 +1,8 @@
 // Stands in for UNET's NetworkDiscovery: UDP datagrams to NETWORK_ADDRESS (loopback by default), never a broadcast address.
 using System;
-using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace UnityEngine.Networking
 {
@@ -17,14 +15,11 @@ namespace UnityEngine.Networking
         IPAddress _address;
         Socket _socket;
         long _nextSend;
-        readonly ConcurrentQueue<string[]> _received = new ConcurrentQueue<string[]>();
 
-        public int broadcastPort { get { return m_BroadcastPort; } set { m_BroadcastPort = value; } }
         public string broadcastData { get { return m_BroadcastData; } set { m_BroadcastData = value; } }
         public bool showGUI { get { return m_ShowGUI; } set { m_ShowGUI = value; } }
         public bool running { get; private set; }
         public bool isServer { get; private set; }
-        public bool isClient { get; private set; }
 
         public bool Initialize()
         {
@@ -32,22 +27,12 @@ namespace UnityEngine.Networking
             return _address != null;
         }
 
-        // Sends broadcastData as UTF-8 to NETWORK_ADDRESS:broadcastPort once a second, from Host.Tick.
+        // Sends broadcastData as UTF-8 to NETWORK_ADDRESS:m_BroadcastPort once a second, from Host.Tick.
         public bool StartAsServer()
         {
             if (!Open(0)) return false;
             isServer = true;
             _nextSend = Environment.TickCount64;
-            return true;
-        }
-
-        // Receives on NETWORK_ADDRESS:broadcastPort (address reuse); OnReceivedBroadcast runs in Host.Tick.
-        public bool StartAsClient()
-        {
-            if (!Open(m_BroadcastPort)) return false;
-            isClient = true;
-            Socket socket = _socket;
-            new Thread(() => Receive(socket)) { IsBackground = true, Name = "NetworkDiscovery receive" }.Start();
             return true;
         }
 
@@ -81,19 +66,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        void Receive(Socket socket)
-        {
-            byte[] buffer = new byte[65536];
-            EndPoint from = new IPEndPoint(_address.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
-            while (true)
-            {
-                int count;
-                try { count = socket.ReceiveFrom(buffer, ref from); }
-                catch (Exception) { return; }
-                _received.Enqueue(new[] { ((IPEndPoint)from).Address.ToString(), Encoding.UTF8.GetString(buffer, 0, count) });
-            }
-        }
-
         void Tick()
         {
             if (this == null)
@@ -107,12 +79,6 @@ namespace UnityEngine.Networking
                 try { _socket.SendTo(Encoding.UTF8.GetBytes(m_BroadcastData ?? ""), new IPEndPoint(_address, m_BroadcastPort)); }
                 catch (SocketException e) { Debug.LogError("NetworkDiscovery send failed: " + e.Message); }
             }
-            string[] datagram;
-            while (isClient && _received.TryDequeue(out datagram))
-            {
-                try { OnReceivedBroadcast(datagram[0], datagram[1]); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
         }
 
         public void StopBroadcast()
@@ -120,7 +86,7 @@ namespace UnityEngine.Networking
             Host.Tick -= Tick;
             if (_socket != null) _socket.Close();
             _socket = null;
-            running = isServer = isClient = false;
+            running = isServer = false;
         }
 
         public virtual void OnReceivedBroadcast(string fromAddress, string data)
