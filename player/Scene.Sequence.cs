@@ -1,6 +1,7 @@
 // Builds the timeline, modifier, playback and 3D view parts of the scene with their prefabs.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -8,16 +9,31 @@ public static partial class Scene
 {
     const float TrackHeight = 40;
 
-    static void BuildSequenceParts(GameObject canvas)
+    static void BuildSequenceParts(GameObject upper, GameObject lower)
     {
-        // Below the upper area (y 424-1056): playback bar y 376-416, timeline y 24-376, modifiers at the right;
+        // Lower: the Timeline column (playback bar y 376-416 over the sequence editor y 24-376) and the modifiers at the right;
         // the 3D view between the drawing canvas and the asset panel.
         GameObject poolPrefab = Prefab("ObjectPool");
         poolPrefab.AddComponent<ObjectPool>();
-        BuildSequenceManager(UI.Node("SequenceManager", canvas, 0, 24, 1440, 352), poolPrefab);
-        BuildModifierManager(UI.Node("ModifierManager", canvas, 1440, 24, 480, 392), poolPrefab);
-        BuildTemporalManager(UI.Node("TemporalManager", canvas, 0, 376, 1440, 40));
-        BuildViewManager(UI.Node("ViewManager", canvas, 644, 424, 872, 632));
+        GameObject timeline = UI.Node("Timeline", lower, 0, 0, 1440, 392);
+        Group<VerticalLayoutGroup>(timeline);
+        Layout(timeline).flexibleWidth = 1;
+        BuildSequenceManager(UI.Node("SequenceManager", timeline, 0, 0, 1440, 352), poolPrefab);
+        BuildModifierManager(UI.Node("ModifierManager", lower, 1444, 0, 476, 392), poolPrefab);
+        GameObject temporal = UI.Node("TemporalManager", timeline, 0, 352, 1440, 40);
+        Layout(temporal).preferredHeight = 40;
+        temporal.transform.SetAsFirstSibling();
+        BuildTemporalManager(temporal);
+        GameObject view = UI.Node("ViewManager", upper, 640, 0, 876, 632);
+        Layout(view).flexibleWidth = 1;
+        BuildViewManager(view);
+    }
+
+    /// <summary>A row that the list's vertical layout group stacks: height high, as wide as the list.</summary>
+    static void Rows(GameObject row, float height)
+    {
+        Layout(row).preferredHeight = height;
+        Layout(row).flexibleWidth = 1;
     }
 
     static T At<T>(T c, float x, float y, float w, float h) where T : Component
@@ -64,6 +80,7 @@ public static partial class Scene
     {
         // Prefabs: track, track title, item with its In and Out handles, drop item.
         GameObject track = Row("Track", Prefabs, TrackHeight);
+        Rows(track, TrackHeight);
         Image trackImage = track.AddComponent<Image>();
         DropZone dropZone = track.AddComponent<DropZone>();
         dropZone.DropList = new List<DragDropObjectType>() { DragDropObjectType.RecordingAsset };
@@ -73,6 +90,7 @@ public static partial class Scene
         sequenceTrack.Content = UI.Node("Content", track);
 
         GameObject title = Row("Title", Prefabs, TrackHeight);
+        Rows(title, TrackHeight);
         SequenceTrackTitle sequenceTrackTitle = title.AddComponent<SequenceTrackTitle>();
         UI.Set(sequenceTrackTitle, "_backgroundImage", title.AddComponent<Image>());
         UI.Set(sequenceTrackTitle, "_nameText", UI.Text("Name - Text", title));
@@ -107,8 +125,11 @@ public static partial class Scene
         UI.Set(sequenceDropItem, "_overlayIcon", Icon("Overlay"));
         Indicators(sequenceDropItem, dropItem);
 
-        // Header: name, new-track menu, tools, snapping, settings.
-        GameObject header = UI.Node("Header", seq, 0, 312, 1440, 40);
+        // Header: name, new-track menu, tools, snapping, settings; below it the titles, the sequence splitter and the tracks.
+        Group<HorizontalLayoutGroup>(seq).padding.top = 40;
+        GameObject header = UI.Node("Header", seq);
+        UI.Anchor(header, new Vector2(0, 1), Vector2.one, new Vector2(0, -40), Vector2.zero);
+        Layout(header).ignoreLayout = true;
         Text nameText = At(UI.Text("Name - Text", header), 0, 0, 240, 40);
         FXUIDropdown newTrack = MenuDropdown("New Track - Dropdown", header, "Add Track");
         At(newTrack, 240, 0, 240, 40);
@@ -124,19 +145,32 @@ public static partial class Scene
         Toggle snapping = At(UI.Toggle("Snapping - Toggle", header, "Snapping", true), 920, 0, 140, 40);
         Button settings = At(UI.Button("Settings - Button", header, "Settings"), 1080, 0, 120, 40);
 
-        // Titles column, timeline viewport, ruler with the playhead, magnification bar.
-        ScrollRect titles = UI.ScrollRect("Titles - ScrollView", UI.Node("Titles", seq, 0, 20, 240, 262), true);
-        GameObject tracksArea = UI.Node("Tracks", seq, 240, 20, 1200, 262);
-        ScrollRect tracks = UI.ScrollRect("Tracks - ScrollView", tracksArea, true);
-        Image playhead = UI.Image("Playhead", tracksArea);
-        UI.Anchor(playhead.gameObject, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(2, 0));
-        GameObject ruler = UI.Node("Time Ruler", seq, 240, 282, 1200, 30);
+        // Titles column (level with the viewport), tracks column: ruler with the playhead, timeline viewport, magnification bar.
+        GameObject titlesArea = UI.Node("Titles", seq, 0, 0, 236, 312);
+        Layout(titlesArea).flexibleWidth = 1;
+        HorizontalOrVerticalLayoutGroup titlesGroup = Group<VerticalLayoutGroup>(titlesArea);
+        titlesGroup.padding.top = 30;
+        titlesGroup.padding.bottom = 20;
+        ScrollRect titles = UI.ScrollRect("Titles - ScrollView", titlesArea, true);
+        Layout(titles.gameObject).flexibleHeight = 1;
+        GameObject tracksArea = UI.Node("Tracks", seq, 240, 0, 1200, 312);
+        Group<VerticalLayoutGroup>(tracksArea);
+        GameObject ruler = UI.Node("Time Ruler", tracksArea, 0, 282, 1200, 30);
+        Layout(ruler).preferredHeight = 30;
         ruler.AddComponent<Image>();
         Image playheadOverlay = UI.Image("Playhead Overlay", ruler);
         UI.Anchor(playheadOverlay.gameObject, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(2, 0));
+        ScrollRect tracks = UI.ScrollRect("Tracks - ScrollView", tracksArea, true);
+        Layout(tracks.gameObject).flexibleHeight = 1;
+        Image playhead = UI.Image("Playhead", tracksArea);
+        UI.Anchor(playhead.gameObject, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(2, 0));
+        Layout(playhead.gameObject).ignoreLayout = true;
 
-        Scrollbar magnification = UI.Scrollbar("Magnification - Scrollbar", seq, false);
-        UI.Place(magnification.gameObject, 240, 0, 1200, 20);
+        // The timeline's horizontal scrollbar: the scroll view sets its handle from the content and viewport.
+        Scrollbar magnification = UI.Scrollbar("Magnification - Scrollbar", tracksArea, false);
+        UI.Place(magnification.gameObject, 0, 0, 1200, 20);
+        Layout(magnification.gameObject).preferredHeight = 20;
+        tracks.horizontalScrollbar = magnification;
         GameObject slidingHandle = magnification.transform.Find("Sliding Area/Handle").gameObject;
         GameObject leftHandle = UI.Image("Left Handle", slidingHandle).gameObject;
         UI.Anchor(leftHandle, Vector2.zero, new Vector2(0, 1), Vector2.zero, new Vector2(10, 0), new Vector2(0, 0.5f));
@@ -144,6 +178,10 @@ public static partial class Scene
         UI.Anchor(rightHandle, new Vector2(1, 0), Vector2.one, new Vector2(-10, 0), Vector2.zero, new Vector2(1, 0.5f));
 
         SequenceManager sm = seq.AddComponent<SequenceManager>();
+        // A resized track area rescales the timeline.
+        UnityEvent resized = new UnityEvent();
+        resized.AddPersistentListener(sm, "RefreshScale");
+        UI.Set(tracksArea.AddComponent<RectTransformChanged>(), "_rectTransformDimensionsChange", resized);
         UI.Trigger(ruler, EventTriggerType.PointerDown, sm, "OnTemporalPointerDown");
         UI.Trigger(ruler, EventTriggerType.BeginDrag, sm, "OnBeginTemporalDrag");
         UI.Trigger(ruler, EventTriggerType.Drag, sm, "OnTemporalDrag");
@@ -181,6 +219,7 @@ public static partial class Scene
         foreach (var (type, cls) in rows)
         {
             GameObject row = Row(cls.Name, Prefabs, 60);
+            Rows(row, 60);
             Image background = row.AddComponent<Image>();
             Modifier m = (Modifier)row.AddComponent(cls);
             UI.Set(m, "_backgroundImage", background);
@@ -211,8 +250,11 @@ public static partial class Scene
             prefabList.Add(entry);
         }
 
-        FXUIDropdown newModifier = At(MenuDropdown("New Modifier - Dropdown", mod, "Add Modifier"), 0, 352, 240, 40);
-        ScrollRect list = UI.ScrollRect("Modifiers - ScrollView", UI.Node("List", mod, 0, 0, 480, 352));
+        FXUIDropdown newModifier = MenuDropdown("New Modifier - Dropdown", mod, "Add Modifier");
+        UI.Anchor(newModifier.gameObject, new Vector2(0, 1), new Vector2(0, 1), new Vector2(0, -40), new Vector2(240, 0));
+        GameObject listArea = UI.Node("List", mod);
+        UI.Stretch(listArea, 40);
+        ScrollRect list = UI.ScrollRect("Modifiers - ScrollView", listArea);
 
         ModifierManager mm = mod.AddComponent<ModifierManager>();
         List<ModifierType> common = new List<ModifierType>() { ModifierType.Invert, ModifierType.Clamp, ModifierType.Multiplier, ModifierType.Smooth };
@@ -253,10 +295,14 @@ public static partial class Scene
 
     static void BuildViewManager(GameObject view)
     {
-        GameObject panel = UI.Node("View", view, 0, 0, 872, 592);
+        // Top-left: the camera dropdown and reset button; the view fills the rest but a 4 px gap at the left.
+        GameObject panel = UI.Node("View", view);
+        UI.Anchor(panel, Vector2.zero, Vector2.one, new Vector2(4, 0), new Vector2(0, -40));
         panel.AddComponent<Image>();
-        FXUIDropdown camera = At(UI.Dropdown("Camera - Dropdown", view), 0, 592, 240, 40).GetComponent<FXUIDropdown>();
-        Button reset = At(UI.Button("Reset Camera - Button", view, "Reset Camera"), 250, 592, 140, 40);
+        FXUIDropdown camera = UI.Dropdown("Camera - Dropdown", view).GetComponent<FXUIDropdown>();
+        UI.Anchor(camera.gameObject, new Vector2(0, 1), new Vector2(0, 1), new Vector2(4, -40), new Vector2(244, 0));
+        Button reset = UI.Button("Reset Camera - Button", view, "Reset Camera");
+        UI.Anchor(reset.gameObject, new Vector2(0, 1), new Vector2(0, 1), new Vector2(254, -40), new Vector2(394, 0));
         GameObject gizmo = new GameObject();
         gizmo.name = "Gizmo";
 

@@ -1,7 +1,8 @@
 // The scene, built in code as the editor would save it: managers, their UI, prefabs and scene data.
-// Screen layout (pixels from the bottom-left, 1920x1080): status bar y 0-24, menu bar y 1056-1080, drawing canvas x 0-640 and
-// asset panel x 1520-1920 over y 424-1056, vertical splitter y 420-424; BuildSequenceParts places the sequence editor below
-// it and the 3D view between canvas and assets.
+// Screen layout (pixels from the bottom-left, 1920x1080), laid out by the canvas's vertical layout group: menu bar y 1056-1080;
+// Upper y 424-1056: drawing canvas x 0-640, 3D view, asset splitter x 1516-1520, asset panel x 1520-1920; vertical splitter
+// y 420-424; Lower y 24-416: the playback bar over the sequence editor, the modifier splitter and the modifiers (x 1444-1920);
+// status bar y 0-24. The splitters resize the panels through their LayoutElements.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -88,7 +89,14 @@ public static partial class Scene
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<CanvasScaler>();
         canvas.AddComponent<RetinaScaler>();
-        GameObject background = UI.Image("Background", canvas, true).gameObject;
+        Group<VerticalLayoutGroup>(canvas);
+        Layout(UI.Image("Background", canvas, true).gameObject).ignoreLayout = true;
+        GameObject upper = UI.Node("Upper", canvas, 0, 424, Width, 632), lower = UI.Node("Lower", canvas, 0, 24, Width, 396);
+        Group<HorizontalLayoutGroup>(upper);
+        Layout(upper).flexibleHeight = 1;
+        // The 4 px gap between the playback bar and the vertical splitter; Lower is as high as the playback bar and the sequence editor.
+        Group<HorizontalLayoutGroup>(lower).padding.top = 4;
+        Layout(lower).flexibleHeight = 0;
 
         CommandManager commandManager = Manager<CommandManager>();
         PreferencesManager preferencesManager = Manager<PreferencesManager>();
@@ -104,18 +112,24 @@ public static partial class Scene
         BuildStatusBar(canvas);
         BuildContextualMenu();
         BuildCursors();
-        BuildDrawingCanvas(canvas);
-        BuildAssetPanel(canvas);
+        BuildDrawingCanvas(upper);
+        BuildAssetPanel(upper);
         BuildDialog(canvas);
         BuildSequenceSettings(canvas);
 
-        BuildSequenceParts(canvas);
+        BuildSequenceParts(upper, lower);
 
         // Splitters resize the panel to their right (width) or below them (height), as FXUISplitter computes.
-        UI.Set(preferencesManager, "_canvasAssetSplitter", Splitter("Canvas Asset Splitter", canvas, "Asset Panel", 1516, 424, 4, 632, true));
-        UI.Set(preferencesManager, "_assetPropertiesSplitter", Splitter("Asset Properties Splitter", canvas, "ModifierManager", 1436, 24, 4, 392, true));
-        UI.Set(preferencesManager, "_verticalSplitter", Splitter("Vertical Splitter", canvas, "SequenceManager", 0, 420, Width, 4, false));
-        UI.Set(preferencesManager, "_sequenceSplitter", Splitter("Sequence Splitter", canvas, "SequenceManager/Tracks", 236, 44, 4, 262, true));
+        UI.Set(preferencesManager, "_canvasAssetSplitter", Splitter("Canvas Asset Splitter", upper, "Asset Panel", 1516, 0, 4, 632, true));
+        UI.Set(preferencesManager, "_assetPropertiesSplitter", Splitter("Asset Properties Splitter", lower, "ModifierManager", 1440, 0, 4, 392, true));
+        UI.Set(preferencesManager, "_verticalSplitter", Splitter("Vertical Splitter", canvas, "Lower/Timeline/SequenceManager", 0, 420, Width, 4, false));
+        GameObject sequence = lower.transform.Find("Timeline/SequenceManager").gameObject;
+        UI.Set(preferencesManager, "_sequenceSplitter", Splitter("Sequence Splitter", sequence, "Tracks", 236, 0, 4, 312, true));
+        // The layout groups' order, from the left or the top; the others ignore layout.
+        Order(canvas, "Menu Bar", "Upper", "Vertical Splitter", "Lower", "Status Bar");
+        Order(upper, "Canvas Panel", "ViewManager", "Canvas Asset Splitter", "Asset Panel");
+        Order(lower, "Timeline", "Asset Properties Splitter", "ModifierManager");
+        Order(sequence, "Titles", "Sequence Splitter", "Tracks");
 
         // Created last, so its Start (which opens the new document) runs after every other manager's Start.
         ApplicationManager applicationManager = Manager<ApplicationManager>();
@@ -131,23 +145,45 @@ public static partial class Scene
         Object.DestroyImmediate(scene);
     }
 
-    /// <summary>A splitter whose drag resizes the preferred width (isWidth) or height of the canvas child at panelPath.</summary>
-    static FXUISplitter Splitter(string name, GameObject canvas, string panelPath, float x, float y, float w, float h, bool isWidth)
+    /// <summary>A splitter at (x, y) in parent whose drag resizes the preferred width (isWidth) or height of the panel at panelPath.</summary>
+    static FXUISplitter Splitter(string name, GameObject parent, string panelPath, float x, float y, float w, float h, bool isWidth)
     {
-        GameObject panel = canvas.transform.Find(panelPath).gameObject;
-        LayoutElement le = panel.AddComponent<LayoutElement>();
+        GameObject panel = parent.transform.Find(panelPath).gameObject;
+        LayoutElement le = Layout(panel);
         Rect r = UI.Rt(panel).rect;
-        if (isWidth) { le.flexibleHeight = 1; le.minWidth = 100; le.preferredWidth = r.width; }
-        else { le.flexibleWidth = 1; le.minHeight = 100; le.preferredHeight = r.height; }
-        FXUISplitter splitter = UI.Node(name, canvas, x, y, w, h).AddComponent<FXUISplitter>();
+        if (isWidth) { le.flexibleHeight = 1; le.flexibleWidth = 0; le.minWidth = 100; le.preferredWidth = r.width; }
+        else { le.flexibleWidth = 1; le.flexibleHeight = 0; le.minHeight = 100; le.preferredHeight = r.height; }
+        GameObject node = UI.Node(name, parent, x, y, w, h);
+        if (isWidth) Layout(node).preferredWidth = w; else Layout(node).preferredHeight = h;
+        FXUISplitter splitter = node.AddComponent<FXUISplitter>();
         UI.Set(splitter, "_resizeLayout", le);
         UI.Set(splitter, "_isHorizontal", !isWidth);
         return splitter;
     }
 
+    /// <summary>A layout group that sizes its children along its direction from their preferred and flexible sizes and fills them across.</summary>
+    static T Group<T>(GameObject go) where T : HorizontalOrVerticalLayoutGroup
+    {
+        T group = go.AddComponent<T>();
+        group.childForceExpandWidth = group is VerticalLayoutGroup;
+        group.childForceExpandHeight = group is HorizontalLayoutGroup;
+        return group;
+    }
+
+    static LayoutElement Layout(GameObject go)
+    {
+        return go.GetComponent<LayoutElement>() ?? go.AddComponent<LayoutElement>();
+    }
+
+    static void Order(GameObject parent, params string[] names)
+    {
+        for (int i = 0; i < names.Length; i++) parent.transform.Find(names[i]).SetSiblingIndex(i);
+    }
+
     static void BuildMenuBar(GameObject canvas)
     {
         GameObject bar = UI.Node("Menu Bar", canvas, 0, 1056, Width, 24);
+        Layout(bar).preferredHeight = 24;
         bar.AddComponent<FXUIFill>();
         ContextualMenuButton menuButton = bar.AddComponent<ContextualMenuButton>();
         Button test = At(UI.Button("Test Menu - Button", bar, "Test Menu"), 0, 0, 120, 24);
@@ -160,6 +196,7 @@ public static partial class Scene
     {
         MessageManager messageManager = Manager<MessageManager>();
         GameObject bar = UI.Node("Status Bar", canvas, 0, 0, Width, 24);
+        Layout(bar).preferredHeight = 24;
         bar.AddComponent<FXUIFill>();
         Image icon = At(UI.Image("Message Icon", bar), 4, 4, 16, 16);
         Text text = At(UI.Text("Message", bar), 24, 0, Width - 24, 24);
@@ -175,6 +212,8 @@ public static partial class Scene
 
         GameObject item = Prefab("ContextualMenuItem");
         UI.Place(item, 0, 0, 240, 24);
+        Layout(item).preferredWidth = 240;
+        Layout(item).preferredHeight = 24;
         item.AddComponent<Image>();
         ContextualMenuItem menuItem = item.AddComponent<ContextualMenuItem>();
         Image indicator = At(UI.Image("Indicator", item), 4, 4, 16, 16);
@@ -186,6 +225,7 @@ public static partial class Scene
 
         GameObject divider = Prefab("ContextualMenuDivider");
         UI.Place(divider, 0, 0, 240, 9);
+        Layout(divider).preferredHeight = 9;
         UI.Set(divider.AddComponent<FXUISpacer>(), "_isHorizontal", true);
 
         GameObject menu = Prefab("ContextualMenu");
@@ -199,7 +239,9 @@ public static partial class Scene
         GameObject panel = UI.Node("Panel", menu);
         UI.Anchor(panel, new Vector2(0, 1), new Vector2(0, 1), new Vector2(0, -200), new Vector2(240, 0), new Vector2(0, 1));
         panel.AddComponent<Image>();
-        panel.AddComponent<VerticalLayoutGroup>();
+        Group<VerticalLayoutGroup>(panel);
+        ContentSizeFitter fitter = panel.AddComponent<ContentSizeFitter>();
+        fitter.horizontalFit = fitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         contextualMenu.RetinaScaler = scaler;
         UI.Set(contextualMenu, "_canvas", menuCanvas);
         UI.Set(contextualMenu, "_panel", panel);
@@ -222,12 +264,13 @@ public static partial class Scene
     }
 
     /// <summary>The pencil canvas: a panel with the scale dropdown and the drawing area whose EventTrigger feeds CanvasManager.</summary>
-    static void BuildDrawingCanvas(GameObject canvas)
+    static void BuildDrawingCanvas(GameObject upper)
     {
         CanvasManager canvasManager = Manager<CanvasManager>();
         CanvasLineManager lineManager = Manager<CanvasLineManager>();
 
-        GameObject panel = UI.Node("Canvas Panel", canvas, 0, 424, 640, 632);
+        GameObject panel = UI.Node("Canvas Panel", upper, 0, 0, 640, 632);
+        Layout(panel).preferredWidth = 640;
         panel.AddComponent<FXUIFill>();
         GameObject toolbar = UI.Node("Canvas Toolbar", panel);
         UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
@@ -250,6 +293,7 @@ public static partial class Scene
     {
         GameObject row = Prefab(name);
         UI.Anchor(row, new Vector2(0, 1), Vector2.one, new Vector2(0, -48), Vector2.zero, new Vector2(0.5f, 1));
+        Rows(row, 48);
         Image background = row.AddComponent<Image>();
         Asset asset = sequence ? (Asset)row.AddComponent<SequenceAsset>() : row.AddComponent<RecordingAsset>();
         Image thumbnail = At(UI.Image("Thumbnail", row), 4, 8, 32, 32);
@@ -274,12 +318,12 @@ public static partial class Scene
         return row;
     }
 
-    static void BuildAssetPanel(GameObject canvas)
+    static void BuildAssetPanel(GameObject upper)
     {
         AssetManager assetManager = Manager<AssetManager>();
         ShapeCreationManager shapeManager = Manager<ShapeCreationManager>();
 
-        GameObject panel = UI.Node("Asset Panel", canvas, 1520, 424, 400, 632);
+        GameObject panel = UI.Node("Asset Panel", upper, 1520, 0, 400, 632);
         panel.AddComponent<FXUIFill>();
         GameObject toolbar = UI.Node("Asset Toolbar", panel);
         UI.Anchor(toolbar, new Vector2(0, 1), Vector2.one, new Vector2(0, -32), Vector2.zero);
@@ -314,6 +358,7 @@ public static partial class Scene
     static void BuildDialog(GameObject canvas)
     {
         GameObject dialog = UI.Node("Dialog", canvas, 660, 390, 600, 300);
+        Layout(dialog).ignoreLayout = true;
         Canvas dialogCanvas = dialog.AddComponent<Canvas>();
         dialog.AddComponent<Image>();
         dialog.AddComponent<FXUIFill>();
@@ -340,6 +385,7 @@ public static partial class Scene
     static void BuildSequenceSettings(GameObject canvas)
     {
         GameObject window = UI.Node("Sequence Settings", canvas, 660, 390, 600, 300);
+        Layout(window).ignoreLayout = true;
         Canvas windowCanvas = window.AddComponent<Canvas>();
         window.AddComponent<Image>();
         window.AddComponent<FXUIFill>();

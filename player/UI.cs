@@ -153,7 +153,8 @@ public static class UI
         go.AddComponent<Image>();
         Scrollbar sb = go.AddComponent<Scrollbar>();
         GameObject area = Node("Sliding Area", go);
-        Image("Handle", area);
+        sb.handleRect = Rt(Image("Handle", area).gameObject);
+        if (vertical) sb.direction = UnityEngine.UI.Scrollbar.Direction.BottomToTop;
         return sb;
     }
 

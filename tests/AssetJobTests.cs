@@ -7,8 +7,8 @@ using static TestScene;
 /// <summary>Jobs 4 (import CSV), 7 (shapes), 8 (asset panel) and 9 (export recording), and the rules they rest on.</summary>
 public class AssetJobTests
 {
-    const string Shapes = "\"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
-    const string Import = "click Canvas/Asset Panel/Asset Toolbar/Import - Button\n";
+    const string Shapes = "\"Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
+    const string Import = "click Canvas/Upper/Asset Panel/Asset Toolbar/Import - Button\n";
     const string Transform = "Time,Position X,Position Y,Position Z,Rotation X,Rotation Y,Rotation Z,Scale X,Scale Y,Scale Z";
     const string Track1 = "\"" + TracksContent + "Track#1/Content\" 400 286";
 
@@ -29,7 +29,7 @@ public class AssetJobTests
     {
         string folder = TestScene.Boot();
         string csv = Csv(folder, "values.csv", "Time,Value|0,1.5|0.5,2|1,-3");
-        string dump = Player.Run($"{Import}{csv}\ndump Canvas/Asset Panel/Assets");
+        string dump = Player.Run($"{Import}{csv}\ndump Canvas/Upper/Asset Panel/Assets");
 
         RecordingValue recording = Assert.IsType<RecordingValue>(Assert.Single(Document.AssetModelList));
         Assert.Equal("values.csv", recording.Name);
@@ -111,10 +111,10 @@ public class AssetJobTests
     public void AssetPanelJob_SortSelectRenameSequenceActivateDelete()
     {
         TestScene.Boot();
-        Player.Run($"choose {Shapes} \"Sin Curve\"\nchoose {Shapes} Circle\nclick Canvas/Asset Panel/Asset Toolbar/New Sequence - Button");
+        Player.Run($"choose {Shapes} \"Sin Curve\"\nchoose {Shapes} Circle\nclick Canvas/Upper/Asset Panel/Asset Toolbar/New Sequence - Button");
         foreach (bool inverted in new[] { true, false })
         {
-            string dump = Player.Run("click Canvas/Asset Panel/Asset Toolbar/Sort Inverted - Toggle\ndump Canvas/Asset Panel/Assets");
+            string dump = Player.Run("click Canvas/Upper/Asset Panel/Asset Toolbar/Sort Inverted - Toggle\ndump Canvas/Upper/Asset Panel/Assets");
             int[] at = { dump.IndexOf("\"Circle\""), dump.IndexOf("\"Sequence 1\""), dump.IndexOf("\"Sin Curve\"") };
             Assert.Equal(inverted ? at.OrderByDescending(i => i) : at.OrderBy(i => i), at);
         }
@@ -127,7 +127,7 @@ public class AssetJobTests
         Player.Run($"type {AssetsContent}RecordingAsset(Clone)#1/Name Arc\nwait 1\nclick {AssetsContent}SequenceAsset(Clone) double");
         Assert.Equal(new[] { "Arc", "Sequence 1", "Sin Curve" }, Names);
         Assert.Equal("Sequence 1", Document.ActiveSequence.Name);
-        Assert.Contains("Name - Text \"Sequence 1\"", Player.Run("dump Canvas/SequenceManager"));
+        Assert.Contains("Name - Text \"Sequence 1\"", Player.Run("dump Canvas/Lower/Timeline/SequenceManager"));
 
         Player.Run($"wait 1\nclick {AssetsContent}RecordingAsset(Clone)#2\nkey delete");
         Assert.Equal(new[] { "Arc", "Sequence 1" }, Names);

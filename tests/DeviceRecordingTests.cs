@@ -36,18 +36,18 @@ public class DeviceRecordingTests
     {
         using Device d = new Device(Boot());
         d.Send(1000, 10f);
-        Until(() => Player.Run("dump Canvas/Canvas Panel").Contains("*10 m*"));
+        Until(() => Player.Run("dump Canvas/Upper/Canvas Panel").Contains("*10 m*"));
         d.State(0);
         d.Send(1004, 0.1f, 0.2f, 0f);
         d.Send(1004, -0.3f, 0.4f, 0.5f);
-        Until(() => Player.Run("dump Canvas/Canvas Panel").Contains("Line [line 2 points]"));
+        Until(() => Player.Run("dump Canvas/Upper/Canvas Panel").Contains("Line [line 2 points]"));
         d.State(1);
         Until(() => Assets().Count > 0);
 
         RecordingPosition recording = Assert.IsType<RecordingPosition>(Assert.Single(Assets()));
         Assert.Equal(new[] { new Vector2(0.1f, 0.2f), new Vector2(-0.3f, 0.4f) }, recording.PositionList);
         Assert.Equal(new[] { 0f, 0.5f }, recording.TimeList);
-        Assert.Contains("Name [field \"Recording 1\"]", Player.Run("dump Canvas/Asset Panel"));
+        Assert.Contains("Name [field \"Recording 1\"]", Player.Run("dump Canvas/Upper/Asset Panel"));
     }
 
     [Fact]

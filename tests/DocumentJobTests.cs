@@ -6,7 +6,7 @@ using static TestScene;
 /// <summary>Jobs 2 (documents) and 3 (undo and redo), and the rules they rest on.</summary>
 public class DocumentJobTests
 {
-    const string Shapes = "\"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
+    const string Shapes = "\"Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown\"";
 
     [Fact]
     public void DocumentsJob_SaveNewOpenSaveAsQuit()
@@ -15,7 +15,7 @@ public class DocumentJobTests
         string folder = Application.persistentDataPath;
         string path = Path.Combine(folder, "first.act"), path2 = Path.Combine(folder, "second.act");
         // A PAL sequence (the format enum's first value) with a recording on a track.
-        Player.Run($"click \"Canvas/SequenceManager/Header/Settings - Button\"\nframes 2\nchoose \"Canvas/Sequence Settings/Format - Dropdown\" PAL (25fps)\n"
+        Player.Run($"click \"Canvas/Lower/Timeline/SequenceManager/Header/Settings - Button\"\nframes 2\nchoose \"Canvas/Sequence Settings/Format - Dropdown\" PAL (25fps)\n"
             + $"click \"Canvas/Sequence Settings/Right - Button\"\nchoose {Shapes} Circle\n"
             + $"drag \"{AssetsContent}RecordingAsset(Clone)\" 1700 1000 \"{TracksContent}Track#1/Content\" 400 286");
         Assert.True(Document.IsDirty);
@@ -79,7 +79,7 @@ public class DocumentJobTests
         string path = Path.Combine(folder, "document.act");
         Player.Run($"choose {Shapes} Circle\nchoose {Shapes} \"Sin Curve\"\nkey ctrl+z");
         Assert.Equal(new[] { "Circle" }, Document.AssetModelList.ConvertAll(a => a.Name));
-        string dump = Player.Run("key ctrl+shift+z\ndump Canvas/Asset Panel/Assets");
+        string dump = Player.Run("key ctrl+shift+z\ndump Canvas/Upper/Asset Panel/Assets");
         Assert.Contains("Name [field \"Sin Curve\"]", dump);
         Assert.Equal(2, Document.AssetModelList.Count);
 
@@ -120,6 +120,6 @@ public class DocumentJobTests
         Assert.Same(recording, Assert.Single(Document.AssetModelList));
         Assert.Equal(values, recording.ValueList);
         Assert.Equal("Renamed", recording.Name);
-        Assert.Contains("Name [field \"Renamed\"]", Player.Run("frames 1\ndump Canvas/Asset Panel/Assets"));
+        Assert.Contains("Name [field \"Renamed\"]", Player.Run("frames 1\ndump Canvas/Upper/Asset Panel/Assets"));
     }
 }

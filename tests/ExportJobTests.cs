@@ -18,10 +18,10 @@ public class ExportJobTests
     {
         SequenceModel sequence = OpenNewSequence();
         string folder = Application.persistentDataPath;
-        Player.Run("choose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\nframes 2\n" +
+        Player.Run("choose \"Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\nframes 2\n" +
             "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1720 1000 \"" + TracksContent + "Track#1\" 300 286\nframes 2\n" +
             "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1720 1000 \"" + TracksContent + "Track#2\" 300 246\nframes 2\n" +
-            "choose \"Canvas/ViewManager/Camera - Dropdown\" Top\nframes 2");
+            "choose \"Canvas/Upper/ViewManager/Camera - Dropdown\" Top\nframes 2");
         DocumentModel document = Document;
         ItemModel item = Assert.Single(sequence.TrackModelList[0].ItemModelList);
         Assert.Single(sequence.TrackModelList[1].ItemModelList);

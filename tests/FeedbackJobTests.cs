@@ -5,7 +5,7 @@ using Xunit;
 public class FeedbackJobTests
 {
     const string Status = "\ndump Canvas/Status Bar";
-    const string Circle = "choose Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown Circle";
+    const string Circle = "choose Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown Circle";
 
     [Fact]
     public void StatusBarShowsQueuedMessagesWithTheirIconAndFadesThem()
@@ -33,7 +33,7 @@ public class FeedbackJobTests
         string csv = Path.Combine(TestScene.Boot(), "bad.csv");
         File.WriteAllText(csv, "A,B\n1,2\n3,4\n");
         Player.Run("wait 4");
-        string dump = Player.Run(Circle + "\nclick Canvas/Asset Panel/Asset Toolbar/Import - Button\n" + csv + Status);
+        string dump = Player.Run(Circle + "\nclick Canvas/Upper/Asset Panel/Asset Toolbar/Import - Button\n" + csv + Status);
         Assert.Contains("Message \"Adding Recording Asset:  + Circle\"", dump);
 
         dump = Player.Run("wait 0.8" + Status);
@@ -85,10 +85,10 @@ public class FeedbackJobTests
     {
         TestScene.Boot();
         string Cursor(string path) => Player.Run("click " + path + "\ndump").Split('\n')[0];
-        Assert.Contains("cursor Cross", Cursor("Canvas/Canvas Panel/Drawing Canvas"));
-        Assert.Contains("cursor Default", Cursor("Canvas/ViewManager/View"));
+        Assert.Contains("cursor Cross", Cursor("Canvas/Upper/Canvas Panel/Drawing Canvas"));
+        Assert.Contains("cursor Default", Cursor("Canvas/Upper/ViewManager/View"));
         Assert.Contains("cursor SplitHorizontal", Cursor("Canvas/Vertical Splitter"));
-        Assert.Contains("cursor SplitVertical", Cursor("Canvas/Canvas Asset Splitter"));
-        Assert.Contains("cursor Arrow", Cursor("Canvas/ViewManager/View"));
+        Assert.Contains("cursor SplitVertical", Cursor("Canvas/Upper/Canvas Asset Splitter"));
+        Assert.Contains("cursor Arrow", Cursor("Canvas/Upper/ViewManager/View"));
     }
 }

@@ -4,14 +4,14 @@ using static TestScene;
 /// <summary>Job 12: modifiers on items and tracks, added from the new-modifier dropdown and edited through their rows.</summary>
 public class ModifierJobTests
 {
-    const string RowList = "Canvas/ModifierManager/List/Modifiers - ScrollView/Viewport/Content", Rows = RowList + "/";
-    const string NewModifier = "choose \"Canvas/ModifierManager/New Modifier - Dropdown\" ";
+    const string RowList = "Canvas/Lower/ModifierManager/List/Modifiers - ScrollView/Viewport/Content", Rows = RowList + "/";
+    const string NewModifier = "choose \"Canvas/Lower/ModifierManager/New Modifier - Dropdown\" ";
 
     /// <summary>An active new sequence (Position X, Position Y, Master) with a Circle recording at 0 s on Position X and Y.</summary>
     static SequenceModel Boot()
     {
         SequenceModel sequence = OpenNewSequence();
-        Player.Run("choose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n"
+        Player.Run("choose \"Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n"
             + "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1700 900 \"" + TracksContent + "Track#1\" 240 286\n"
             + "drag \"" + AssetsContent + "RecordingAsset(Clone)\" 1700 900 \"" + TracksContent + "Track#2\" 240 246");
         return sequence;
@@ -36,7 +36,7 @@ public class ModifierJobTests
         ItemModel item = track.ItemModelList[0];
         float[] item0 = ItemValues(item), track0 = TrackValues(track), seq0 = SequenceX(seq);
 
-        string dump = Player.Run("click \"" + TracksContent + "Track#1/Content/Item\"\ndump Canvas/ModifierManager\n" + NewModifier + "Multiplier\n"
+        string dump = Player.Run("click \"" + TracksContent + "Track#1/Content/Item\"\ndump Canvas/Lower/ModifierManager\n" + NewModifier + "Multiplier\n"
             + "type \"" + Rows + "MultiplierModifier(Clone)/Value - InputField\" 2\ndump " + RowList);
         Assert.Contains("New Modifier - Dropdown [dropdown *Invert* | Clamp | Multiplier | Smooth]", dump);
         Assert.Contains("Value - Slider [slider 2 of -10..10]", dump);
@@ -78,7 +78,7 @@ public class ModifierJobTests
         TrackModel track = seq.TrackModelList[0];
         float[] track0 = TrackValues(track);
 
-        string dump = Player.Run("click \"" + TitlesContent + "Title#1\"\ndump Canvas/ModifierManager\n" + NewModifier + "Clamp\n"
+        string dump = Player.Run("click \"" + TitlesContent + "Title#1\"\ndump Canvas/Lower/ModifierManager\n" + NewModifier + "Clamp\n"
             + "type \"" + Rows + "ClampModifier(Clone)/Max - InputField\" 0.5\nclick \"" + Rows + "ClampModifier(Clone)/Min - Toggle\"\ndump " + RowList);
         Assert.Contains("New Modifier - Dropdown [dropdown *Invert* | Clamp | Multiplier | Smooth]", dump);
         Assert.Contains("Min - Toggle [off]", dump);
@@ -95,7 +95,7 @@ public class ModifierJobTests
 
         // A new click on another title more than a double-click time later selects the Master track.
         float[] roll0 = Enumerable.Range(0, 20).Select(i => Interpolate.GetSequenceAtTime(seq, i * 0.5f).Rotation.z).ToArray();
-        dump = Player.Run("wait 0.6\nclick \"" + TitlesContent + "Title#3\"\ndump Canvas/ModifierManager\n" + NewModifier + "Banking\n"
+        dump = Player.Run("wait 0.6\nclick \"" + TitlesContent + "Title#3\"\ndump Canvas/Lower/ModifierManager\n" + NewModifier + "Banking\n"
             + "type \"" + Rows + "BankingModifier(Clone)/Value - InputField\" 50");
         Assert.Contains("New Modifier - Dropdown [dropdown *Banking*]", dump);
         TrackModel master = seq.TrackModelList.Single(t => t.DestinationDimension == DestinationDimension.Master);

@@ -5,8 +5,8 @@ using Xunit;
 /// <summary>Job 5: pencil recording on the drawing canvas.</summary>
 public class PencilJobTests
 {
-    const string Area = "\"Canvas/Canvas Panel/Drawing Canvas\"";
-    const string Scale = "\"Canvas/Canvas Panel/Canvas Toolbar/Scale - Dropdown\"";
+    const string Area = "\"Canvas/Upper/Canvas Panel/Drawing Canvas\"";
+    const string Scale = "\"Canvas/Upper/Canvas Panel/Canvas Toolbar/Scale - Dropdown\"";
 
     // The drawing area spans x 0-640, y 424-1024: centre (320, 724), half width 320 px = 1 canvas unit at scale 1.
     static Vector2 Canvas(float x, float y, float scale) { return new Vector2((x - 320) / 320, (y - 724) / 320) * scale; }

@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>Job 13: playback and the time bar. Frames advance 1/60 s, but playback runs on a real stopwatch, so times are checked by bounds.</summary>
 public class PlaybackJobTests
 {
-    const string T = "Canvas/TemporalManager/";
+    const string T = "Canvas/Lower/Timeline/TemporalManager/";
     const float Duration = 10, Frame = 1 / 30f;
     static readonly Stopwatch Clock = Stopwatch.StartNew();
 

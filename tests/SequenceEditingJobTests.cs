@@ -8,7 +8,7 @@ using static TestScene;
 public class SequenceEditingJobTests
 {
     const string Tracks = TracksContent + "Track#", Titles = TitlesContent + "Title#";
-    const string Tools = "Canvas/SequenceManager/Header/Tools/";
+    const string Tools = "Canvas/Lower/Timeline/SequenceManager/Header/Tools/";
     const string Menu = "ContextualMenu/Panel/ContextualMenuItem(Clone)#";
     static readonly string Csv = Path.Combine(AppContext.BaseDirectory, "Data", "test.csv");
 
@@ -16,7 +16,7 @@ public class SequenceEditingJobTests
     static SequenceModel Open(params string[] csvFiles)
     {
         SequenceModel sequence = OpenNewSequence();
-        Player.Run(string.Concat(csvFiles.Select(csv => "click \"Canvas/Asset Panel/Asset Toolbar/Import - Button\"\n" + csv + "\nframes 2\n")));
+        Player.Run(string.Concat(csvFiles.Select(csv => "click \"Canvas/Upper/Asset Panel/Asset Toolbar/Import - Button\"\n" + csv + "\nframes 2\n")));
         return sequence;
     }
 
@@ -68,7 +68,7 @@ public class SequenceEditingJobTests
         SequenceModel sequence = Open(Csv);
         TrackModel positionX = sequence.TrackModelList[0];
 
-        string dump = Player.Run("choose \"Canvas/SequenceManager/Header/New Track - Dropdown\" Rotation X\nframes 2\ndump Canvas/SequenceManager");
+        string dump = Player.Run("choose \"Canvas/Lower/Timeline/SequenceManager/Header/New Track - Dropdown\" Rotation X\nframes 2\ndump Canvas/Lower/Timeline/SequenceManager");
         Assert.Equal(new[] { "Position X", "Position Y", "Rotation X", "Master" }, sequence.TrackModelList.Select(t => t.Name));
         Assert.Contains("Name - Text \"Rotation X\"", dump);
         Assert.DoesNotContain("| Rotation X |", dump);
@@ -100,12 +100,19 @@ public class SequenceEditingJobTests
         Assert.Equal("2.5-3.75", Edit(positionX));
         Assert.Equal(1, Player.Run("dump \"" + Tracks + "1\"").Split("Name - Text").Length - 1);
 
-        // The left magnification handle dragged 240 px: 1200 / 960 = 1.25 times, 150 px/s, the content scrolled to 2 s.
-        Player.Run("drag \"Canvas/SequenceManager/Magnification - Scrollbar/Sliding Area/Handle/Left Handle\" 240 34 480 34");
+        // The magnification handles, each dragged 240 px inwards: the right one gives 1200 / 960 = 1.25 times, then the left
+        // one (starting where the bar put it) 1200 / 480 = 2.5 times, 300 px/s, the content scrolled to 2 s.
+        const string Bar = "Canvas/Lower/Timeline/SequenceManager/Tracks/Magnification - Scrollbar/Sliding Area/Handle";
+        Player.Run($"drag \"{Bar}/Right Handle\" 1440 34 1200 34\nframes 1");
         Assert.Equal(150, SequenceManager.Instance.PixelsPerSecond, 3);
-        Assert.Equal(187.5f, Player.Resolve(Item(1, 1)).GetComponent<RectTransform>().rect.width, 3);
-        Player.Run(Drop("test.csv", 1, 5)); // x 840: 5 s before, now (840 - 240 + 300) / 150 = 6 s
-        Assert.Equal("2.5-3.75 6-8", Edit(positionX));
+        Player.Run($"drag \"{Bar}/Left Handle\" 240 34 480 34\nframes 1");
+        Assert.Equal(300, SequenceManager.Instance.PixelsPerSecond, 3);
+        Vector3[] corners = new Vector3[4];
+        Player.Resolve(Bar).GetComponent<RectTransform>().GetWorldCorners(corners);
+        Assert.Equal((480f, 960f), ((float)Math.Round(corners[0].x, 3), (float)Math.Round(corners[2].x, 3)));
+        Assert.Equal(375f, Player.Resolve(Item(1, 1)).GetComponent<RectTransform>().rect.width, 3);
+        Player.Run(Drop("test.csv", 1, 5)); // x 840: 5 s before, now (840 - 240 + 600) / 300 = 4 s
+        Assert.Equal("2.5-3.75 4-6", Edit(positionX));
 
         // Mistake: the Master track is refused with a warning; another track is deleted.
         Player.Run("click \"" + Titles + "4\"\nkey delete\nframes 2");
@@ -128,7 +135,7 @@ public class SequenceEditingJobTests
         Assert.Equal("1-3 3-5", Edit(track));
         Player.Run("key ctrl+z\n" + Drop("test.csv", 1, 8.05f));
         Assert.Equal("1-3 6-8 8-10", Edit(track));
-        Player.Run("key ctrl+z\nframes 2\nclick Canvas/SequenceManager/Header/Snapping - Toggle");
+        Player.Run("key ctrl+z\nframes 2\nclick Canvas/Lower/Timeline/SequenceManager/Header/Snapping - Toggle");
         Assert.False(SequenceManager.Instance.IsSnapping);
 
         // Off: the pointer's time is kept.
@@ -147,12 +154,12 @@ public class SequenceEditingJobTests
         File.WriteAllText(value, "Time,Value\n0,1\n1,2\n2,3\n");
         SequenceModel sequence = Open(Csv, value);
         File.Delete(value);
-        Player.Run("choose \"Canvas/SequenceManager/Header/New Track - Dropdown\" Position Z\nframes 2\nchoose \"Canvas/SequenceManager/Header/New Track - Dropdown\" Rotation Y\nframes 2");
+        Player.Run("choose \"Canvas/Lower/Timeline/SequenceManager/Header/New Track - Dropdown\" Position Z\nframes 2\nchoose \"Canvas/Lower/Timeline/SequenceManager/Header/New Track - Dropdown\" Rotation Y\nframes 2");
         Assert.Equal(new[] { "Position X", "Position Y", "Position Z", "Rotation Y", "Master" }, sequence.TrackModelList.Select(t => t.Name));
 
         // Master accepts no drop (no preview, no item); a drag released off the tracks adds nothing.
         Assert.Null(Preview(Drop("test.csv", 5, 1)));
-        Player.Run(Drop("test.csv", 1, 1).Replace(Tracks + "1\" " + X(1), "Canvas/Asset Panel\" 1700"));
+        Player.Run(Drop("test.csv", 1, 1).Replace(Tracks + "1\" " + X(1), "Canvas/Upper/Asset Panel\" 1700"));
         Assert.All(sequence.TrackModelList, t => Assert.Empty(t.ItemModelList));
 
         // A 2D position has no Z (first axis X); on a rotation track it keeps the axis; a value has no axis.
@@ -172,7 +179,7 @@ public class SequenceEditingJobTests
         Player.Run("wait 0.6\nclick \"" + Tracks + "1\"\nwait 0.6\n" + Invariant($"drag \"{Item(1, 2)}\" {X(5.05f)} 286 {X(5.05f)} 286"));
         Assert.Equal("3-5 5-7", Edit(x));
 
-        Player.Run("click Canvas/SequenceManager/Header/Snapping - Toggle\nwait 0.6\n" + Invariant($"drag \"{Item(1, 2)}\" {X(5.05f)} 286 {X(5.05f)} 286"));
+        Player.Run("click Canvas/Lower/Timeline/SequenceManager/Header/Snapping - Toggle\nwait 0.6\n" + Invariant($"drag \"{Item(1, 2)}\" {X(5.05f)} 286 {X(5.05f)} 286"));
         Assert.Equal("3-5 5-5.05 5.05-7", Edit(x));
         Player.Run("wait 0.6\nhold ctrl\n" + Invariant($"drag \"{Item(1, 1)}\" {X(4.5f)} 286 {X(4.5f)} 286") + "\nrelease ctrl");
         Assert.Equal(("3-4.5 4.5-5 5-5.05 5.05-7", "4-4.5 4.5-6"), (Edit(x), Edit(y)));

@@ -13,7 +13,7 @@ public class SequenceSettingsJobTests
         SequenceModel sequence = TestScene.OpenNewSequence();
         Assert.NotNull(sequence);
 
-        string dump = Player.Run("click Canvas/SequenceManager/Header/Settings - Button\nframes 2\ndump " + Window.TrimEnd('/'));
+        string dump = Player.Run("click Canvas/Lower/Timeline/SequenceManager/Header/Settings - Button\nframes 2\ndump " + Window.TrimEnd('/'));
         Assert.Contains("Name - InputField [field \"Sequence 1\"]", dump);
         Assert.Contains("Duration - InputField [field \"10\"]", dump);
         Assert.Contains("*NTSC (30fps)*", dump);

@@ -5,9 +5,9 @@ using Xunit;
 /// <summary>Boots the player's scene in a fresh persistent data folder, as the program starts.</summary>
 public static class TestScene
 {
-    public const string AssetsContent = "Canvas/Asset Panel/Assets/Viewport/Content/";
-    public const string TracksContent = "Canvas/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/";
-    public const string TitlesContent = "Canvas/SequenceManager/Titles/Titles - ScrollView/Viewport/Content/";
+    public const string AssetsContent = "Canvas/Upper/Asset Panel/Assets/Viewport/Content/";
+    public const string TracksContent = "Canvas/Lower/Timeline/SequenceManager/Tracks/Tracks - ScrollView/Viewport/Content/";
+    public const string TitlesContent = "Canvas/Lower/Timeline/SequenceManager/Titles/Titles - ScrollView/Viewport/Content/";
 
     public static DocumentModel Document => ApplicationManager.Instance.CurrentDocument;
 
@@ -22,7 +22,7 @@ public static class TestScene
     public static SequenceModel OpenNewSequence()
     {
         Boot();
-        Player.Run("frames 2\nclick \"Canvas/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\nclick \"" + AssetsContent + "SequenceAsset(Clone)\" double\nframes 2");
+        Player.Run("frames 2\nclick \"Canvas/Upper/Asset Panel/Asset Toolbar/New Sequence - Button\"\nframes 2\nclick \"" + AssetsContent + "SequenceAsset(Clone)\" double\nframes 2");
         return Document.ActiveSequence;
     }
 }

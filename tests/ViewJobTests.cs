@@ -5,8 +5,8 @@ using Xunit;
 /// <summary>Job 14: the 3D view (path, gizmo, preset cameras, orbit, pan, zoom, reset).</summary>
 public class ViewJobTests
 {
-    const string View = "Canvas/ViewManager/View";
-    const string Cameras = "\"Canvas/ViewManager/Camera - Dropdown\"";
+    const string View = "Canvas/Upper/ViewManager/View";
+    const string Cameras = "\"Canvas/Upper/ViewManager/Camera - Dropdown\"";
 
     static string CameraLine() { return Player.Run("dump Main Camera").Trim(); }
 
@@ -17,7 +17,7 @@ public class ViewJobTests
     {
         TestScene.OpenNewSequence();
         // A circle of radius 2 over 10 s dropped at time 0 on the Position X track: x = 2 cos(36 t degrees).
-        Player.Run("choose \"Canvas/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n" +
+        Player.Run("choose \"Canvas/Upper/Asset Panel/Asset Toolbar/New Shape - Dropdown\" Circle\n" +
             "drag \"" + TestScene.AssetsContent + "RecordingAsset(Clone)\" 1700 1000 \"" + TestScene.TracksContent + "Track#1\" 245 286\nframes 30");
         DocumentModel document = TestScene.Document;
         Assert.Equal(0f, document.ActiveSequence.TrackModelList[0].ItemModelList.Single().EditStartTime);
@@ -31,9 +31,9 @@ public class ViewJobTests
 
         Transform gizmo = Player.Resolve("Gizmo").transform;
         Assert.Equal(2f, gizmo.position.x, 2);
-        Player.Run("slide \"Canvas/TemporalManager/Time - Slider\" 2500");
+        Player.Run("slide \"Canvas/Lower/Timeline/TemporalManager/Time - Slider\" 2500");
         Assert.Equal(0f, gizmo.position.x, 2);
-        Player.Run("slide \"Canvas/TemporalManager/Time - Slider\" 5000");
+        Player.Run("slide \"Canvas/Lower/Timeline/TemporalManager/Time - Slider\" 5000");
         Assert.Equal(-2f, gizmo.position.x, 2);
 
         // Free camera: a right drag moves it against the pointer, with Ctrl it orbits, scroll moves it forward.
@@ -64,7 +64,7 @@ public class ViewJobTests
         Player.Run("scroll " + View + " -30");
         Assert.Equal(20f, Camera.main.orthographicSize);
 
-        Player.Run("click \"Canvas/ViewManager/Reset Camera - Button\"");
+        Player.Run("click \"Canvas/Upper/ViewManager/Reset Camera - Button\"");
         Assert.Equal("Main Camera [camera at (0, 10, 0) rotation (90, 0, 0) orthographic 10]", CameraLine());
         Assert.Equal(10f, document.ActiveCamera.OrthographicSize);
 
@@ -73,7 +73,7 @@ public class ViewJobTests
         Assert.Same(free, document.ActiveCamera);
         Near(free.Position, Camera.main.transform.position);
         Assert.NotEqual(new Vector3(0, 0.8f, -10), free.Position);
-        Player.Run("click \"Canvas/ViewManager/Reset Camera - Button\"");
+        Player.Run("click \"Canvas/Upper/ViewManager/Reset Camera - Button\"");
         Assert.Equal("Main Camera [camera at (0, 0.8, -10) rotation (0, 0, 0) fov 60]", CameraLine());
     }
 }

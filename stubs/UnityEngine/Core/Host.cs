@@ -82,6 +82,7 @@ namespace UnityEngine
                 destroyQueue.Clear();
                 foreach (var o in q) DestroyNow(o);
             }
+            UI.HorizontalOrVerticalLayoutGroup.LayoutAll();
             if (pruning)
             {
                 pruning = false;

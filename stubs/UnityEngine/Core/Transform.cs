@@ -201,6 +201,25 @@ namespace UnityEngine
             r._anchorMin = _anchorMin; r._anchorMax = _anchorMax; r._pivot = _pivot; r._anchored = _anchored; r._sizeDelta = _sizeDelta;
         }
 
+        /// <summary>A layout group's placement along axis (0 x, 1 y): anchored to the parent's left or top edge, pos from it, size long.</summary>
+        internal void SetInsetAndSize(int axis, float pos, float size)
+        {
+            var o = rect.size;
+            if (axis == 0) { _anchorMin.x = _anchorMax.x = 0; _sizeDelta.x = size; _anchored.x = pos + size * _pivot.x; }
+            else { _anchorMin.y = _anchorMax.y = 1; _sizeDelta.y = size; _anchored.y = -pos - size * (1 - _pivot.y); }
+            Host.DimensionsChanged(this, o);
+        }
+
+        /// <summary>A ContentSizeFitter's resize along axis, keeping the anchors and the pivot's place.</summary>
+        internal void SetSizeAlongAxis(int axis, float size)
+        {
+            var o = rect.size;
+            Vector2 parent = ParentRect.size;
+            if (axis == 0) _sizeDelta.x = size - parent.x * (_anchorMax.x - _anchorMin.x);
+            else _sizeDelta.y = size - parent.y * (_anchorMax.y - _anchorMin.y);
+            Host.DimensionsChanged(this, o);
+        }
+
         internal Vector2 SizeFor(Vector2 parentSize) => Vector2.Scale(_anchorMax - _anchorMin, parentSize) + _sizeDelta;
     }
 }

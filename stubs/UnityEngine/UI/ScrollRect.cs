@@ -1,4 +1,5 @@
-// Stands in for Unity's ScrollRect: OnScroll moves the content by scrollDelta times scrollSensitivity, kept inside the viewport unless Unrestricted, and raises onValueChanged.
+// Stands in for Unity's ScrollRect: OnScroll moves the content by scrollDelta times scrollSensitivity, kept inside the viewport unless Unrestricted, and raises onValueChanged;
+// a linked horizontal scrollbar gets its size and value from the content and viewport each frame, and its changed value scrolls the content.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -10,6 +11,7 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         [SerializeField] RectTransform m_Content, m_Viewport;
+        [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] bool m_Inertia = true;
         [SerializeField] MovementType m_MovementType = MovementType.Elastic;
         [SerializeField] float m_ScrollSensitivity = 1;
@@ -17,6 +19,7 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
+        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
         public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
         public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
@@ -29,6 +32,31 @@ namespace UnityEngine.UI
                 Corners(out var c0, out var c2, out var v0, out var v2);
                 return new Vector2(Normalized(c0.x, c2.x, v0.x, v2.x, m_Content.pivot.x), Normalized(c0.y, c2.y, v0.y, v2.y, m_Content.pivot.y));
             }
+        }
+
+        protected override void OnEnable()
+        {
+            if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
+        }
+
+        void LateUpdate()
+        {
+            if (m_HorizontalScrollbar == null || m_Content == null) return;
+            Corners(out var c0, out var c2, out var v0, out var v2);
+            m_HorizontalScrollbar.size = Mathf.Clamp01((v2.x - v0.x) / Mathf.Max(c2.x - c0.x, v2.x - v0.x));
+            m_HorizontalScrollbar.value = normalizedPosition.x;
+        }
+
+        /// <summary>Scrolls the content so that value of its hidden width lies left of the viewport.</summary>
+        void SetHorizontalNormalizedPosition(float value)
+        {
+            Corners(out var c0, out var c2, out var v0, out var v2);
+            float cMin = c0.x, cMax = c2.x;
+            Grow(ref cMin, ref cMax, v0.x, v2.x, m_Content.pivot.x);
+            float d = v0.x - value * ((cMax - cMin) - (v2.x - v0.x)) - cMin;
+            if (Mathf.Abs(d) < 0.01f) return;
+            Shift(d, 0);
+            m_OnValueChanged.Invoke(normalizedPosition);
         }
 
         public virtual void OnScroll(PointerEventData data)
