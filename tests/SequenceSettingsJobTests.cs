@@ -18,6 +18,8 @@ public class SequenceSettingsJobTests
         Assert.Contains("Duration - InputField [field \"10\"]", dump);
         Assert.Contains("*NTSC (30fps)*", dump);
         Assert.Equal(1 / 30f, sequence.Cache[1].Time);
+        Player.Run("key ctrl+s\n" + Path.Combine(UnityEngine.Application.persistentDataPath, "settings.act"));
+        Assert.False(TestScene.Document.IsDirty);
         dump = Player.Run("type " + Window + "Name - InputField Flight\ntype " + Window + "Duration - InputField 4.5\n" +
             "choose " + Window + "Format - Dropdown PAL (25fps)\nclick " + Window + "Right - Button\nframes 2\ndump Canvas");
         Assert.Equal(("Flight", 4.5f, Format.PAL), (sequence.Name, sequence.Duration, sequence.Format));
