@@ -30,7 +30,7 @@ public static partial class Scene
     }
 
     /// <summary>A row that the list's vertical layout group stacks: height high, as wide as the list.</summary>
-    static void Rows(GameObject row, float height)
+    static void Stacked(GameObject row, float height)
     {
         Layout(row).preferredHeight = height;
         Layout(row).flexibleWidth = 1;
@@ -80,7 +80,7 @@ public static partial class Scene
     {
         // Prefabs: track, track title, item with its In and Out handles, drop item.
         GameObject track = Row("Track", Prefabs, TrackHeight);
-        Rows(track, TrackHeight);
+        Stacked(track, TrackHeight);
         Image trackImage = track.AddComponent<Image>();
         DropZone dropZone = track.AddComponent<DropZone>();
         dropZone.DropList = new List<DragDropObjectType>() { DragDropObjectType.RecordingAsset };
@@ -90,7 +90,7 @@ public static partial class Scene
         sequenceTrack.Content = UI.Node("Content", track);
 
         GameObject title = Row("Title", Prefabs, TrackHeight);
-        Rows(title, TrackHeight);
+        Stacked(title, TrackHeight);
         SequenceTrackTitle sequenceTrackTitle = title.AddComponent<SequenceTrackTitle>();
         UI.Set(sequenceTrackTitle, "_backgroundImage", title.AddComponent<Image>());
         UI.Set(sequenceTrackTitle, "_nameText", UI.Text("Name - Text", title));
@@ -219,7 +219,7 @@ public static partial class Scene
         foreach (var (type, cls) in rows)
         {
             GameObject row = Row(cls.Name, Prefabs, 60);
-            Rows(row, 60);
+            Stacked(row, 60);
             Image background = row.AddComponent<Image>();
             Modifier m = (Modifier)row.AddComponent(cls);
             UI.Set(m, "_backgroundImage", background);

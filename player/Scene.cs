@@ -293,7 +293,7 @@ public static partial class Scene
     {
         GameObject row = Prefab(name);
         UI.Anchor(row, new Vector2(0, 1), Vector2.one, new Vector2(0, -48), Vector2.zero, new Vector2(0.5f, 1));
-        Rows(row, 48);
+        Stacked(row, 48);
         Image background = row.AddComponent<Image>();
         Asset asset = sequence ? (Asset)row.AddComponent<SequenceAsset>() : row.AddComponent<RecordingAsset>();
         Image thumbnail = At(UI.Image("Thumbnail", row), 4, 8, 32, 32);
