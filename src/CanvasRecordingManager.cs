@@ -32,17 +32,21 @@ public class CanvasRecordingManager : SingletonMonoBehaviour<CanvasRecordingMana
     }
 
     /// <summary>
-    /// The sender is not checked, so any stop saves. If both lists hold samples, only the 2D
-    /// samples are saved and the 3D samples are cleared.
+    /// Only the recording sender's stop saves; a stop from any other sender is ignored. If both
+    /// lists hold samples, only the 2D samples are saved and the 3D samples are cleared.
     /// </summary>
     private void SaveRecording(object sender)
     {
-        // Record a new position sample if we have one
-        if (_positionSampleList.Count > 0)
+        if (sender != _sender)
+        {
+            return;
+        }
+
+        // Record a new position sample if we have one. Before any document opens there is none
+        // to add to, and the samples are dropped.
+        if (_positionSampleList.Count > 0 && _currentDocument != null)
         {
             List<Command> commands = new List<Command>();
-            // _currentDocument is set only in DocumentModel_OnDocumentOpened and is null before
-            // any document opens.
             int recordingNumber = _currentDocument.GetRecordingNumber();
             string recordingName = "Recording " + recordingNumber;
             RecordingPosition newRecording = new RecordingPosition(recordingName);
@@ -64,7 +68,7 @@ public class CanvasRecordingManager : SingletonMonoBehaviour<CanvasRecordingMana
             // A single MultiCommand adds the recording and its samples as one step.
             SingletonMonoBehaviour<CommandManager>.Instance.ExecuteCommand(new MultiCommand(commands));
         }
-        else if (_worldSpaceSampleList.Count > 0)
+        else if (_worldSpaceSampleList.Count > 0 && _currentDocument != null)
         {
             List<Command> commands = new List<Command>();
             int recordingNumber = _currentDocument.GetRecordingNumber();
@@ -100,6 +104,12 @@ public class CanvasRecordingManager : SingletonMonoBehaviour<CanvasRecordingMana
 
     private void KillRecording(object sender)
     {
+        // Only the recording sender can cancel its recording.
+        if (sender != _sender)
+        {
+            return;
+        }
+
         _sender = null;
         _positionSampleList.Clear();
         _worldSpaceSampleList.Clear();

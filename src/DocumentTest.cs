@@ -77,11 +77,9 @@ public class DocumentTest : MonoBehaviour
             TrackModel trackModelX2 = sequenceModel2.AddTrack(DestinationDimension.Position, Axis.X);
             TrackModel trackModelY2 = sequenceModel2.AddTrack(DestinationDimension.Position, Axis.Y);
 
-            // These items are passed the first sequence even though they sit on the second
-            // sequence's tracks.
-            trackModelX2.AddItem(sequenceModel, rwsm, SourceDimension.Position3D, Axis.X);
-            trackModelX2.AddItem(sequenceModel, rpam, SourceDimension.Position2D, Axis.X, rwsm.Duration + 1, rwsm.Duration + 1, rwsm.Duration + 1 + rpam.Duration);
-            trackModelY2.AddItem(sequenceModel, rpam, SourceDimension.Position2D, Axis.Y);
+            trackModelX2.AddItem(sequenceModel2, rwsm, SourceDimension.Position3D, Axis.X);
+            trackModelX2.AddItem(sequenceModel2, rpam, SourceDimension.Position2D, Axis.X, rwsm.Duration + 1, rwsm.Duration + 1, rwsm.Duration + 1 + rpam.Duration);
+            trackModelY2.AddItem(sequenceModel2, rpam, SourceDimension.Position2D, Axis.Y);
 
 
             var path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
@@ -119,23 +117,26 @@ public class DocumentTest : MonoBehaviour
             // Opened a second time, separately from the comparison copy, so the comparison
             // document is never the one made current.
             DocumentModel newDocument = SingletonMonoBehaviour<ApplicationManager>.Instance.OpenDocument(fullPath);
-            SingletonMonoBehaviour<ApplicationManager>.Instance.CurrentDocument = newDocument;
-
-            SequenceModel sequenceModel1 = null;
-            // Exact type match: only a plain SequenceModel is picked, never a subclass. The first
-            // one found becomes the active sequence.
-            foreach (AssetModel assetModel in newDocument.AssetModelList)
+            if (newDocument != null)
             {
-                if (assetModel.GetType() == typeof(SequenceModel))
+                SingletonMonoBehaviour<ApplicationManager>.Instance.CurrentDocument = newDocument;
+
+                SequenceModel sequenceModel1 = null;
+                // Exact type match: only a plain SequenceModel is picked, never a subclass. The first
+                // one found becomes the active sequence.
+                foreach (AssetModel assetModel in newDocument.AssetModelList)
                 {
-                    sequenceModel1 = (SequenceModel)assetModel;
-                    break;
+                    if (assetModel.GetType() == typeof(SequenceModel))
+                    {
+                        sequenceModel1 = (SequenceModel)assetModel;
+                        break;
+                    }
                 }
-            }
 
-            if (sequenceModel1 != null)
-            {
-                newDocument.ActiveSequence = sequenceModel1;
+                if (sequenceModel1 != null)
+                {
+                    newDocument.ActiveSequence = sequenceModel1;
+                }
             }
 
             if (DoTestDialogManager)

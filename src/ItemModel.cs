@@ -156,15 +156,14 @@ public class ItemModel : ICloneable<ItemModel> {
               if (previousVector == Vector3.zero) {
                 previousVector = q;
               }
-              // This starts from the previous raw angles, not the previous output, so unwrapping
-              // spans only one step and does not accumulate over many turns.
+              // This starts from the previous output, so unwrapping accumulates over many turns.
               dimensionV3 = previousVector;
               // Adds the shortest signed turn to the previous sample so the curve does not jump at
               // the 0/360 wrap: 350 then 10 gives 350 + 20 = 370, not 10.
               dimensionV3.x += Mathf.DeltaAngle(previousVector.x, q.x);
               dimensionV3.y += Mathf.DeltaAngle(previousVector.y, q.y);
               dimensionV3.z += Mathf.DeltaAngle(previousVector.z, q.z);
-              previousVector = q;
+              previousVector = dimensionV3;
               break;
               case SourceDimension.Scale3D:
               dimensionV3 = recordingWorldSpace.ScaleList[i];
@@ -210,7 +209,7 @@ public class ItemModel : ICloneable<ItemModel> {
                 dimensionV3.x += Mathf.DeltaAngle(previousVector.x, q.x);
                 dimensionV3.y += Mathf.DeltaAngle(previousVector.y, q.y);
                 dimensionV3.z += Mathf.DeltaAngle(previousVector.z, q.z);
-                previousVector = q;
+                previousVector = dimensionV3;
                 break;
                 case SourceDimension.Scale3D:
                 dimensionV3 = recordingWorldSpaceCamera.ScaleList[i];

@@ -25,13 +25,12 @@ public struct SerializableGuid : IComparable, IComparable<SerializableGuid>, IEq
     public int CompareTo(object value) {
         if (value == null) return 1;
         if (!(value is SerializableGuid)) throw new ArgumentException("Must be SerializableGuid");
-        // Gives 0 when the strings match and 1 otherwise. No value ever compares as smaller than
-        // another.
-        return ((SerializableGuid)value).Value == Value ? 0 : 1;
+        // Orders by the GUID text, ordinally.
+        return String.CompareOrdinal(Value, ((SerializableGuid)value).Value);
     }
 
     public int CompareTo(SerializableGuid other) {
-        return other.Value == Value ? 0 : 1;
+        return String.CompareOrdinal(Value, other.Value);
     }
 
 

@@ -162,9 +162,9 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
             List<Vector2> positions = new List<Vector2>();
             List<float> times = new List<float>();
 
-            // Radians added per sample: π * 3 / 360 ≈ 0.026; over 600 samples theta reaches about
-            // 15.7 rad, which is 2.5 turns.
-            float radialRoot = (Mathf.PI * numberOfSpirals) / 360;
+            // Radians added per sample: 2π * 3 / 600 ≈ 0.031; over 600 samples theta reaches about
+            // 18.8 rad, which is 3 turns.
+            float radialRoot = (Mathf.PI * 2 * numberOfSpirals) / (lengthInSeconds * framerate);
             int count = (int)(lengthInSeconds * framerate);
 
             float a = 0.1f;

@@ -97,7 +97,7 @@ public class AssetJobTests
         Near(-3, sin[75].x);
         Near(0.5f, sin[75].y);
         Assert.All(sin, v => Assert.InRange(v.y, -0.5001f, 0.5001f));
-        float theta = Mathf.PI * 3 / 360 * 599;
+        float theta = Mathf.PI * 2 * 3 / 600 * 599;
         Near(0.1f, spiral[0].x);
         Near(0.1f + 0.2f * theta, ((Vector3)spiral[599]).magnitude);
 

@@ -94,9 +94,13 @@ public class DeviceRecordingTests
         a.Send(1004, 0.1f, 0.1f, 0f);
         b.State(0);
         Until(() => Player.Run("frames 10\ndump Canvas/Status Bar").Contains(Busy));
+        // A pencil stroke meanwhile is refused too, and its stop leaves the device's recording running.
+        Player.Run("drag \"Canvas/Upper/Canvas Panel/Drawing Canvas\" 320 724 400 724");
+        Assert.Empty(Assets());
+        a.Send(1004, 0.2f, 0.2f, 0.5f);
         a.State(1);
         Until(() => Assets().Count > 0);
-        Assert.Equal(new[] { new Vector2(0.1f, 0.1f) }, ((RecordingPosition)Assert.Single(Assets())).PositionList);
+        Assert.Equal(new[] { new Vector2(0.1f, 0.1f), new Vector2(0.2f, 0.2f) }, ((RecordingPosition)Assert.Single(Assets())).PositionList);
     }
 
     static List<AssetModel> Assets() { return TestScene.Document.AssetModelList; }

@@ -56,6 +56,26 @@ public class ModelRuleTests
     }
 
     [Fact]
+    public void RotationItemsOfWorldSpaceAndCameraRecordingsTurnOnPastTheZeroAngle()
+    {
+        RecordingWorldSpace body = new RecordingWorldSpace("Body");
+        RecordingWorldSpaceCamera camera = new RecordingWorldSpaceCamera("Camera");
+        float[] angles = { 350, 10, 30, 50 };
+        for (int i = 0; i < angles.Length; i++)
+        {
+            SerializableQuaternion rotation = Quaternion.Euler(0, angles[i], 0);
+            body.AddTransform(Vector3.zero, rotation, Vector3.one, i);
+            camera.RotationList.Add(rotation);
+            camera.TimeList.Add(i);
+        }
+        foreach (RecordingModel recording in new RecordingModel[] { body, camera })
+        {
+            ItemModel item = new ItemModel(recording, SourceDimension.Rotation3D, Axis.Y);
+            Assert.Equal(new[] { 350f, 370f, 390f, 410f }, item.Cache.Select(v => MathF.Round(v.Value, 2)));
+        }
+    }
+
+    [Fact]
     public void OverlayItemTrimsRemovesAndSplitsWhatItMeetsAsOneUndoableStep()
     {
         SequenceModel sequence = Sequence();

@@ -37,7 +37,8 @@ namespace HitFilmExporter
         public static T Deserialize<T>(string path)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            StreamReader reader = new StreamReader(path);
+            // Disposed on leaving, also when Deserialize throws.
+            using StreamReader reader = new StreamReader(path);
 
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.DtdProcessing = DtdProcessing.Ignore;
@@ -48,8 +49,6 @@ namespace HitFilmExporter
             {
                 output = (T)serializer.Deserialize(xmlReader);
             }
-
-            reader.Close();
 
             return output;
         }
