@@ -390,9 +390,10 @@ public static class Player
         bool clickable = true;
         if (dragged != null)
         {
+            Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(d));
+            // As in Unity, the begin-drag still sees the press; a press on another object than the dragged one is then cancelled.
             if (_pressed != dragged) { Send<IPointerUpHandler>(_pressed, h => h.OnPointerUp(d)); _pressed = null; clickable = false; }
             d.pointerPress = _pressed;
-            Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(d));
         }
         const int steps = 8;
         for (int i = 1; i <= steps && !Ended; i++)

@@ -14,11 +14,13 @@ public class DragDropManager : SingletonMonoBehaviour<DragDropManager>
     private DropZone _validDropZone;
 
     /// <summary>
-    /// For any other object the drag type keeps its previous value, and no begin notice is sent.
+    /// For any other object the drag type is None, which no drop zone takes, and no begin notice is
+    /// sent.
     /// </summary>
     public void OnBeginDrag(PointerEventData eventData)
     {
         _parentGameObject = eventData.pointerPress;
+        _dragDropObjectType = DragDropObjectType.None;
 
         RecordingAsset recordingAsset = _parentGameObject.GetComponent<RecordingAsset>();
         if (recordingAsset != null)

@@ -75,6 +75,7 @@ public enum DialogPriority
 public enum DragDropObjectType
 {
 	RecordingAsset = 0,
+	None = 1,
 }
 
 public enum DropValidation

@@ -65,8 +65,7 @@ public class ModifyItems : UndoableCommand
 				logString += "  ~ " + modifiedItem.ItemModel.Name;
 			}
 			
-			// This log uses Advance priority rather than Undo.
-			MessageManager.Instance.New(MessagePriority.Advance, logString);
+			MessageManager.Instance.New(MessagePriority.Undo, logString);
 	    
 			foreach (ModifiedItem modifiedItem in _itemBeingEditedList)
 			{

@@ -63,7 +63,7 @@ public class RemoveTracks : UndoableCommand
                 message = message + "  - " + track.Name;
             }
 
-            SingletonMonoBehaviour<MessageManager>.Instance.New(MessagePriority.Advance, message);
+            SingletonMonoBehaviour<MessageManager>.Instance.New(MessagePriority.Undo, message);
 
             foreach (TrackModel track in _trackList)
             {

@@ -85,14 +85,16 @@ public partial class SequenceTrackTitle : MonoBehaviour, IPointerDownHandler, IP
             else
             {
                 _oneClick = false;
-                // A second click after more than 0.5 s becomes a new single click, and _oneClick
-                // has already been cleared, so the next click starts a fresh pair.
+                // A second click after more than 0.5 s becomes a new single click and starts a
+                // fresh pair, so the next click can complete a double click.
                 if (Time.time - _timerForDoubleClick < _doubleClickSpeed)
                 {
                     DoubleClick(eventData);
                 }
                 else
                 {
+                    _oneClick = true;
+                    _timerForDoubleClick = Time.time;
                     SingleClick(eventData);
                 }
             }

@@ -168,7 +168,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
         _playbackTimer.Start();
 
         // Each press adds 1 to the speed, so pressing play while playing backward at -1 pauses, at
-        // speed 0.
+        // speed 0, and the toggle shows it.
         _playing++;
         if (_playing > 4)
         {
@@ -176,7 +176,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
         }
         // SetSilently is used so that PlayToggle_onValueChanged does not call back into this
         // method.
-        _playToggle.SetSilently(true);
+        _playToggle.SetSilently(_playing != 0);
     }
 
     public void PlayBackwardButton_onClick()
@@ -192,7 +192,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
         {
             _playing = -4;
         }
-        _playToggle.SetSilently(true);
+        _playToggle.SetSilently(_playing != 0);
     }
 
     public void PauseButton_onClick()
@@ -264,8 +264,8 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
     {
         _currentTimeText.text = SecondsToMSMs(_currentSequence.CurrentTimeIndex);
 
-        // A zero Duration gives NaN or infinity here.
-        float percent = _currentSequence.CurrentTimeIndex / _currentSequence.Duration;
+        // A zero Duration puts the slider at the start.
+        float percent = _currentSequence.Duration > 0 ? _currentSequence.CurrentTimeIndex / _currentSequence.Duration : 0;
         percent *= _currentTimeSlider.maxValue;
 
         _currentTimeSlider.SetSilently(percent);
@@ -327,6 +327,8 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
             }
             else
             {
+                // Playback stops before its sequence goes.
+                PauseButton_onClick();
                 _currentSequence = null;
             }
             Rebuild();

@@ -792,6 +792,7 @@ public partial class ViewManager : SingletonMonoBehaviour<ViewManager>
 		if (_currentDocument == null)
 			return;
 
+		_currentSequence = _currentDocument.ActiveSequence;
 		BuildCameraDropdown();
 		// Applies the new document's camera and rebuilds the line, since no separate change events
 		// are raised for these.

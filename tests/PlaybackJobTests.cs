@@ -123,5 +123,10 @@ public class PlaybackJobTests
         AssertSpeed(seq, -1);
 
         Assert.Contains("Loop - Toggle [off]", Player.Run("click \"" + T + "Loop - Toggle\"\ndump " + T + "Loop - Toggle"));
+
+        // A new document takes the playing sequence away: playback stops with it.
+        Player.Log.Clear();
+        Assert.Contains("Play - Toggle [off]", Player.Run("key ctrl+n\nframes 2\ndump " + T + "Play - Toggle"));
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception"));
     }
 }

@@ -157,9 +157,13 @@ public class SequenceEditingJobTests
         Player.Run("choose \"Canvas/Lower/Timeline/SequenceManager/Header/New Track - Dropdown\" Position Z\nframes 2\nchoose \"Canvas/Lower/Timeline/SequenceManager/Header/New Track - Dropdown\" Rotation Y\nframes 2");
         Assert.Equal(new[] { "Position X", "Position Y", "Position Z", "Rotation Y", "Master" }, sequence.TrackModelList.Select(t => t.Name));
 
-        // Master accepts no drop (no preview, no item); a drag released off the tracks adds nothing.
+        // Master accepts no drop (no preview, no item); a drag released off the tracks adds nothing, nor does a drag
+        // that starts on a row's Insert button, which is no recording.
         Assert.Null(Preview(Drop("test.csv", 5, 1)));
         Player.Run(Drop("test.csv", 1, 1).Replace(Tracks + "1\" " + X(1), "Canvas/Upper/Asset Panel\" 1700"));
+        Player.Log.Clear();
+        Assert.Null(Preview(Drop("test.csv", 1, 1).Replace("\" 1700", "/Insert - Button\" 1700")));
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception"));
         Assert.All(sequence.TrackModelList, t => Assert.Empty(t.ItemModelList));
 
         // A 2D position has no Z (first axis X); on a rotation track it keeps the axis; a value has no axis.
