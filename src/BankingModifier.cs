@@ -49,10 +49,15 @@ public class BankingModifier : Modifier, IPointerClickHandler
     private void InputField_onEndEdit()
     {
         string stringValue = _inputField.text;
-        // float.Parse throws on empty or non-numeric text and uses the current culture's decimal
-        // separator.
-        float value = Constrain(float.Parse(stringValue), minValue, maxValue);
-        SetProperty("Banking", value);
+        // Empty or non-numeric text leaves the property as it was, and the row shows it again. The
+        // current culture's decimal separator is used.
+        float value;
+        if (!float.TryParse(stringValue, out value))
+        {
+            Refresh();
+            return;
+        }
+        SetProperty("Banking", Constrain(value, minValue, maxValue));
     }
 
     #endregion

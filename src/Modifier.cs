@@ -119,19 +119,28 @@ public abstract class Modifier : MonoBehaviour, IPointerClickHandler
     /// </summary>
     protected void SetProperty(InputField inputField, string name)
     {
-        // Float
+        // Float. Text that is no number leaves the property as it was, and the row shows it again.
         if (inputField.characterValidation == InputField.CharacterValidation.Decimal)
         {
             string stringValue = inputField.text;
-            float value = float.Parse(stringValue);
+            float value;
+            if (!float.TryParse(stringValue, out value))
+            {
+                Refresh();
+                return;
+            }
             SetProperty<float>(name, value);
         }
         // Int
         else if (inputField.characterValidation == InputField.CharacterValidation.Integer)
         {
             string stringValue = inputField.text;
-            // int.Parse throws on empty text or text outside the int range.
-            int value = int.Parse(stringValue);
+            int value;
+            if (!int.TryParse(stringValue, out value))
+            {
+                Refresh();
+                return;
+            }
             SetProperty<int>(name, value);
         }
         // Not implemented

@@ -63,8 +63,10 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
         _currentDocument = ApplicationManager.Instance.CurrentDocument;
         if (_currentDocument != null)
         {
-            // A fresh document starts with an empty list; track and item fields from the previous
-            // document are kept as they were.
+            // A fresh document starts with an empty list and no track or item of the previous
+            // document.
+            _currentTrack = null;
+            _currentItem = null;
             ModifierModelList = new List<ModifierModel>();
             BuildModifierMenu();
             Rebuild();
@@ -84,9 +86,14 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
         }
 
         // Each removal runs as its own command; the selected list itself is not cleared here, so
-        // removed models stay in it.
+        // selected models no longer shown, removed or on another owner, are skipped.
         foreach (ModifierModel modifierModel in SelectedModifierModelList)
         {
+            if (!ModifierModelList.Contains(modifierModel))
+            {
+                continue;
+            }
+
             // An item takes priority over its track, because an item selection also sets
             // _currentTrack.
             if (_currentItem != null)
@@ -154,9 +161,8 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
 
     private void KeyboardManager_OnDeleteSequenceItems(object sender, EventArgs e)
     {
-        // Assumes a track is current; if the current item was deleted from it, the panel is
-        // emptied.
-        if (!_currentTrack.ItemModelList.Contains(_currentItem))
+        // If an item is shown and was deleted from its track, the panel is emptied.
+        if (_currentItem != null && !_currentTrack.ItemModelList.Contains(_currentItem))
         {
             _currentTrack = null;
             _currentItem = null;

@@ -8,9 +8,9 @@ public class MultiplierModifier : Modifier, IPointerClickHandler
     [SerializeField] private InputField _inputField;
 
     /// <summary>
-    /// Reset puts the multiplier back to 0, not to the value 1 a newly added modifier gets.
+    /// Reset puts the multiplier back to 1, the value a newly added modifier gets.
     /// </summary>
-    private float defaultValue = 0;
+    private float defaultValue = 1;
     private float minValue = -10;
     private float maxValue = 10;
 
@@ -33,10 +33,14 @@ public class MultiplierModifier : Modifier, IPointerClickHandler
     private void InputField_onEndEdit()
     {
         string text = _inputField.text;
-        // float.Parse throws on empty or non-numeric text, and the property is then left as it
-        // was.
-        float value = Constrain(float.Parse(text), minValue, maxValue);
-        SetProperty("Multiplier", value);
+        // Empty or non-numeric text leaves the property as it was, and the row shows it again.
+        float value;
+        if (!float.TryParse(text, out value))
+        {
+            Refresh();
+            return;
+        }
+        SetProperty("Multiplier", Constrain(value, minValue, maxValue));
     }
 
     public override void Refresh()

@@ -37,9 +37,14 @@ public class SmoothModifier : Modifier, IPointerClickHandler
     private void InputField_onEndEdit()
     {
         string text = _inputField.text;
-        // float.Parse throws on text that is not a number, leaving the property as it was.
-        float value = Constrain(float.Parse(text), minValue, maxValue);
-        SetProperty("Smooth", value);
+        // Text that is not a number leaves the property as it was, and the row shows it again.
+        float value;
+        if (!float.TryParse(text, out value))
+        {
+            Refresh();
+            return;
+        }
+        SetProperty("Smooth", Constrain(value, minValue, maxValue));
     }
 
     public override void Refresh()

@@ -69,6 +69,11 @@ public class ModifierJobTests
         Assert.Same(multiplier, Assert.Single(item.ModifierModelList));
         Assert.Empty(track.ModifierModelList);
         Near(Times(seq0, -3), SequenceX(seq));
+
+        // Reset from the row's menu puts back the neutral 1.
+        Player.Run("click \"" + Rows + "MultiplierModifier(Clone)\" right\nclick \"ContextualMenu/Panel/ContextualMenuItem(Clone)#1\"");
+        Assert.Equal(1f, multiplier.GetFloatProperty("Multiplier"));
+        Near(seq0, SequenceX(seq));
     }
 
     [Fact]
@@ -100,9 +105,16 @@ public class ModifierJobTests
         Assert.Contains("New Modifier - Dropdown [dropdown *Banking*]", dump);
         TrackModel master = seq.TrackModelList.Single(t => t.DestinationDimension == DestinationDimension.Master);
         Assert.Equal(50f, Assert.Single(master.ModifierModelList).GetFloatProperty("Banking"));
+        Player.Log.Clear();
+        Assert.Contains("Value - InputField [field \"50\"]", Player.Run("type \"" + Rows + "BankingModifier(Clone)/Value - InputField\" \"\"\ndump " + RowList));
+        Assert.Equal(50f, master.ModifierModelList[0].GetFloatProperty("Banking"));
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception"));
         Assert.All(roll0, r => Assert.Equal(0f, r));
         // The circle turns left all the way, so it banks into the turn.
         Assert.All(Enumerable.Range(1, 18).Select(i => Interpolate.GetSequenceAtTime(seq, i * 0.5f).Rotation.z), r => Assert.InRange(r, 1f, 10f));
+
+        // A new document shows no track of the old one, so nothing is offered to add to.
+        Assert.DoesNotContain("New Modifier - Dropdown", Player.Run("key ctrl+n\nframes 2\ndump Canvas/Lower/ModifierManager"));
     }
 
     [Fact]
@@ -120,10 +132,11 @@ public class ModifierJobTests
             + "type \"" + Rows + "ClampModifier(Clone)/Min - InputField\" \"\"\ndump " + RowList);
         Assert.Equal(2f, multiplier.GetFloatProperty("Multiplier"));
         Assert.Equal(-1f, clamp.GetFloatProperty("MinClamp"));
+        // The rows show the kept values again.
         Assert.Contains("Value - Slider [slider 2 of -10..10]", dump);
-        // As in Unity, the handler's exception is logged and the frame goes on; no input error.
-        Assert.Equal(3, Player.Log.Count(l => l.Contains("FormatException")));
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("Error: input"));
+        Assert.Contains("Value - InputField [field \"2\"]", dump);
+        Assert.Contains("Min - InputField [field \"-1\"]", dump);
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception") || l.StartsWith("Error: input"));
 
         // The failed edits made no command: undo takes back the last real edit, redo makes it again.
         dump = Player.Run("key ctrl+z\ndump " + RowList);

@@ -96,7 +96,9 @@ public class SequenceEditingJobTests
         // Ctrl adds to the selection; Delete removes the selected items.
         Player.Run("click \"" + Tools + "Pointer - Toggle\"\nwait 0.6\nclick \"" + Item(1, 1) + "\"\nwait 0.6\nhold ctrl\nclick \"" + Item(1, 3) + "\"\nrelease ctrl");
         Assert.Equal(2, SequenceManager.Instance.SelectedItemList.Count);
+        Player.Log.Clear();
         Player.Run("key delete\nframes 2");
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception"));
         Assert.Equal("2.5-3.75", Edit(positionX));
         Assert.Equal(1, Player.Run("dump \"" + Tracks + "1\"").Split("Name - Text").Length - 1);
 
