@@ -51,6 +51,12 @@ public class FXUIButton : FXUI, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
+        // A button that is not interactable runs no click action, as Unity's Button.
+        if (!button.interactable)
+        {
+            return;
+        }
+
         if (eventData.button == PointerEventData.InputButton.Left)
         {
             _leftClick.Invoke();

@@ -47,12 +47,12 @@ public class FXUIInputField : FXUI
 
     /// <summary>
     /// SetSilently on the field avoids re-entering InputFieldValueChanged, which would otherwise
-    /// push the value back into the slider.
+    /// push the value back into the slider; listeners of onValueChanged then read the new value.
     /// </summary>
     private void SliderValueChanged()
     {
-        onValueChanged.Invoke();
         inputField.SetSilently(_slider.value.ToString());
+        onValueChanged.Invoke();
     }
 
     private void InputFieldValueChanged()

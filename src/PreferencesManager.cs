@@ -87,8 +87,16 @@ public class PreferencesManager : SingletonMonoBehaviour<PreferencesManager>
                 TypeNameHandling = TypeNameHandling.Auto
             };
             // DeserializeObject returns null for empty text, which the caller treats as no saved
-            // file; malformed JSON throws instead.
-            ApplicationSettings preferences = JsonConvert.DeserializeObject<ApplicationSettings>(jsonString, jsonSerializerSettings);
+            // file; malformed JSON is treated the same way.
+            ApplicationSettings preferences;
+            try
+            {
+                preferences = JsonConvert.DeserializeObject<ApplicationSettings>(jsonString, jsonSerializerSettings);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
 
             // Files written before version 1.0 are dropped and defaults are used.
             if (preferences != null && preferences.Version < 1.0f)
@@ -151,7 +159,15 @@ public class PreferencesManager : SingletonMonoBehaviour<PreferencesManager>
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 TypeNameHandling = TypeNameHandling.Auto
             };
-            InterfaceSettings preferences = JsonConvert.DeserializeObject<InterfaceSettings>(jsonString, jsonSerializerSettings);
+            InterfaceSettings preferences;
+            try
+            {
+                preferences = JsonConvert.DeserializeObject<InterfaceSettings>(jsonString, jsonSerializerSettings);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
 
             if (preferences != null && preferences.Version < 1.0f)
             {

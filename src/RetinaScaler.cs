@@ -39,8 +39,9 @@ public class RetinaScaler : MonoBehaviour {
             }
         }
         else {
-            // Thus scale factor becomes the difference of the defaultDpi from the screen's dpi
-            ScaleFactor = Screen.dpi / defaultDPI;
+            // Thus scale factor becomes the difference of the defaultDpi from the screen's dpi; an
+            // unknown dpi, reported as 0, keeps the factor at 1.
+            ScaleFactor = Screen.dpi > 0 ? Screen.dpi / defaultDPI : 1f;
         }
         var canvasScaler = GetComponent<CanvasScaler>();
         canvasScaler.scaleFactor = ScaleFactor;

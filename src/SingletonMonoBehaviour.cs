@@ -26,9 +26,9 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : Component
 
     public virtual void Awake()
     {
-        // The first instance to wake keeps the role and survives scene loads. Any later instance
-        // destroys its whole GameObject.
-        if (instance == null)
+        // The first instance to wake, or the one Instance already found, keeps the role and survives
+        // scene loads. Any other instance destroys its whole GameObject.
+        if (instance == null || instance == this as T)
         {
             instance = this as T;
             DontDestroyOnLoad(gameObject);

@@ -62,12 +62,15 @@ public class PreferencesJobTests
     [Theory]
     [InlineData("{\"DefaultDuration\":20,\"Version\":0.9}", "{\"CanvasAssetSplitterSize\":300,\"Version\":0.9}")]
     [InlineData("", "")]
-    public void OlderOrEmptyFilesFallBackToTheDefaults(string applicationSettings, string interfaceSettings)
+    [InlineData("{\"DefaultDuration\":20", "{\"CanvasAssetSplitterSize\":")]
+    public void OlderEmptyOrMalformedFilesFallBackToTheDefaults(string applicationSettings, string interfaceSettings)
     {
         Player.Boot(Folder(applicationSettings, interfaceSettings));
         string dump = Player.Run(NewSequence);
 
         Assert.Contains("Duration: 10 secs", dump);
         Assert.Contains("Canvas Asset Splitter [size 400]", dump);
+        Assert.Equal(1f, PreferencesManager.Instance.ApplicationSettings.Version);
+        Assert.DoesNotContain(Player.Log, l => l.Contains("Exception"));
     }
 }
