@@ -75,5 +75,8 @@ public class ViewJobTests
         Assert.NotEqual(new Vector3(0, 0.8f, -10), free.Position);
         Player.Run("click \"Canvas/Upper/ViewManager/Reset Camera - Button\"");
         Assert.Equal("Main Camera [camera at (0, 0.8, -10) rotation (0, 0, 0) fov 60]", CameraLine());
+
+        // A new document has no active sequence: the old path is cleared.
+        Assert.Contains("SolidLineRenderer [path 0 vertices]", Player.Run("key ctrl+n\nframes 2\ndump SolidLineRenderer"));
     }
 }
