@@ -220,17 +220,16 @@ public class Conversion
     /// </summary>
     public static float CalculateFOV(float lensZoomInPixels, int imagePlaneHeightInPixels)
     {
-        float num = lensZoomInPixels / PIXELS_PER_MM;
-        float num2 = 0f;
-        num2 = imagePlaneHeightInPixels / PIXELS_PER_MM;
+        float lensZoomInMm = lensZoomInPixels / PIXELS_PER_MM;
+        float imagePlaneHeightInMm = imagePlaneHeightInPixels / PIXELS_PER_MM;
         // Fallback result when the lens value is zero, which avoids dividing by zero.
         float result = 0.001f;
 
-        if (num != 0f)
+        if (lensZoomInMm != 0f)
         {
             // For example, a lens of 1000 px and a height of 1000 px gives 2 * atan(0.5) ≈ 0.9273
             // rad (about 53.13 degrees).
-            result = Mathf.Atan(num2 * 0.5f / num) * 2f;
+            result = Mathf.Atan(imagePlaneHeightInMm * 0.5f / lensZoomInMm) * 2f;
         }
 
         return result;
@@ -245,8 +244,8 @@ public class Conversion
     public static float CalculateLensZoom(float horizontalFOVDegrees, int compositionWidth, float pixelAspectRatio)
     {
         // 0.0174532924 is pi / 180.
-        float num = horizontalFOVDegrees * 0.0174532924f;
-        float num2 = (float)compositionWidth * pixelAspectRatio;
-        return num2 / (2f * Mathf.Tan(num / 2f));
+        float horizontalFOVRadians = horizontalFOVDegrees * 0.0174532924f;
+        float imageWidth = compositionWidth * pixelAspectRatio;
+        return imageWidth / (2f * Mathf.Tan(horizontalFOVRadians / 2f));
     }
 }
