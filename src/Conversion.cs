@@ -38,11 +38,11 @@ public class Conversion
     /// </summary>
     public static Vector3 TwoAxisRotion(float r11, float r12, float r21, float r31, float r32)
     {
-        Vector3 vector = default(Vector3);
-        vector.x = Mathf.Atan2(r11, r12);
-        vector.y = Mathf.Acos(r21);
-        vector.z = Mathf.Atan2(r31, r32);
-        return vector;
+        Vector3 angles = default(Vector3);
+        angles.x = Mathf.Atan2(r11, r12);
+        angles.y = Mathf.Acos(r21);
+        angles.z = Mathf.Atan2(r31, r32);
+        return angles;
     }
 
     /// <summary>
@@ -52,11 +52,11 @@ public class Conversion
     /// </summary>
     public static Vector3 ThreeAxisRotion(float r11, float r12, float r21, float r31, float r32)
     {
-        Vector3 vector = default(Vector3);
-        vector.x = Mathf.Atan2(r31, r32);
-        vector.y = Mathf.Asin(r21);
-        vector.z = Mathf.Atan2(r11, r12);
-        return vector;
+        Vector3 angles = default(Vector3);
+        angles.x = Mathf.Atan2(r31, r32);
+        angles.y = Mathf.Asin(r21);
+        angles.z = Mathf.Atan2(r11, r12);
+        return angles;
     }
 
     public static float RadToDeg(float rad)
@@ -86,11 +86,11 @@ public class Conversion
 
         // Quaternion2Euler returns radians, so all three components must be converted here before
         // returning degrees.
-        Vector3 result = Quaternion2Euler(quaternion, rotationSequence);
-        result.x = RadToDeg(result.x);
-        result.y = RadToDeg(result.y);
-        result.z = RadToDeg(result.z);
-        return result;
+        Vector3 eulerAngles = Quaternion2Euler(quaternion, rotationSequence);
+        eulerAngles.x = RadToDeg(eulerAngles.x);
+        eulerAngles.y = RadToDeg(eulerAngles.y);
+        eulerAngles.z = RadToDeg(eulerAngles.z);
+        return eulerAngles;
     }
 
     /// <summary>
