@@ -172,9 +172,9 @@ public class DocumentModel {
     return recordingCount;
   }
   public RecordingValue AddRecordingValueAsset() {
-    int sequenceCount = GetRecordingNumber();
-    string sequenceName = "Recording " + sequenceCount.ToString();
-    return AddRecordingValueAsset(sequenceName);
+    int recordingNumber = GetRecordingNumber();
+    string recordingName = "Recording " + recordingNumber.ToString();
+    return AddRecordingValueAsset(recordingName);
   }
   public RecordingValue AddRecordingValueAsset(string name) {
     RecordingValue recordingValue = new RecordingValue(name);
@@ -183,9 +183,9 @@ public class DocumentModel {
     return recordingValue;
   }
   public RecordingPosition AddRecordingPositionAsset() {
-    int sequenceCount = GetRecordingNumber();
-    string sequenceName = "Recording " + sequenceCount.ToString();
-    return AddRecordingPositionAsset(sequenceName);
+    int recordingNumber = GetRecordingNumber();
+    string recordingName = "Recording " + recordingNumber.ToString();
+    return AddRecordingPositionAsset(recordingName);
   }
   public RecordingPosition AddRecordingPositionAsset(string name) {
     RecordingPosition recordingPosition = new RecordingPosition(name);
@@ -194,9 +194,9 @@ public class DocumentModel {
     return recordingPosition;
   }
   public RecordingWorldSpace AddRecordingWorldSpace() {
-    int sequenceCount = GetRecordingNumber();
-    string sequenceName = "Recording " + sequenceCount.ToString();
-    return AddRecordingWorldSpace(sequenceName);
+    int recordingNumber = GetRecordingNumber();
+    string recordingName = "Recording " + recordingNumber.ToString();
+    return AddRecordingWorldSpace(recordingName);
   }
   public RecordingWorldSpace AddRecordingWorldSpace(string name) {
     RecordingWorldSpace recordingWorldSpace = new RecordingWorldSpace(name);
@@ -205,9 +205,9 @@ public class DocumentModel {
     return recordingWorldSpace;
   }
   public RecordingWorldSpaceCamera AddRecordingWorldSpaceCamera() {
-    int sequenceCount = GetRecordingNumber();
-    string sequenceName = "Recording " + sequenceCount.ToString();
-    return AddRecordingWorldSpaceCamera(sequenceName);
+    int recordingNumber = GetRecordingNumber();
+    string recordingName = "Recording " + recordingNumber.ToString();
+    return AddRecordingWorldSpaceCamera(recordingName);
   }
   public RecordingWorldSpaceCamera AddRecordingWorldSpaceCamera(string name) {
     RecordingWorldSpaceCamera recordingWorldSpaceCamera = new RecordingWorldSpaceCamera(name);
