@@ -70,7 +70,7 @@ public class Interpolate : MonoBehaviour
     /// Axes without a matching track stay 0, and a later track on the same axis overwrites an
     /// earlier one.
     /// </summary>
-    public static Vector3 GetDimensionAtTime(SequenceModel sequenceModel, DestinationDimension transform, float time)
+    public static Vector3 GetDimensionAtTime(SequenceModel sequenceModel, DestinationDimension destinationDimension, float time)
     {
         Vector3 retVal = Vector3.zero;
 
@@ -80,24 +80,24 @@ public class Interpolate : MonoBehaviour
             // every track.
             int foundAxis = 0;
 
-            if (trackModel.DestinationDimension == transform)
+            if (trackModel.DestinationDimension == destinationDimension)
             {
                 foundAxis++;
 
-                float result = GetTrackAtTime(trackModel, time);
+                float trackValue = GetTrackAtTime(trackModel, time);
 
                 switch (trackModel.DestinationAxis)
                 {
                     case Axis.X:
-                        retVal.x = result;
+                        retVal.x = trackValue;
                         break;
 
                     case Axis.Y:
-                        retVal.y = result;
+                        retVal.y = trackValue;
                         break;
 
                     case Axis.Z:
-                        retVal.z = result;
+                        retVal.z = trackValue;
                         break;
 
                     default:
@@ -291,9 +291,7 @@ public class Interpolate : MonoBehaviour
 
         float progress = (time - startTime) / diffTime;
 
-        float retVal = startValue + (diffValue * progress);
-
-        return retVal;
+        return startValue + (diffValue * progress);
     }
 
     private static TransformObject LinearTween(float startTime, TransformObject startTransform, float endTime, TransformObject endTransform, float time)
@@ -318,11 +316,9 @@ public class Interpolate : MonoBehaviour
         Vector3 scale = Vector3.Lerp(startTransform.Scale, endTransform.Scale, progress);
 
         // Field of view is a scalar, so it is interpolated by hand instead of with Vector3.Lerp.
-        float fov = endTransform.FieldOfView - startTransform.FieldOfView;
-        float value = startTransform.FieldOfView + (fov * progress);
+        float diffFieldOfView = endTransform.FieldOfView - startTransform.FieldOfView;
+        float fieldOfView = startTransform.FieldOfView + (diffFieldOfView * progress);
 
-        TransformObject retVal = new TransformObject(position, rotation, scale, value);
-
-        return retVal;
+        return new TransformObject(position, rotation, scale, fieldOfView);
     }
 }
