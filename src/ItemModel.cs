@@ -117,7 +117,7 @@ public class ItemModel : ICloneable<ItemModel> {
           if (SourceRecording.GetType() == typeof(RecordingPosition)) {
             RecordingPosition recordingPosition = (RecordingPosition)SourceRecording;
             // Position recordings are 2D, so the Z axis throws.
-            Vector2 value = (Vector2)recordingPosition.PositionList[i];
+            Vector2 value = recordingPosition.PositionList[i];
             switch (RecordingAxis) {
               case Axis.X:
               valueTime.Value = value.x;
@@ -149,20 +149,20 @@ public class ItemModel : ICloneable<ItemModel> {
               dimensionV3 = recordingWorldSpace.PositionList[i];
               break;
               case SourceDimension.Rotation3D:
-              Quaternion quaternion = (Quaternion)recordingWorldSpace.RotationList[i];
-              Vector3 q = quaternion.eulerAngles;
+              Quaternion quaternion = recordingWorldSpace.RotationList[i];
+              Vector3 eulerAngles = quaternion.eulerAngles;
               // An all-zero vector marks the first sample, so it seeds itself; a real zero
               // rotation seeds again the same way.
               if (previousVector == Vector3.zero) {
-                previousVector = q;
+                previousVector = eulerAngles;
               }
               // This starts from the previous output, so unwrapping accumulates over many turns.
               dimensionV3 = previousVector;
               // Adds the shortest signed turn to the previous sample so the curve does not jump at
               // the 0/360 wrap: 350 then 10 gives 350 + 20 = 370, not 10.
-              dimensionV3.x += Mathf.DeltaAngle(previousVector.x, q.x);
-              dimensionV3.y += Mathf.DeltaAngle(previousVector.y, q.y);
-              dimensionV3.z += Mathf.DeltaAngle(previousVector.z, q.z);
+              dimensionV3.x += Mathf.DeltaAngle(previousVector.x, eulerAngles.x);
+              dimensionV3.y += Mathf.DeltaAngle(previousVector.y, eulerAngles.y);
+              dimensionV3.z += Mathf.DeltaAngle(previousVector.z, eulerAngles.z);
               previousVector = dimensionV3;
               break;
               case SourceDimension.Scale3D:
@@ -188,8 +188,7 @@ public class ItemModel : ICloneable<ItemModel> {
             Vector3 dimensionV3 = Vector3.zero;
             // Field of view is a scalar and ignores RecordingAxis.
             if (SourceDimension == SourceDimension.FieldOfView) {
-              float dimensionF = recordingWorldSpaceCamera.FieldOfViewList[i];
-              valueTime.Value = dimensionF;
+              valueTime.Value = recordingWorldSpaceCamera.FieldOfViewList[i];
             } else {
               switch (SourceDimension) {
                 case SourceDimension.Value:
@@ -200,15 +199,15 @@ public class ItemModel : ICloneable<ItemModel> {
                 dimensionV3 = recordingWorldSpaceCamera.PositionList[i];
                 break;
                 case SourceDimension.Rotation3D:
-                Quaternion quaternion = (Quaternion)recordingWorldSpaceCamera.RotationList[i];
-                Vector3 q = quaternion.eulerAngles;
+                Quaternion quaternion = recordingWorldSpaceCamera.RotationList[i];
+                Vector3 eulerAngles = quaternion.eulerAngles;
                 if (previousVector == Vector3.zero) {
-                  previousVector = q;
+                  previousVector = eulerAngles;
                 }
                 dimensionV3 = previousVector;
-                dimensionV3.x += Mathf.DeltaAngle(previousVector.x, q.x);
-                dimensionV3.y += Mathf.DeltaAngle(previousVector.y, q.y);
-                dimensionV3.z += Mathf.DeltaAngle(previousVector.z, q.z);
+                dimensionV3.x += Mathf.DeltaAngle(previousVector.x, eulerAngles.x);
+                dimensionV3.y += Mathf.DeltaAngle(previousVector.y, eulerAngles.y);
+                dimensionV3.z += Mathf.DeltaAngle(previousVector.z, eulerAngles.z);
                 previousVector = dimensionV3;
                 break;
                 case SourceDimension.Scale3D:
