@@ -65,8 +65,7 @@ public partial class RecordingPosition : RecordingModel
 
     static RecordingPosition()
     {
-        List<SourceDimension> tempSourceRequirements;
-        tempSourceRequirements = new List<SourceDimension>();
+        List<SourceDimension> tempSourceRequirements = new List<SourceDimension>();
         tempSourceRequirements.Add(SourceDimension.Position2D);
         _sourceDimensionList = tempSourceRequirements;
     }

@@ -50,8 +50,7 @@ public class RecordingValue : RecordingModel
 
     static RecordingValue()
     {
-        List<SourceDimension> tempSourceRequirements;
-        tempSourceRequirements = new List<SourceDimension>();
+        List<SourceDimension> tempSourceRequirements = new List<SourceDimension>();
         tempSourceRequirements.Add(SourceDimension.Value);
         _sourceDimensionList = tempSourceRequirements;
     }

@@ -86,8 +86,7 @@ public partial class RecordingWorldSpace : RecordingModel
 
     static RecordingWorldSpace()
     {
-        List<SourceDimension> tempSourceRequirements;
-        tempSourceRequirements = new List<SourceDimension>();
+        List<SourceDimension> tempSourceRequirements = new List<SourceDimension>();
         tempSourceRequirements.Add(SourceDimension.Position3D);
         tempSourceRequirements.Add(SourceDimension.Rotation3D);
         tempSourceRequirements.Add(SourceDimension.Scale3D);

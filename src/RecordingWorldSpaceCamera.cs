@@ -77,8 +77,7 @@ public partial class RecordingWorldSpaceCamera : RecordingModel
 
     static RecordingWorldSpaceCamera()
     {
-        List<SourceDimension> tempSourceRequirements;
-        tempSourceRequirements = new List<SourceDimension>();
+        List<SourceDimension> tempSourceRequirements = new List<SourceDimension>();
         tempSourceRequirements.Add(SourceDimension.Position3D);
         tempSourceRequirements.Add(SourceDimension.Rotation3D);
         tempSourceRequirements.Add(SourceDimension.Scale3D);
