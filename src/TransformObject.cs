@@ -16,9 +16,6 @@ public partial class TransformObject
 
     public TransformObject(Vector3 position, Vector3 rotation, Vector3 scale, float fieldOfView)
     {
-        Position = Vector3.zero;
-        Rotation = Vector3.zero;
-        Scale = Vector3.zero;
         Position = position;
         Rotation = rotation;
         Scale = scale;
