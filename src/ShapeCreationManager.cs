@@ -18,13 +18,13 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
         _newShapeDropdown.Reset();
         // One menu entry per Shape value, with the enum name as the key passed back to the
         // callback.
-        Shape[] numbers = (Shape[])System.Enum.GetValues(typeof(Shape));
-        foreach (var number in numbers)
+        Shape[] shapes = (Shape[])System.Enum.GetValues(typeof(Shape));
+        foreach (var shape in shapes)
         {
-            string callbackKey = System.Enum.GetName(typeof(Shape), number);
+            string callbackKey = System.Enum.GetName(typeof(Shape), shape);
 
             string callbackName = string.Empty;
-            switch (number)
+            switch (shape)
             {
                 case Shape.Circle:
                     callbackName = "Circle";
@@ -87,8 +87,8 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
             for (float deg = 0.0f; deg < 360.0f; deg += degreeStep)
             {
                 float theta = deg * Mathf.PI / 180.0f;
-                float x = radius * (float)System.Math.Cos((double)theta);
-                float y = radius * (float)System.Math.Sin((double)theta);
+                float x = radius * (float)System.Math.Cos(theta);
+                float y = radius * (float)System.Math.Sin(theta);
 
                 positions.Add(new Vector2(x, y));
                 times.Add(time);
@@ -101,10 +101,10 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
             List<Command> commandList = new List<Command>();
 
             RecordingPosition recording = new RecordingPosition("Circle");
-            Command command = new AddRecording(document, recording);
-            commandList.Add(command);
-            Command command2 = new AddPositionSamples(recording, positions, times);
-            commandList.Add(command2);
+            Command addRecordingCommand = new AddRecording(document, recording);
+            commandList.Add(addRecordingCommand);
+            Command addSamplesCommand = new AddPositionSamples(recording, positions, times);
+            commandList.Add(addSamplesCommand);
 
             CommandManager.Instance.ExecuteCommand(new MultiCommand(commandList));
         }
@@ -143,10 +143,10 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
             List<Command> commandList = new List<Command>();
 
             RecordingPosition recording = new RecordingPosition("Sin Curve");
-            Command command = new AddRecording(document, recording);
-            commandList.Add(command);
-            Command command2 = new AddPositionSamples(recording, positions, times);
-            commandList.Add(command2);
+            Command addRecordingCommand = new AddRecording(document, recording);
+            commandList.Add(addRecordingCommand);
+            Command addSamplesCommand = new AddPositionSamples(recording, positions, times);
+            commandList.Add(addSamplesCommand);
 
             CommandManager.Instance.ExecuteCommand(new MultiCommand(commandList));
         }
@@ -176,7 +176,7 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
 
             for (int i = 0; i < count; i++)
             {
-                float theta = radialRoot * (float)i;
+                float theta = radialRoot * i;
                 // Archimedean spiral r = a + bθ: the radius starts at 0.1 and grows by 0.2 for
                 // each radian.
                 float radial = a + b * theta;
@@ -193,10 +193,10 @@ public class ShapeCreationManager : SingletonMonoBehaviour<ShapeCreationManager>
             List<Command> commandList = new List<Command>();
 
             RecordingPosition recording = new RecordingPosition("Archimedean Spiral");
-            Command command = new AddRecording(document, recording);
-            commandList.Add(command);
-            Command command2 = new AddPositionSamples(recording, positions, times);
-            commandList.Add(command2);
+            Command addRecordingCommand = new AddRecording(document, recording);
+            commandList.Add(addRecordingCommand);
+            Command addSamplesCommand = new AddPositionSamples(recording, positions, times);
+            commandList.Add(addSamplesCommand);
 
             CommandManager.Instance.ExecuteCommand(new MultiCommand(commandList));
         }
