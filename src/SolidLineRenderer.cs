@@ -226,7 +226,7 @@ public class SolidLineRenderer : MonoBehaviour
         {
             // The normal is spun about the direction in steps of 360/edgeSegments degrees, which
             // is 45 degrees with 8 segments. radiusScale 0 puts every vertex on the centre point.
-            var angle = 360f * ((float)i / (float)edgeSegments);
+            var angle = 360f * ((float)i / edgeSegments);
             Quaternion q = Quaternion.AngleAxis(angle, direction);
 
             Vector3 finalPosition = q * normal * LineSize * radiusScale;
