@@ -231,7 +231,7 @@ public class DocumentTest : MonoBehaviour
         List<float> retVals = new List<float>();
         if (IsDataLinear)
         {
-            float incrementSize = 10f / (float)numberOfSamples;
+            float incrementSize = 10f / numberOfSamples;
             float initialValue = -5f;
             for (int i = 0; i < numberOfSamples; i++)
             {
@@ -256,7 +256,7 @@ public class DocumentTest : MonoBehaviour
         List<Vector2> retVals = new List<Vector2>();
         if (IsDataLinear)
         {
-            float incrementSize = 10f / (float)numberOfSamples;
+            float incrementSize = 10f / numberOfSamples;
             float initialValue = -5f;
 
             for (int i = 0; i < numberOfSamples; i++)
@@ -284,7 +284,7 @@ public class DocumentTest : MonoBehaviour
         List<Vector3> retVals = new List<Vector3>();
         if (IsDataLinear)
         {
-            float incrementSize = 10f / (float)numberOfSamples;
+            float incrementSize = 10f / numberOfSamples;
             float initialValue = -5f;
 
             for (int i = 0; i < numberOfSamples; i++)
@@ -319,7 +319,7 @@ public class DocumentTest : MonoBehaviour
         List<SerializableQuaternion> retVals = new List<SerializableQuaternion>();
         if (IsDataLinear)
         {
-            float incrementSize = 1f / (float)numberOfSamples;
+            float incrementSize = 1f / numberOfSamples;
             float initialValue = -1f;
 
             for (int i = 0; i < numberOfSamples; i++)
@@ -351,7 +351,7 @@ public class DocumentTest : MonoBehaviour
         List<Vector3> retVals = new List<Vector3>();
         if (IsDataLinear)
         {
-            float incrementSize = 10f / (float)numberOfSamples;
+            float incrementSize = 10f / numberOfSamples;
             float initialValue = -5f;
 
             for (int i = 0; i < numberOfSamples; i++)
@@ -383,7 +383,7 @@ public class DocumentTest : MonoBehaviour
         {
             // The linear series starts at 10 with a step of 180 / n, so it reaches nearly 190,
             // above the random range's top of 180.
-            float incrementSize = 180f / (float)numberOfSamples;
+            float incrementSize = 180f / numberOfSamples;
             float initialValue = 10f;
             for (int i = 0; i < numberOfSamples; i++)
             {
@@ -411,7 +411,7 @@ public class DocumentTest : MonoBehaviour
         List<float> retVals = new List<float>();
         for (int i = 0; i < numberOfSamples; i++)
         {
-            retVals.Add((float)i / 60f);
+            retVals.Add(i / 60f);
         }
 
         return retVals;
