@@ -27,10 +27,10 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
         string nameFromPath = Path.GetFileName(documentPath);
 
         // Convert txt to StringArrayList
-        QuickAndDirtyCsvParser list = new QuickAndDirtyCsvParser(csvData, ",");
+        QuickAndDirtyCsvParser rows = new QuickAndDirtyCsvParser(csvData, ",");
 
         // Make sure there is something to parse
-        if (list.Count > 1)
+        if (rows.Count > 1)
         {
             // Get index values of columns
             int timeIndex = -1;
@@ -64,13 +64,13 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
             bool hasValue = false;
 
             // The first row is always treated as the header, and every later row as one sample.
-            string[] stringArray1 = list[0];
+            string[] headerRow = rows[0];
 
             // Each test runs on every header, so when several headers match the same test, the
             // rightmost one keeps the index.
-            for (int i = 0; i < stringArray1.Length; i++)
+            for (int i = 0; i < headerRow.Length; i++)
             {
-                string header = stringArray1[i];
+                string header = headerRow[i];
                 // Matching is by case-insensitive substring, so any header containing "time"
                 // counts as the time column, wherever the word appears in it.
                 if (header.ToUpper().Contains("time".ToUpper()))
@@ -148,7 +148,7 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
 
             if (timeIndex != -1)
             {
-                List<float> timeList = GetValuesFromIndex(list, timeIndex);
+                List<float> timeList = GetValuesFromIndex(rows, timeIndex);
 
                 // A 3D position needs all three axes. Having only X and Y falls back to 2D, and Z
                 // without X and Y gives neither.
@@ -185,9 +185,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                 // also a value column imports as world space, and the value column is ignored.
                 if (hasPosition3d && hasRotation3d && hasScale3d && hasFieldOfView)
                 {
-                    List<float> positionXList = GetValuesFromIndex(list, positionXIndex);
-                    List<float> positionYList = GetValuesFromIndex(list, positionYIndex);
-                    List<float> positionZList = GetValuesFromIndex(list, positionZIndex);
+                    List<float> positionXList = GetValuesFromIndex(rows, positionXIndex);
+                    List<float> positionYList = GetValuesFromIndex(rows, positionYIndex);
+                    List<float> positionZList = GetValuesFromIndex(rows, positionZIndex);
                     List<Vector3> positionList = new List<Vector3>();
 
                     // The loop counts by the X list, and every column list has one entry per data
@@ -197,9 +197,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                         positionList.Add(new Vector3(positionXList[i], positionYList[i], positionZList[i]));
                     }
 
-                    List<float> rotationXList = GetValuesFromIndex(list, rotationXIndex);
-                    List<float> rotationYList = GetValuesFromIndex(list, rotationYIndex);
-                    List<float> rotationZList = GetValuesFromIndex(list, rotationZIndex);
+                    List<float> rotationXList = GetValuesFromIndex(rows, rotationXIndex);
+                    List<float> rotationYList = GetValuesFromIndex(rows, rotationYIndex);
+                    List<float> rotationZList = GetValuesFromIndex(rows, rotationZIndex);
                     List<SerializableQuaternion> rotationList = new List<SerializableQuaternion>();
 
                     for (int i = 0; i < rotationXList.Count; i++)
@@ -209,9 +209,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                         rotationList.Add(Quaternion.Euler(rotationXList[i], rotationYList[i], rotationZList[i]));
                     }
 
-                    List<float> scaleXList = GetValuesFromIndex(list, scaleXIndex);
-                    List<float> scaleYList = GetValuesFromIndex(list, scaleYIndex);
-                    List<float> scaleZList = GetValuesFromIndex(list, scaleZIndex);
+                    List<float> scaleXList = GetValuesFromIndex(rows, scaleXIndex);
+                    List<float> scaleYList = GetValuesFromIndex(rows, scaleYIndex);
+                    List<float> scaleZList = GetValuesFromIndex(rows, scaleZIndex);
                     List<Vector3> scaleList = new List<Vector3>();
 
                     for (int i = 0; i < scaleXList.Count; i++)
@@ -219,7 +219,7 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                         scaleList.Add(new Vector3(scaleXList[i], scaleYList[i], scaleZList[i]));
                     }
 
-                    List<float> fieldOfViewList = GetValuesFromIndex(list, fovIndex);
+                    List<float> fieldOfViewList = GetValuesFromIndex(rows, fovIndex);
 
                     // The camera variant needs full position, rotation and scale as well as the
                     // field of view. Without all of them, the field-of-view column is dropped by
@@ -228,9 +228,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                 }
                 else if (hasPosition3d && hasRotation3d && hasScale3d)
                 {
-                    List<float> positionXList = GetValuesFromIndex(list, positionXIndex);
-                    List<float> positionYList = GetValuesFromIndex(list, positionYIndex);
-                    List<float> positionZList = GetValuesFromIndex(list, positionZIndex);
+                    List<float> positionXList = GetValuesFromIndex(rows, positionXIndex);
+                    List<float> positionYList = GetValuesFromIndex(rows, positionYIndex);
+                    List<float> positionZList = GetValuesFromIndex(rows, positionZIndex);
                     List<Vector3> positionList = new List<Vector3>();
 
                     for (int i = 0; i < positionXList.Count; i++)
@@ -238,9 +238,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                         positionList.Add(new Vector3(positionXList[i], positionYList[i], positionZList[i]));
                     }
 
-                    List<float> rotationXList = GetValuesFromIndex(list, rotationXIndex);
-                    List<float> rotationYList = GetValuesFromIndex(list, rotationYIndex);
-                    List<float> rotationZList = GetValuesFromIndex(list, rotationZIndex);
+                    List<float> rotationXList = GetValuesFromIndex(rows, rotationXIndex);
+                    List<float> rotationYList = GetValuesFromIndex(rows, rotationYIndex);
+                    List<float> rotationZList = GetValuesFromIndex(rows, rotationZIndex);
                     List<SerializableQuaternion> rotationList = new List<SerializableQuaternion>();
 
                     for (int i = 0; i < rotationXList.Count; i++)
@@ -248,9 +248,9 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                         rotationList.Add(Quaternion.Euler(rotationXList[i], rotationYList[i], rotationZList[i]));
                     }
 
-                    List<float> scaleXList = GetValuesFromIndex(list, scaleXIndex);
-                    List<float> scaleYList = GetValuesFromIndex(list, scaleYIndex);
-                    List<float> scaleZList = GetValuesFromIndex(list, scaleZIndex);
+                    List<float> scaleXList = GetValuesFromIndex(rows, scaleXIndex);
+                    List<float> scaleYList = GetValuesFromIndex(rows, scaleYIndex);
+                    List<float> scaleZList = GetValuesFromIndex(rows, scaleZIndex);
                     List<Vector3> scaleList = new List<Vector3>();
 
                     for (int i = 0; i < scaleXList.Count; i++)
@@ -262,8 +262,8 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                 }
                 else if (hasPosition2d)
                 {
-                    List<float> positionXList = GetValuesFromIndex(list, positionXIndex);
-                    List<float> positionYList = GetValuesFromIndex(list, positionYIndex);
+                    List<float> positionXList = GetValuesFromIndex(rows, positionXIndex);
+                    List<float> positionYList = GetValuesFromIndex(rows, positionYIndex);
                     List<Vector2> positionList = new List<Vector2>();
 
                     for (int i = 0; i < positionXList.Count; i++)
@@ -275,7 +275,7 @@ public class CSVImportManager : SingletonMonoBehaviour<CSVImportManager>
                 }
                 else if (hasValue)
                 {
-                    List<float> valueList = GetValuesFromIndex(list, valueIndex);
+                    List<float> valueList = GetValuesFromIndex(rows, valueIndex);
 
                     return AddRecordingValueAsset(nameFromPath, valueList, timeList);
                 }
