@@ -127,9 +127,9 @@ public class CanvasManager : SingletonMonoBehaviour<CanvasManager>
 
             if (_uiLineRenderer != null)
             {
-                float value = _timer.Elapsed.Ticks;
+                float time = _timer.Elapsed.Ticks;
                 // Ticks are divided by 10,000,000 to give seconds, so 15,000,000 ticks gives 1.5.
-                value /= 10000000.0f;
+                time /= 10000000.0f;
 
                 Vector3 corner = _uiLineRenderer.rectTransform.position;
                 float canvasWidth = _uiLineRenderer.rectTransform.rect.width * RetinaScaler.ScaleFactor;
@@ -143,7 +143,7 @@ public class CanvasManager : SingletonMonoBehaviour<CanvasManager>
                 Vector3 isolatedCenterMousePosition = position2D / (canvasWidth / 2);
                 Vector3 mousePositionScaled = isolatedCenterMousePosition * CanvasScale;
 
-                Position2DSampleReceived(new RecordingPositionSample(mousePositionScaled, value));
+                Position2DSampleReceived(new RecordingPositionSample(mousePositionScaled, time));
             }
         }
     }
