@@ -51,9 +51,9 @@ namespace HitFilmExporter
         public PointLayer(Guid parentId)
             : base(parentId)
         {
-            LayerBasePoint point = new LayerBasePoint();
-            point.SetParentCompositeAssetGuid(parentId);
-            LayerBase.Add(point);
+            LayerBasePoint layerBase = new LayerBasePoint();
+            layerBase.SetParentCompositeAssetGuid(parentId);
+            LayerBase.Add(layerBase);
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace HitFilmExporter
         public CameraLayer(Guid parentId)
             : base(parentId)
         {
-            LayerBaseCamera point = new LayerBaseCamera();
-            point.SetParentCompositeAssetGuid(parentId);
-            LayerBase.Add(point);
+            LayerBaseCamera layerBase = new LayerBaseCamera();
+            layerBase.SetParentCompositeAssetGuid(parentId);
+            LayerBase.Add(layerBase);
         }
 
         public void SetLayerName(string name)

@@ -222,8 +222,7 @@ namespace HitFilmExporter
             // Euler angles are turned into a quaternion first, so the target's ZYX Euler values
             // come from the same orientation rather than from copied angles.
             UnityEngine.Quaternion unityQuaternion = UnityEngine.Quaternion.Euler(rotation);
-            UnityEngine.Vector3 hitFilmQuaternion = Conversion.UnityQuaternion2HitFilmEuler(unityQuaternion, RotationSequence.ZYX);
-            return hitFilmQuaternion;
+            return Conversion.UnityQuaternion2HitFilmEuler(unityQuaternion, RotationSequence.ZYX);
         }
 
         private UnityEngine.Vector3 ConvertScale(UnityEngine.Vector3 scale)

@@ -82,9 +82,9 @@ namespace HitFilmExporter
 
         public CompositionAsset CreateCompositionAsset()
         {
-            CompositionAsset compositonAsset = new CompositionAsset(_hitFilmExporterSettings);
-            compositonAssetList.Add(compositonAsset);
-            return compositonAsset;
+            CompositionAsset compositionAsset = new CompositionAsset(_hitFilmExporterSettings);
+            compositonAssetList.Add(compositionAsset);
+            return compositionAsset;
         }
 
         /// <summary>
