@@ -179,7 +179,6 @@ public class MessageID
     {
         // Offsets by 1000, so enum value 3 becomes 1003, well clear of UNET's reserved low ids.
         int offset = 1000;
-        int mt = (int)messageType;
-        return (short)(offset + mt);
+        return (short)(offset + (int)messageType);
     }
 }
