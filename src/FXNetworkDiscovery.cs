@@ -24,11 +24,10 @@ public class FXNetworkDiscovery : NetworkDiscovery
 
     public static string LocalIPAddress()
     {
-        IPHostEntry host;
         // Returned unchanged when the host has no IPv4 address.
         string localIP = "0.0.0.0";
 
-        host = Dns.GetHostEntry(Dns.GetHostName());
+        IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
         foreach (IPAddress ip in host.AddressList)
         {
             // Takes the first IPv4 address only; any other local interfaces are not compared.
