@@ -248,7 +248,7 @@ public class SolidLineRenderer : MonoBehaviour
     {
         if (DoesNeedsCollider)
         {
-            gameObject.transform.gameObject.AddComponent<MeshCollider>();
+            gameObject.AddComponent<MeshCollider>();
             gameObject.transform.GetComponent<MeshCollider>().sharedMesh = _mesh;
         }
     }
