@@ -514,8 +514,8 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			// PixelsPerSecond when the content is widened to fill the viewport.
 			float totalSecondsToPixels = totalPixelWidth / _currentSequence.Duration;
 			float currentTimeIndexInPixels = _currentSequence.CurrentTimeIndex * totalSecondsToPixels;
-			float fullYPosition = currentTimeIndexInPixels + trackContentRectTransform.offsetMin.x;
-			if( fullYPosition < 0 || fullYPosition > viewportWidth )
+			float fullXPosition = currentTimeIndexInPixels + trackContentRectTransform.offsetMin.x;
+			if( fullXPosition < 0 || fullXPosition > viewportWidth )
 			{
 				_temporalOverlayLineImage.gameObject.SetActive( false );
 				_temporalLineImage.gameObject.SetActive( false );
@@ -523,11 +523,11 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			else
 			{
 				RectTransform temporalLineRectTransform = _temporalOverlayLineImage.gameObject.transform as RectTransform;
-				temporalLineRectTransform.position = new Vector3( RetinaScaler.ScreenToRetina( fullYPosition + viewportBeginX - 1 ), temporalLineRectTransform.position.y );
+				temporalLineRectTransform.position = new Vector3( RetinaScaler.ScreenToRetina( fullXPosition + viewportBeginX - 1 ), temporalLineRectTransform.position.y );
 				_temporalOverlayLineImage.gameObject.SetActive( true );
 			
 				temporalLineRectTransform = _temporalLineImage.gameObject.transform as RectTransform;
-				temporalLineRectTransform.position = new Vector3( RetinaScaler.ScreenToRetina( fullYPosition + viewportBeginX - 1 ), temporalLineRectTransform.position.y );
+				temporalLineRectTransform.position = new Vector3( RetinaScaler.ScreenToRetina( fullXPosition + viewportBeginX - 1 ), temporalLineRectTransform.position.y );
 				_temporalLineImage.gameObject.SetActive( true );
 			}
 		}
@@ -2370,8 +2370,8 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 	/// </summary>
 	private void GenericMagnificationDrag( float differenceInPixels, MagnificationHandle handle )
 	{
-		RectTransform magnificationScrollbarRectTransform = _trackContent.transform.parent.transform as RectTransform;
-		float magnification = magnificationScrollbarRectTransform.rect.width;
+		RectTransform viewportRectTransform = _trackContent.transform.parent.transform as RectTransform;
+		float viewportWidth = viewportRectTransform.rect.width;
 
 		float leftHandleNewPosition = _scrollbarLeftBeginInPixels + differenceInPixels;
 		float rightHandleNewPosition = _scrollbarRightBeginInPixels - differenceInPixels;
@@ -2385,9 +2385,9 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 		
 		// The same pinning applies to the right handle when it already sits at the far edge and
 		// the left handle is dragged.
-		if( handle == MagnificationHandle.Left && _scrollbarRightBeginInPixels == magnification )
+		if( handle == MagnificationHandle.Left && _scrollbarRightBeginInPixels == viewportWidth )
 		{
-			rightHandleNewPosition = magnification;
+			rightHandleNewPosition = viewportWidth;
 		}
 		
 		// If one handle overshoots an edge, the excess is pushed onto the other handle so the
@@ -2398,34 +2398,34 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			rightHandleNewPosition += Math.Abs( leftHandleNewPosition );
 		}
 		
-		if( rightHandleNewPosition > magnification )
+		if( rightHandleNewPosition > viewportWidth )
 		{
-			leftHandleNewPosition -= ( rightHandleNewPosition - magnification );
+			leftHandleNewPosition -= ( rightHandleNewPosition - viewportWidth );
 		}
 		
 		if( leftHandleNewPosition < 0 )
 		{
 			leftHandleNewPosition = 0;
 		}
-		if( rightHandleNewPosition > magnification )
+		if( rightHandleNewPosition > viewportWidth )
 		{
-			rightHandleNewPosition = magnification;
+			rightHandleNewPosition = viewportWidth;
 		}
 		
 		float trackWidthInPixels = rightHandleNewPosition - leftHandleNewPosition;
 				
 		// Magnification never drops below 1, so the content is never narrower than the viewport.
-		_magnification = Math.Max( 1, magnification / trackWidthInPixels );
+		_magnification = Math.Max( 1, viewportWidth / trackWidthInPixels );
 	
 		float duration = _currentSequence.Duration;
-		PixelsPerSecond = magnification / duration * _magnification;
+		PixelsPerSecond = viewportWidth / duration * _magnification;
 		float pixelWidth = duration * PixelsPerSecond;
-		if( pixelWidth < magnification )
-			pixelWidth = magnification;
+		if( pixelWidth < viewportWidth )
+			pixelWidth = viewportWidth;
 
 		// The left handle's share of the bar maps to the first visible second. Example: 200/1000
 		// of 10 s is 2 s.
-		float leftHandleScalePosition = leftHandleNewPosition / magnification * duration;
+		float leftHandleScalePosition = leftHandleNewPosition / viewportWidth * duration;
 		
 		RectTransform trackContentRectTransform = _trackContent.transform as RectTransform;
 		Vector2 anchorMin = trackContentRectTransform.offsetMin;
