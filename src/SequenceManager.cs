@@ -1259,25 +1259,23 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 	/// </summary>
 	public static SourceDimensionAxis GetDimensionAxisFromString( string dimensionAxisString, List<SourceDimension> sourceDimensionList )
 	{
-		SourceDimensionAxis sourceDimension = null;
-		
-		SourceDimension sd = SourceDimension.Value;
+		SourceDimension sourceDimension = SourceDimension.Value;
 		Axis axis = Axis.None;
 			
 		if ( dimensionAxisString.ToUpper().Contains( "value".ToUpper() ) )
 		{
-			sd = SourceDimension.Value;
+			sourceDimension = SourceDimension.Value;
 			axis = Axis.None;
-			return new SourceDimensionAxis( sd, axis );
+			return new SourceDimensionAxis( sourceDimension, axis );
 		}
 		
 		if ( dimensionAxisString.ToUpper().Contains( "position".ToUpper() ) )
 		{	
 			// A position label does not say 2D or 3D, so the recording's own list decides.
 			if( sourceDimensionList.Contains( SourceDimension.Position2D ) )
-				sd = SourceDimension.Position2D;
+				sourceDimension = SourceDimension.Position2D;
 			else
-				sd = SourceDimension.Position3D;
+				sourceDimension = SourceDimension.Position3D;
 
 			if ( dimensionAxisString.ToUpper().Contains( "x".ToUpper() ) )
 			{
@@ -1291,12 +1289,12 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			{
 				axis = Axis.Z;
 			}
-			return new SourceDimensionAxis( sd, axis );
+			return new SourceDimensionAxis( sourceDimension, axis );
 		}
 		
 		if ( dimensionAxisString.ToUpper().Contains( "rotation".ToUpper() ) )
 		{
-			sd = SourceDimension.Rotation3D;
+			sourceDimension = SourceDimension.Rotation3D;
 			if ( dimensionAxisString.ToUpper().Contains( "x".ToUpper() ) )
 			{
 				axis = Axis.X;
@@ -1309,12 +1307,12 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			{
 				axis = Axis.Z;
 			}
-			return new SourceDimensionAxis( sd, axis );
+			return new SourceDimensionAxis( sourceDimension, axis );
 		}
 		
 		if ( dimensionAxisString.ToUpper().Contains( "scale".ToUpper() ) )
 		{
-			sd = SourceDimension.Scale3D;
+			sourceDimension = SourceDimension.Scale3D;
 			if ( dimensionAxisString.ToUpper().Contains( "x".ToUpper() ) )
 			{
 				axis = Axis.X;
@@ -1327,18 +1325,18 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			{
 				axis = Axis.Z;
 			}
-			return new SourceDimensionAxis( sd, axis );
+			return new SourceDimensionAxis( sourceDimension, axis );
 		}
 		
 		if ( dimensionAxisString.ToUpper().Contains( "field".ToUpper() ) )
 		{	
-			sd = SourceDimension.FieldOfView;
+			sourceDimension = SourceDimension.FieldOfView;
 			axis = Axis.None;
-			return new SourceDimensionAxis( sd, axis );
+			return new SourceDimensionAxis( sourceDimension, axis );
 		}
 		
 		
-		return sourceDimension;
+		return null;
 	}
 	
 	/// <summary>
@@ -1347,46 +1345,46 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 	/// </summary>
 	public static string GetStringFromDimensionAxis( SourceDimensionAxis dimensionAxis )
 	{
-		string RecordingAbilityAxisString = string.Empty;
+		string dimensionAxisString = string.Empty;
 		
 		switch( dimensionAxis.SourceDimension )
 		{
 			case SourceDimension.Value:
-				RecordingAbilityAxisString += "Value";
+				dimensionAxisString += "Value";
 				break;
 			case SourceDimension.Position2D:
-				RecordingAbilityAxisString += "Position";
+				dimensionAxisString += "Position";
 				break;
 			case SourceDimension.Position3D:
-				RecordingAbilityAxisString += "Position";
+				dimensionAxisString += "Position";
 				break;
 			case SourceDimension.Rotation3D:
-				RecordingAbilityAxisString += "Rotation";
+				dimensionAxisString += "Rotation";
 				break;
 			case SourceDimension.Scale3D:
-				RecordingAbilityAxisString += "Scale";
+				dimensionAxisString += "Scale";
 				break;
 			case SourceDimension.FieldOfView:
-				RecordingAbilityAxisString += "Field-of-view";
+				dimensionAxisString += "Field-of-view";
 				break;
 		}
 		
 		if( dimensionAxis.SourceDimension != SourceDimension.FieldOfView && dimensionAxis.SourceDimension != SourceDimension.Value )
 		{
-			if( RecordingAbilityAxisString != string.Empty )
+			if( dimensionAxisString != string.Empty )
 			{
-				RecordingAbilityAxisString += " ";
+				dimensionAxisString += " ";
 			}
 			switch( dimensionAxis.Axis )
 			{
 				case Axis.X:
-					RecordingAbilityAxisString += "X";
+					dimensionAxisString += "X";
 					break;
 				case Axis.Y:
-					RecordingAbilityAxisString += "Y";
+					dimensionAxisString += "Y";
 					break;
 				case Axis.Z:
-					RecordingAbilityAxisString += "Z";
+					dimensionAxisString += "Z";
 					break;
 				case Axis.None:
 					//Do Nothing
@@ -1394,7 +1392,7 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			}
 		}
 		
-		return RecordingAbilityAxisString;
+		return dimensionAxisString;
 	}
 
 	public static event SequenceEvent OnTrackSelected;
@@ -1604,7 +1602,7 @@ public partial class SequenceManager : SingletonMonoBehaviour<SequenceManager>
 			{
 				// The menu label is parsed back to a dimension and axis, so it must stay in the
 				// format GetStringFromDimensionAxis produces.
-				SourceDimensionAxis dimensionAxis = GetDimensionAxisFromString( (string)contextualMenuOption.Label, itemModel.SourceRecording.GetSourceDimensionList() );
+				SourceDimensionAxis dimensionAxis = GetDimensionAxisFromString( contextualMenuOption.Label, itemModel.SourceRecording.GetSourceDimensionList() );
 
 				ModifiedItem modifiedItem = new ModifiedItem( trackModel, itemModel );
 				modifiedItem.New.SourceDimension = dimensionAxis.SourceDimension;
