@@ -214,48 +214,48 @@ public class SequenceAsset : Asset, IPointerClickHandler
     /// </summary>
     public static string GetLongFormat(Format format)
     {
-        string shortFormat = string.Empty;
+        string longFormat = string.Empty;
 
         switch (format)
         {
             case Format.PAL:
                 {
-                    shortFormat = "PAL (25fps)";
+                    longFormat = "PAL (25fps)";
                     break;
                 }
 
             case Format.PALF:
                 {
-                    shortFormat = "PAL-50 (50fps)";
+                    longFormat = "PAL-50 (50fps)";
                     break;
                 }
 
             case Format.NTSC:
                 {
-                    shortFormat = "NTSC (30fps)";
+                    longFormat = "NTSC (30fps)";
                     break;
                 }
 
             case Format.NTSCF:
                 {
-                    shortFormat = "NTSC-60 (60fps)";
+                    longFormat = "NTSC-60 (60fps)";
                     break;
                 }
 
             case Format.Film:
                 {
-                    shortFormat = "Film (24fps)";
+                    longFormat = "Film (24fps)";
                     break;
                 }
 
             case Format.Show:
                 {
-                    shortFormat = "Show (48fps)";
+                    longFormat = "Show (48fps)";
                     break;
                 }
         }
 
-        return shortFormat;
+        return longFormat;
     }
 
     /// <summary>
@@ -312,58 +312,58 @@ public class SequenceAsset : Asset, IPointerClickHandler
     /// </summary>
     public static string GetShortResolution(Resolution resolution)
     {
-        string shortFormat = string.Empty;
+        string shortResolution = string.Empty;
 
         switch (resolution)
         {
             case Resolution.HD720:
                 {
-                    shortFormat = "HDTV 720p";
+                    shortResolution = "HDTV 720p";
                     break;
                 }
 
             case Resolution.HD:
                 {
-                    shortFormat = "HD 1080p";
+                    shortResolution = "HD 1080p";
                     break;
                 }
 
             case Resolution.UHD:
                 {
-                    shortFormat = "UHD 2160p";
+                    shortResolution = "UHD 2160p";
                     break;
                 }
         }
 
-        return shortFormat;
+        return shortResolution;
     }
 
     public static string GetLongResolution(Resolution resolution)
     {
-        string shortFormat = string.Empty;
+        string longResolution = string.Empty;
 
         switch (resolution)
         {
             case Resolution.HD720:
                 {
-                    shortFormat = "HDTV 720p (1280 x 720 px)";
+                    longResolution = "HDTV 720p (1280 x 720 px)";
                     break;
                 }
 
             case Resolution.HD:
                 {
-                    shortFormat = "HD 1080p (1920 x 1080 px)";
+                    longResolution = "HD 1080p (1920 x 1080 px)";
                     break;
                 }
 
             case Resolution.UHD:
                 {
-                    shortFormat = "UHD 2160p (3840 x 2160 px)";
+                    longResolution = "UHD 2160p (3840 x 2160 px)";
                     break;
                 }
         }
 
-        return shortFormat;
+        return longResolution;
     }
 
     /// <summary>
