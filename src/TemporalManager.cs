@@ -260,7 +260,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
         _currentSequence.CurrentTimeIndex = _currentSequence.Duration * percent;
     }
 
-    void RefrestCurrentTime()
+    void RefreshCurrentTime()
     {
         _currentTimeText.text = SecondsToMSMs(_currentSequence.CurrentTimeIndex);
 
@@ -279,7 +279,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
 
             _totalTimeText.text = SecondsToMSMs(_currentSequence.Duration);
 
-            RefrestCurrentTime();
+            RefreshCurrentTime();
         }
         else
         {
@@ -339,7 +339,7 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
     {
         if (_currentDocument != null && _currentSequence != null)
         {
-            RefrestCurrentTime();
+            RefreshCurrentTime();
         }
     }
 
@@ -358,10 +358,9 @@ public class TemporalManager : SingletonMonoBehaviour<TemporalManager>
     public static string SecondsToMSMs(float seconds)
     {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
-        string answer = string.Format("{0:D2}:{1:D2}:{2:D3}",
+        return string.Format("{0:D2}:{1:D2}:{2:D3}",
                         t.Minutes,
                         t.Seconds,
                         t.Milliseconds);
-        return answer;
     }
 }
