@@ -413,8 +413,8 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
     {
         for (int i = 0; i < _content.transform.childCount; i++)
         {
-            GameObject assetObject = _content.transform.GetChild(i).gameObject;
-            Modifier modifier = assetObject.GetComponent<Modifier>();
+            GameObject modifierObject = _content.transform.GetChild(i).gameObject;
+            Modifier modifier = modifierObject.GetComponent<Modifier>();
 
             // Odd rows are darkened so the rows alternate, for example rows 1 and 3 dark, rows 0
             // and 2 clear.
