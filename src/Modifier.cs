@@ -279,7 +279,7 @@ public abstract class Modifier : MonoBehaviour, IPointerClickHandler
 
     public virtual void DoubleClick(PointerEventData eventData)
     {
-        ModifierManager.DoubleClickAsset(modifierModel);
+        ModifierManager.DoubleClickModifier(modifierModel);
     }
 
     /// <summary>

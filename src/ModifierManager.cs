@@ -545,7 +545,7 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
         InPlaceRefresh();
     }
 
-    public void DoubleClickAsset(ModifierModel modifierModel)
+    public void DoubleClickModifier(ModifierModel modifierModel)
     {
 
     }
