@@ -251,8 +251,7 @@ public class AssetManager : SingletonMonoBehaviour<AssetManager>
                             break;
                         }
                     }
-                    AssetPool newAssetPool = new AssetPool((AssetType)i, objectPool);
-                    _assetPoolList.Add(newAssetPool);
+                    _assetPoolList.Add(new AssetPool((AssetType)i, objectPool));
                 }
                 else
                 {

@@ -398,8 +398,7 @@ public class ModifierManager : SingletonMonoBehaviour<ModifierManager>
                         }
                     }
 
-                    ModifierPool modifierPool = new ModifierPool((ModifierType)i, modifierObjectPoolScript);
-                    _modifierPoolList.Add(modifierPool);
+                    _modifierPoolList.Add(new ModifierPool((ModifierType)i, modifierObjectPoolScript));
                 }
             }
         }
