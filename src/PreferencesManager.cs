@@ -118,11 +118,11 @@ public class PreferencesManager : SingletonMonoBehaviour<PreferencesManager>
     public void SaveApplicationSettings()
     {
         string documentPath = Application.persistentDataPath + "/ApplicationSettings.json";
-        SavApplicationSettings(ApplicationSettings, documentPath);
+        SaveApplicationSettings(ApplicationSettings, documentPath);
         Debug.Log("Saving ApplicationSettings: " + documentPath);
     }
 
-    public void SavApplicationSettings(ApplicationSettings preferences, string documentPath)
+    public void SaveApplicationSettings(ApplicationSettings preferences, string documentPath)
     {
         JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings()
         {
@@ -131,9 +131,7 @@ public class PreferencesManager : SingletonMonoBehaviour<PreferencesManager>
             TypeNameHandling = TypeNameHandling.Auto
         };
 
-        Formatting formatting = Formatting.None;
-
-        string jsonString = JsonConvert.SerializeObject(preferences, formatting, jsonSerializerSettings);
+        string jsonString = JsonConvert.SerializeObject(preferences, Formatting.None, jsonSerializerSettings);
 
         // CreateText replaces any existing file, so each save overwrites all earlier settings.
         StreamWriter streamWriter = File.CreateText(documentPath);
@@ -207,9 +205,7 @@ public class PreferencesManager : SingletonMonoBehaviour<PreferencesManager>
             TypeNameHandling = TypeNameHandling.Auto
         };
 
-        Formatting formatting = Formatting.None;
-
-        string jsonString = JsonConvert.SerializeObject(preferences, formatting, jsonSerializerSettings);
+        string jsonString = JsonConvert.SerializeObject(preferences, Formatting.None, jsonSerializerSettings);
 
         StreamWriter streamWriter = File.CreateText(documentPath);
         streamWriter.Write(jsonString);
