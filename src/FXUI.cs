@@ -35,12 +35,12 @@ public class FXUI : MonoBehaviour
     {
         OnSkinUI();
 
-        RetinaScaler[] aa = GetComponentsInParent<RetinaScaler>();
-        if (aa.Length > 0)
+        RetinaScaler[] retinaScalers = GetComponentsInParent<RetinaScaler>();
+        if (retinaScalers.Length > 0)
         {
             // GetComponentsInParent lists this object first and the root last, so the outermost
             // RetinaScaler wins.
-            retinaScaler = aa[aa.Length - 1];
+            retinaScaler = retinaScalers[retinaScalers.Length - 1];
         }
     }
 
@@ -81,8 +81,8 @@ public class FXUI : MonoBehaviour
     {
         if (parent.Find(name) != null)
         {
-            GameObject imageGameObject = parent.Find(name).gameObject;
-            DestroyImmediate(imageGameObject);
+            GameObject childGameObject = parent.Find(name).gameObject;
+            DestroyImmediate(childGameObject);
         }
     }
 
@@ -118,12 +118,12 @@ public class FXUI : MonoBehaviour
 
     protected ContentSizeFitter AddContentSizeFitter(GameObject gameObject)
     {
-        ContentSizeFitter contentSizeFilter = gameObject.GetComponent<ContentSizeFitter>();
-        if (contentSizeFilter == null)
+        ContentSizeFitter contentSizeFitter = gameObject.GetComponent<ContentSizeFitter>();
+        if (contentSizeFitter == null)
         {
-            contentSizeFilter = gameObject.AddComponent<ContentSizeFitter>();
+            contentSizeFitter = gameObject.AddComponent<ContentSizeFitter>();
         }
-        return contentSizeFilter;
+        return contentSizeFitter;
     }
 
     /// <summary>

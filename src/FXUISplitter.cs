@@ -39,14 +39,14 @@ public class FXUISplitter : FXUI, IPointerDownHandler, IPointerUpHandler, IPoint
         if(!_isHorizontal)
         {
             RemoveVerticalLayoutObject(gameObject);
-            HorizontalLayoutGroup hlg = AddFindHorizontalLayoutGroup(gameObject);
+            AddFindHorizontalLayoutGroup(gameObject);
             le.flexibleHeight = 1f;
             le.preferredWidth = FXUIStyle.GetSize(FXSize.PaddingSmall);
         }
         else
         {
             RemoveHorizontalLayoutObject(gameObject);
-            VerticalLayoutGroup vlg = AddFindVerticalLayoutGroup(gameObject);
+            AddFindVerticalLayoutGroup(gameObject);
             le.flexibleWidth = 1f;
             le.preferredHeight = FXUIStyle.GetSize(FXSize.PaddingSmall);
         }

@@ -180,13 +180,13 @@ public class FXUIStyle {
     /// Each channel is divided by 255, so 54 becomes about 0.212.
     /// </summary>
     private static Color ConvertRGB(int r, int g, int b, int a){
-        return new Color((float)r/255f, (float)g/255f, (float)b/255f, (float)a/255f);
+        return new Color(r/255f, g/255f, b/255f, a/255f);
     }
 
     /// <summary>
     /// Without an alpha argument, Unity's Color sets alpha to 1, which is fully opaque.
     /// </summary>
     private static Color ConvertRGB(int r, int g, int b){
-        return new Color((float)r/255f, (float)g/255f, (float)b/255f);
+        return new Color(r/255f, g/255f, b/255f);
     }
 }

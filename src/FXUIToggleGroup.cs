@@ -21,8 +21,8 @@ public class FXUIToggleGroup : FXUI {
         // LayoutGroup, so adding the second one would fail.
         if (_isHorizontal){
             RemoveVerticalLayoutObject(gameObject);
-            var verticalLayout = AddFindHorizontalLayoutGroup(gameObject);
-            verticalLayout.spacing = FXUIStyle.GetSize(FXSize.PaddingSmall);
+            var horizontalLayout = AddFindHorizontalLayoutGroup(gameObject);
+            horizontalLayout.spacing = FXUIStyle.GetSize(FXSize.PaddingSmall);
         }else{
             RemoveHorizontalLayoutObject(gameObject);
             var verticalLayout = AddFindVerticalLayoutGroup(gameObject);
