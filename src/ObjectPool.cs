@@ -37,10 +37,10 @@ public class ObjectPool : MonoBehaviour {
         }
         // Otherwise, we'll have to spawn a new instance and add it to our pool.
         else {
-            spawnedGameObject = GameObject.Instantiate(Prefab) as GameObject;
+            spawnedGameObject = GameObject.Instantiate(Prefab);
             // Tags the instance with its pool, so ReturnObject can recognise objects from other
             // pools.
-            var pooled = spawnedGameObject.AddComponent<UIPooledObject>() as UIPooledObject;
+            var pooled = spawnedGameObject.AddComponent<UIPooledObject>();
             pooled.Pool = this;
         }
 

@@ -15,9 +15,9 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : Component
                 instance = FindObjectOfType<T>();
                 if (instance == null)
                 {
-                    GameObject obj = new GameObject();
-                    obj.name = typeof(T).Name;
-                    instance = obj.AddComponent<T>();
+                    GameObject hostGameObject = new GameObject();
+                    hostGameObject.name = typeof(T).Name;
+                    instance = hostGameObject.AddComponent<T>();
                 }
             }
             return instance;
