@@ -55,12 +55,12 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
             _currentMessage.Time = _currentMessage.Time + Time.deltaTime;
 
             // Fade out message
-            float fadeOutStartTime = _messageVisibleTime * 0.25f;
-            if (_currentMessage.Time > _messageVisibleTime - fadeOutStartTime)
+            float fadeOutDuration = _messageVisibleTime * 0.25f;
+            if (_currentMessage.Time > _messageVisibleTime - fadeOutDuration)
             {
                 // This runs from 0 to 1 across the fade window. Alpha can dip slightly below 0 on
                 // the frame just before KillMessage.
-                float fadeOutProgress = (_currentMessage.Time - (_messageVisibleTime - fadeOutStartTime)) / fadeOutStartTime;
+                float fadeOutProgress = (_currentMessage.Time - (_messageVisibleTime - fadeOutDuration)) / fadeOutDuration;
 
                 Color messageColor = _messageField.color;
                 messageColor.a = 1 - fadeOutProgress;
